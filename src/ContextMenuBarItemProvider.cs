@@ -6,7 +6,6 @@ using System.Windows.Automation;
 using System.Windows.Forms;
 using System.Windows.Automation.Provider;
 using TD.SandBar;
-using Resources = PELTELOR.ElreVia.Frame.Localization.Resources;
 
 namespace PELTELOR.ElreVia.Frame
 {

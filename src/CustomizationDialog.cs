@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.Frame
 
 			// save a copy of the current customization for reset
 			MemoryStream stream = new MemoryStream();
-			IArchiveWriter writer = ComponentManager.Singleton.CreateInstance(Common.GUID_XMLARCHIVEWRITER) as IArchiveWriter;
+			IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter();
 			System.Diagnostics.Debug.Assert(writer != null);
 			// The Unicode encoding chosen here is the one Reset's reader must cope with when it
 			// reads this buffer back.
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.Frame
 		private void Reset()
 		{
 			MemoryStream stream = new MemoryStream(_oldCustomization);
-			IArchiveReader reader = ComponentManager.Singleton.CreateInstance(Common.GUID_XMLARCHIVEREADER) as IArchiveReader;
+			IArchiveReader reader = APEnvironment.CreateXmlArchiveReader();
 			System.Diagnostics.Debug.Assert(reader != null);
 			reader.Initialize(stream); // no encoding!
 			reader.Fill(_customization);
@@ -198,7 +198,7 @@ namespace PELTELOR.ElreVia.Frame
 					}
 					catch (Exception ex)
 					{
-						SystemInstances.Engine.MessageService.Error(ex.Message);
+						APEnvironment.Engine.MessageService.Error(ex.Message);
 					}
 					finally
 					{
@@ -222,7 +222,7 @@ namespace PELTELOR.ElreVia.Frame
 					}
 					catch (Exception ex)
 					{
-						SystemInstances.Engine.MessageService.Error(ex.Message);
+						APEnvironment.Engine.MessageService.Error(ex.Message);
 					}
 					finally
 					{
@@ -246,7 +246,7 @@ namespace PELTELOR.ElreVia.Frame
 					}
 					catch (Exception ex)
 					{
-						SystemInstances.Engine.MessageService.Error(ex.Message);
+						APEnvironment.Engine.MessageService.Error(ex.Message);
 					}
 					finally
 					{
@@ -410,9 +410,9 @@ namespace PELTELOR.ElreVia.Frame
 				// add the images of the tree's image list at index
 				// 0: empty icon
 				// 1: popup icon
-				Icon emptyIcon = SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.Frame.Resources.Empty.ico");
+				Icon emptyIcon = APEnvironment.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.Frame.Resources.Empty.ico");
 				_imageList.Images.Add(emptyIcon);
-				Icon popupIcon = SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.Frame.Resources.PopupMenu.ico");;
+				Icon popupIcon = APEnvironment.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.Frame.Resources.PopupMenu.ico");;
 				_imageList.Images.Add(popupIcon);
 
 				// construct the tri-view structure for the menu
@@ -665,8 +665,8 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch
 			{
-				string message = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotLoadMenu");
-				SystemInstances.Engine.MessageService.Error(message);
+				string message = APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "CannotLoadMenu");
+				APEnvironment.Engine.MessageService.Error(message);
 			}
 			finally
 			{
@@ -690,8 +690,8 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch (Exception exc)
 			{
-				string message = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotSaveMenu"), exc.Message);
-				SystemInstances.Engine.MessageService.Error(message);
+				string message = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "CannotSaveMenu"), exc.Message);
+				APEnvironment.Engine.MessageService.Error(message);
 			}
 			finally
 			{
@@ -762,7 +762,7 @@ namespace PELTELOR.ElreVia.Frame
 				{
 					try
 					{
-						ICommand command = SystemInstances.Engine.CommandManager.GetCommand(commandGuid);
+						ICommand command = APEnvironment.Engine.CommandManager.GetCommand(commandGuid);
 						if (command == null)
 						{
 							continue;
@@ -778,15 +778,15 @@ namespace PELTELOR.ElreVia.Frame
 						string name;
 						// The richer command manager interfaces are tried first, falling back to
 						// the command's own category and name.
-						if (SystemInstances.Engine.CommandManager is ICommandManager5)
+						if (APEnvironment.Engine.CommandManager is ICommandManager5)
 						{
-							ICommandManager5 commandManager5 = (ICommandManager5)SystemInstances.Engine.CommandManager;
+							ICommandManager5 commandManager5 = (ICommandManager5)APEnvironment.Engine.CommandManager;
 							categoryGuid = ((ICommandManager3)commandManager5).GetCommandCategory(commandGuid);
 							name = commandManager5.GetCommandContextlessName(commandGuid);
 						}
-						else if (SystemInstances.Engine.CommandManager is ICommandManager3)
+						else if (APEnvironment.Engine.CommandManager is ICommandManager3)
 						{
-							ICommandManager3 commandManager3 = (ICommandManager3)SystemInstances.Engine.CommandManager;
+							ICommandManager3 commandManager3 = (ICommandManager3)APEnvironment.Engine.CommandManager;
 							categoryGuid = commandManager3.GetCommandCategory(commandGuid);
 							name = commandManager3.GetCommandName(commandGuid);
 						}
@@ -796,7 +796,7 @@ namespace PELTELOR.ElreVia.Frame
 							name = command.Name;
 						}
 
-						ICommandCategory category = SystemInstances.Engine.CommandManager.GetCategory(categoryGuid);
+						ICommandCategory category = APEnvironment.Engine.CommandManager.GetCategory(categoryGuid);
 						if (sb.Length > 0)
 						{
 							sb.Append("; ");
@@ -925,8 +925,8 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch
 			{
-				string message = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotLoadShortcuts");
-				SystemInstances.Engine.MessageService.Error(message);
+				string message = APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "CannotLoadShortcuts");
+				APEnvironment.Engine.MessageService.Error(message);
 			}
 			finally
 			{
@@ -952,8 +952,8 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch (Exception exc)
 			{
-				string message = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotSaveShortcuts"), exc.Message);
-				SystemInstances.Engine.MessageService.Error(message);
+				string message = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "CannotSaveShortcuts"), exc.Message);
+				APEnvironment.Engine.MessageService.Error(message);
 			}
 			finally
 			{
@@ -1142,8 +1142,8 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch
 			{
-				string message = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotLoadToolbars");
-				SystemInstances.Engine.MessageService.Error(message);
+				string message = APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "CannotLoadToolbars");
+				APEnvironment.Engine.MessageService.Error(message);
 			}
 			finally
 			{
@@ -1167,8 +1167,8 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch (Exception exc)
 			{
-				string message = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotSaveToolbars"), exc.Message);
-				SystemInstances.Engine.MessageService.Error(message);
+				string message = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "CannotSaveToolbars"), exc.Message);
+				APEnvironment.Engine.MessageService.Error(message);
 			}
 			finally
 			{

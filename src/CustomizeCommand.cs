@@ -113,9 +113,9 @@ namespace PELTELOR.ElreVia.Frame
 				OptionsHelper.Keyboard = keyboardStream.ToArray();
 				OptionsHelper.ToolbarStructure = toolbarStructureStream.ToArray();
 
-				AuthFile.WriteAllBytes(Common.GetElreViaOptMenuPath(), OptionsHelper.NewMenuStructure);
-				AuthFile.WriteAllBytes(Common.GetElreViaOptKeybPath(), OptionsHelper.Keyboard);
-				AuthFile.WriteAllBytes(Common.GetElreViaOptTbarPath(), OptionsHelper.ToolbarStructure);
+				AuthFile.WriteAllBytes(Common.GetElreViaOptMenuPath(null, null, true, Core.Options.OptionFileLocation.Settings), OptionsHelper.NewMenuStructure);
+				AuthFile.WriteAllBytes(Common.GetElreViaOptKeybPath(null, null, true, Core.Options.OptionFileLocation.Settings), OptionsHelper.Keyboard);
+				AuthFile.WriteAllBytes(Common.GetElreViaOptTbarPath(null, null, true, Core.Options.OptionFileLocation.Settings), OptionsHelper.ToolbarStructure);
 
 				// Menus and toolbars are rebuilt only after saving, so they reflect the stored
 				// customization.

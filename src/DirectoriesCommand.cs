@@ -41,12 +41,12 @@ namespace PELTELOR.ElreVia.Frame
 
 		public string Description
 		{
-			get{ return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "DirectoriesCommandDescription"); }
+			get{ return APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "DirectoriesCommandDescription"); }
 		}
 
 		public string Name
 		{
-			get{ return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "DirectoriesCommandName"); }
+			get{ return APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "DirectoriesCommandName"); }
 		}
 
 		public bool Enabled
@@ -68,10 +68,10 @@ namespace PELTELOR.ElreVia.Frame
 				throw new BatchTooManyArgumentsException( BatchCommand, arguments.Length, 0 );
 			// With no frame window the dialog has no owner to show over, so batch runs outside the
 			// interactive environment are refused.
-			if (SystemInstances.Engine.Frame == null)
+			if (APEnvironment.Engine.Frame == null)
 				throw new BatchInteractiveException( BatchCommand );
 			DirectoriesDialog dialog = new DirectoriesDialog();
-			dialog.ShowDialog( SystemInstances.FrameForm );
+			dialog.ShowDialog( APEnvironment.FrameForm );
 		}
 
 		public void AddedToUI(){}

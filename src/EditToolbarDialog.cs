@@ -233,7 +233,7 @@ namespace PELTELOR.ElreVia.Frame
 				_imageList.Images.Clear();
 				_buttonToTreeNode.Clear();
 
-				Icon emptyIcon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.Empty.ico");
+				Icon emptyIcon = APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.Empty.ico");
 				_imageList.Images.Add(emptyIcon);
 
 				FillToolbarButtons visitor = new FillToolbarButtons(this);
@@ -336,13 +336,13 @@ namespace PELTELOR.ElreVia.Frame
 				throw new ArgumentNullException("command");
 			}
 
-			if (SystemInstances.Engine.CommandManager is ICommandManager3)
+			if (APEnvironment.Engine.CommandManager is ICommandManager3)
 			{
 				Guid guidCommand = TypeGuidAttribute.FromObject(command).Guid;
 				return
 					(
-						((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandLargeIcon(guidCommand) != null ||
-						((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandSmallIcon(guidCommand) != null ||
+						((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandLargeIcon(guidCommand) != null ||
+						((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(guidCommand) != null ||
 						command is ITextCommand
 						);
 			}
@@ -515,13 +515,13 @@ namespace PELTELOR.ElreVia.Frame
 				string stName;
 				// Name lookup falls back from the contextless name, to the manager's name, to the
 				// command's own Name, depending on which interfaces the manager implements.
-				if (SystemInstances.Engine.CommandManager is ICommandManager5)
+				if (APEnvironment.Engine.CommandManager is ICommandManager5)
 				{
-					stName = ((ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandContextlessName(guidCommand);
+					stName = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(guidCommand);
 				}
-				else if (SystemInstances.Engine.CommandManager is ICommandManager3)
+				else if (APEnvironment.Engine.CommandManager is ICommandManager3)
 				{
-					stName = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandName(guidCommand);
+					stName = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandName(guidCommand);
 				}
 				else
 				{
@@ -596,13 +596,13 @@ namespace PELTELOR.ElreVia.Frame
 
 					guidNew = TypeGuidAttribute.FromObject(command).Guid;
 
-					if (SystemInstances.Engine.CommandManager is ICommandManager5)
+					if (APEnvironment.Engine.CommandManager is ICommandManager5)
 					{
-						stName = ((ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandContextlessName(guidNew);
+						stName = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(guidNew);
 					}
-					else if (SystemInstances.Engine.CommandManager is ICommandManager3)
+					else if (APEnvironment.Engine.CommandManager is ICommandManager3)
 					{
-						stName = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandName(guidNew);
+						stName = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandName(guidNew);
 					}
 					else
 					{

@@ -53,7 +53,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			try
 			{
-				ICommand command = SystemInstances.Engine.CommandManager.GetCommand(item.CommandGuid);
+				ICommand command = APEnvironment.Engine.CommandManager.GetCommand(item.CommandGuid);
 				if (command != null)
 				{
 					// Commands reported hidden are left out of the list while the item stays in
@@ -64,13 +64,13 @@ namespace PELTELOR.ElreVia.Frame
 					}
 
 					string stName;
-					if (SystemInstances.Engine.CommandManager is ICommandManager5)
+					if (APEnvironment.Engine.CommandManager is ICommandManager5)
 					{
-						stName = ((ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandContextlessName(item.CommandGuid);
+						stName = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(item.CommandGuid);
 					}
-					else if (SystemInstances.Engine.CommandManager is ICommandManager3)
+					else if (APEnvironment.Engine.CommandManager is ICommandManager3)
 					{
-						stName = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandName(item.CommandGuid);
+						stName = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandName(item.CommandGuid);
 					}
 					else
 					{
@@ -97,7 +97,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			try
 			{
-				ICommandCategory category = SystemInstances.Engine.CommandManager.GetCategory(item.CategoryGuid);
+				ICommandCategory category = APEnvironment.Engine.CommandManager.GetCategory(item.CategoryGuid);
 				// Slots whose category cannot be resolved are skipped. Lookup failures are
 				// swallowed, so one bad item does not stop the fill.
 				if (category != null)

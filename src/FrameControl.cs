@@ -7,6 +7,7 @@ using TD.SandBar;
 
 using CmdMgr = PELTELOR.ElreVia.Core.Commands;
 using ToolBar = TD.SandBar.ToolBar;
+using DockSituation = TD.SandDock.DockSituation;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
 
@@ -97,7 +98,7 @@ namespace PELTELOR.ElreVia.Frame
 		public void Visit(ToolbarButton item)
 		{
 			// A command the manager does not return (null) matches no branch and adds no item.
-			CmdMgr.ICommand theCommand = SystemInstances.Engine.CommandManager.GetCommand(item.CommandGuid);
+			CmdMgr.ICommand theCommand = APEnvironment.Engine.CommandManager.GetCommand(item.CommandGuid);
 			if (theCommand is CmdMgr.IListCommand)
 			{
 				DropDownMenuItem itemDD = new DropDownMenuItem();
@@ -125,7 +126,7 @@ namespace PELTELOR.ElreVia.Frame
                 
                 // A command manager that implements ICommandManager3 decides the list style;
                 // otherwise the command's own style is used.
-                CmdMgr.DropDownListStyle style = SystemInstances.Engine.CommandManager is ICommandManager3 ? ((ICommandManager3)SystemInstances.Engine.CommandManager).GetTextCommandDropDownListStyle(item.CommandGuid) : ((CmdMgr.ITextCommand)theCommand).DropDownListStyle;
+                CmdMgr.DropDownListStyle style = APEnvironment.Engine.CommandManager is ICommandManager3 ? ((ICommandManager3)APEnvironment.Engine.CommandManager).GetTextCommandDropDownListStyle(item.CommandGuid) : ((CmdMgr.ITextCommand)theCommand).DropDownListStyle;
 
                 switch (style)
                 {
@@ -184,13 +185,13 @@ namespace PELTELOR.ElreVia.Frame
         /// </summary>
         private void RestoreFocus()
         {
-            if (SystemInstances.Engine.Frame.EditorViewInFront != null)
+            if (APEnvironment.Engine.Frame.EditorViewInFront != null)
             {
-                SystemInstances.Engine.Frame.ActiveView = SystemInstances.Engine.Frame.EditorViewInFront;
+                APEnvironment.Engine.Frame.ActiveView = APEnvironment.Engine.Frame.EditorViewInFront;
             }
-            else if (SystemInstances.Engine.Frame.GetViews().Length > 0)
+            else if (APEnvironment.Engine.Frame.GetViews().Length > 0)
             {
-                SystemInstances.Engine.Frame.ActiveView = SystemInstances.Engine.Frame.GetViews()[0];
+                APEnvironment.Engine.Frame.ActiveView = APEnvironment.Engine.Frame.GetViews()[0];
             }
         }
 		/// <summary>

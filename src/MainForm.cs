@@ -1645,9 +1645,9 @@ namespace PELTELOR.ElreVia.Frame
 				if( !AuthFile.Exists( Common.GetElreViaOptMenuPath( null, null, false, OptionFileLocation.Settings ) )
 					&& !AuthFile.Exists( Common.GetElreViaOptKeybPath( null, null, false, OptionFileLocation.Settings ) )
 					&& !AuthFile.Exists( Common.GetElreViaOptTbarPath( null, null, false, OptionFileLocation.Settings ) )
-					&& !AuthFile.Exists( Common.GetElreViaOptMenuPath( null, null, false, OptionFileLocation.Appdata ) )
-					&& !AuthFile.Exists( Common.GetElreViaOptKeybPath( null, null, false, OptionFileLocation.Appdata ) )
-					&& !AuthFile.Exists( Common.GetElreViaOptTbarPath( null, null, false, OptionFileLocation.Appdata ) ) )
+					&& !AuthFile.Exists( Common.GetElreViaOptMenuPath( null, null, false, OptionFileLocation.AppData ) )
+					&& !AuthFile.Exists( Common.GetElreViaOptKeybPath( null, null, false, OptionFileLocation.AppData ) )
+					&& !AuthFile.Exists( Common.GetElreViaOptTbarPath( null, null, false, OptionFileLocation.AppData ) ) )
 				{
 					bResetToDefaults = true;
 				}
@@ -2494,7 +2494,7 @@ namespace PELTELOR.ElreVia.Frame
 					string path = Common.GetElreViaOptMenuPath( stProfile, stUser, false, OptionFileLocation.Settings );
 					if( !AuthFile.Exists( path ) )
 					{
-						path = Common.GetElreViaOptMenuPath( stProfile, stUser, false, OptionFileLocation.Appdata );
+						path = Common.GetElreViaOptMenuPath( stProfile, stUser, false, OptionFileLocation.AppData );
 					}
 					if( AuthFile.Exists( path ) )
 					{
@@ -2592,7 +2592,7 @@ namespace PELTELOR.ElreVia.Frame
 					string path = Common.GetElreViaOptTbarPath( stProfile, stUser, false, OptionFileLocation.Settings );
 					if( !AuthFile.Exists( path ) )
 					{
-						path = Common.GetElreViaOptTbarPath( stProfile, stUser, false, OptionFileLocation.Appdata );
+						path = Common.GetElreViaOptTbarPath( stProfile, stUser, false, OptionFileLocation.AppData );
 					}
 					if( AuthFile.Exists( path ) )
 					{
@@ -2675,7 +2675,7 @@ namespace PELTELOR.ElreVia.Frame
 					string path = Common.GetElreViaOptKeybPath( stProfile, stUser, false, OptionFileLocation.Settings );
 					if( !AuthFile.Exists( path ) )
 					{
-						path = Common.GetElreViaOptKeybPath( stProfile, stUser, false, OptionFileLocation.Appdata );
+						path = Common.GetElreViaOptKeybPath( stProfile, stUser, false, OptionFileLocation.AppData );
 					}
 					if( AuthFile.Exists( path ) )
 					{

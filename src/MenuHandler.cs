@@ -242,7 +242,7 @@ namespace PELTELOR.ElreVia.Frame
 			    if (APEnvironment.LocalizationManagerOrNull?.LocalizedContent == null || APEnvironment.LocalizationManagerOrNull == null)
 			    {
 			        //default - no change
-                    item.Visible = ((IEngine)APEnvironment.Engine).Projects.PrimaryProject is IProject6 project6 && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.eNone;
+                    item.Visible = ((IEngine)APEnvironment.Engine).Projects.PrimaryProject is IProject6 project6 && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.None;
 			        item.Enabled = true;
 			    }
 			    else
@@ -269,7 +269,7 @@ namespace PELTELOR.ElreVia.Frame
                 var bLocalizationVisible = (APEnvironment.LocalizationManagerOrNull != null
                     && APEnvironment.LocalizationManagerOrNull.IsLocalizationActive
                     && ((IEngine)APEnvironment.Engine).Projects.PrimaryProject is IProject6 project6
-                    && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.eNone);
+                    && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.None);
 
                 if (bLocalizationVisible)
                 {

@@ -442,7 +442,7 @@ namespace PELTELOR.ElreVia.Frame
 
         static PopupMenuTreeTableNode()
         {
-            IMAGE = Image.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.PopupMenu.ico").Handle);
+            IMAGE = Bitmap.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.PopupMenu.ico").Handle);
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace PELTELOR.ElreVia.Frame
             {
                 icon = APEnvironment.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico");
             }
-            this._image = Image.FromHicon(icon.Handle);
+            this._image = Bitmap.FromHicon(icon.Handle);
         }
 
         #region ITreeTableNode Members
@@ -654,7 +654,7 @@ namespace PELTELOR.ElreVia.Frame
 
         static MissingCommandTreeTableNode()
         {
-            IMAGE = Image.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico").Handle);
+            IMAGE = Bitmap.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico").Handle);
         }
 
         internal MissingCommandTreeTableNode(ITreeTableNode parentNode, Guid commandGuid)
@@ -696,7 +696,7 @@ namespace PELTELOR.ElreVia.Frame
             Icon icon = CommandInfoCache.Singleton.GetIcon(this._commandGuid);
             // A fresh Image is created from the cached icon on every call. Without a cached icon
             // the shared NoIcon image is used.
-            return new IconLabelTreeTableViewCellData((icon != null) ? Image.FromHicon(icon.Handle) : IMAGE,
+            return new IconLabelTreeTableViewCellData((icon != null) ? Bitmap.FromHicon(icon.Handle) : IMAGE,
                        name);
         }
 
@@ -736,7 +736,7 @@ namespace PELTELOR.ElreVia.Frame
 
         static SeparatorTreeTableNode()
         {
-            IMAGE = Image.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.Empty.ico").Handle);
+            IMAGE = Bitmap.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.Empty.ico").Handle);
         }
 
         internal SeparatorTreeTableNode(ITreeTableNode parentNode)
@@ -808,7 +808,7 @@ namespace PELTELOR.ElreVia.Frame
 
         static EmptyForAppendTreeTableNode()
         {
-            IMAGE = Image.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico").Handle);
+            IMAGE = Bitmap.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico").Handle);
         }
 
         internal EmptyForAppendTreeTableNode(ITreeTableNode parentNode, bool toolbar)

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using TD.SandBar;
+using ToolBar = TD.SandBar.ToolBar;
 
 namespace PELTELOR.ElreVia.Frame
 {

@@ -61,7 +61,7 @@ namespace PELTELOR.ElreVia.Frame
         {
             get
             {
-                return DockingPosition.Bottom;
+                return DockingPosition.BottomDocked;
             }
         }
 
@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.Frame
         {
             get
             {
-                return DockingPosition.Left | DockingPosition.Right | DockingPosition.Bottom | DockingPosition.Float;
+                return DockingPosition.LeftDocked | DockingPosition.RightDocked | DockingPosition.BottomDocked | DockingPosition.Floating;
             }
         }
 

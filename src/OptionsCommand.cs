@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.Frame
 				dlg.Preselection = selectedSubPage;
 				// Parented to the currently active form when there is one, so the dialog stays on
 				// top of a modal window that launched it.
-				dlg.ShowDialog(Form.ActiveForm ?? APEnvironment.FrameForm);
+				dlg.ShowDialog((IWin32Window)Form.ActiveForm ?? APEnvironment.FrameForm);
 			}
 			catch (Exception ex)
 			{

@@ -314,9 +314,9 @@ namespace PELTELOR.ElreVia.Frame
                 {
                     CategoryListItem item = _categoryList.GetModelNode(categoryListNode) as CategoryListItem;
                     Control control = item != null ? item.Control : null;
-                    string message;
-                    Control focusControl;
-                    if (control != null && !item.OptionEditor.Save(control, out message, out focusControl))
+                    string message = null;
+                    Control focusControl = null;
+                    if (control != null && !item.OptionEditor.Save(control, ref message, ref focusControl))
                     {
                         if (message != null)
                         {

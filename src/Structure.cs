@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			try
 			{
-				ICommand command = SystemInstances.Engine.CommandManager.GetCommand(item.CommandGuid);
+				ICommand command = APEnvironment.Engine.CommandManager.GetCommand(item.CommandGuid);
 				// An unknown command gets no node and no map entry.
 				if (command != null)
 				{
@@ -94,16 +94,16 @@ namespace PELTELOR.ElreVia.Frame
 					Icon commandIcon;
 					// The version 5 branch needs the manager to implement ICommandManager3 as
 					// well. If it does not, the cast throws and the catch drops the item.
-					if (SystemInstances.Engine.CommandManager is ICommandManager5)
+					if (APEnvironment.Engine.CommandManager is ICommandManager5)
 					{
 						// Use contextless instead of plain name for display!
-						commandName = ((ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandContextlessName(item.CommandGuid);
-						commandIcon = ((ICommandManager3)(ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandSmallIcon(item.CommandGuid);
+						commandName = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(item.CommandGuid);
+						commandIcon = ((ICommandManager3)(ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(item.CommandGuid);
 					}
-					else if (SystemInstances.Engine.CommandManager is ICommandManager3)
+					else if (APEnvironment.Engine.CommandManager is ICommandManager3)
 					{
-						commandName = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandName(item.CommandGuid);
-						commandIcon = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandSmallIcon(item.CommandGuid);
+						commandName = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandName(item.CommandGuid);
+						commandIcon = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(item.CommandGuid);
 					}
 					else
 					{
@@ -137,7 +137,7 @@ namespace PELTELOR.ElreVia.Frame
 		{ 
 			try
 			{
-				ICommandCategory category = SystemInstances.Engine.CommandManager.GetCategory(item.CategoryGuid);
+				ICommandCategory category = APEnvironment.Engine.CommandManager.GetCategory(item.CategoryGuid);
 				if (category != null)
 				{
 					TreeNodeCollection nodes = GetTreeNodeCollection(item);

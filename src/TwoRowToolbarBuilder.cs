@@ -3,10 +3,10 @@ using System.Windows.Forms;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
-using Commands = PELTELOR.ElreVia.Core.Commands;
 
 namespace PELTELOR.ElreVia.Frame
 {
+	using Commands = PELTELOR.ElreVia.Core.Commands;
 	/// <summary>
 	/// Visitor that fills two ToolStrips from a ToolbarStructure. The first visible toolbar goes to
 	/// the first strip, and every later visible toolbar is appended to the second strip.

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 
 
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
 	/// <summary>
 	/// Base for the close commands; a subclass only picks which views go, and this class supplies

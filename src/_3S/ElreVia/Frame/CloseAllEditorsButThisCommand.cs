@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Drawing;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
 	[TypeGuid("{E689224F-106C-4145-B788-B2F66AC66A20}")]
 	[AssociatedOnlineHelpTopic("elrevia.chm::/_cds_cmd_close_all_editor_but_this.htm")]

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Drawing;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
 	[TypeGuid("{7053192D-1CFA-40ad-B4B2-6E838C362B6A}")]
 	[AssociatedOnlineHelpTopic("elrevia.chm::/_cds_cmd_close_all_editors.htm")]
@@ -18,7 +18,7 @@ namespace _3S.ElreVia.Frame
 		
 		public override Icon SmallIcon
 		{
-			get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.Frame.Resources.CloseAllEditorsSmall.ico"); }
+			get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.CloseAllEditorsSmall.ico"); }
 		}
 
 		public override string[] BatchCommand { get { return BATCH_COMMAND; } }

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Drawing;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
 	[TypeGuid("{6C40286F-CFB5-414f-B204-04A8CC91F403}")]
 	[AssociatedOnlineHelpTopic("elrevia.chm::/_cds_cmd_close_editor.htm")]

@@ -3,12 +3,12 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
     public class CommandPanel : UserControl
 	{
@@ -80,7 +80,7 @@ namespace _3S.ElreVia.Frame
             // The engine is not queried in the designer, where it is not running.
             if (!this.DesignMode)
             {
-                ICommandCategory[] categories = SystemInstances.Engine.CommandManager.Categories;
+                ICommandCategory[] categories = APEnvironment.Engine.CommandManager.Categories;
                 if (categories != null)
                 {
                     foreach (ICommandCategory category in categories)
@@ -267,7 +267,7 @@ namespace _3S.ElreVia.Frame
                         // Get Guid
                         Guid categoryGuid = ((TypeGuidAttribute)attributes[0]).Guid;
                         ICommand[] commands =
-                            SystemInstances.Engine.CommandManager.GetCommands(categoryGuid);
+                            APEnvironment.Engine.CommandManager.GetCommands(categoryGuid);
                         if (commands != null)
                         {
                             foreach (ICommand command in commands)
@@ -289,15 +289,15 @@ namespace _3S.ElreVia.Frame
                                         // The richest manager interface available is used first:
                                         // ICommandManager5, then ICommandManager3, and only
                                         // otherwise the command's own name and icon.
-                                        if (SystemInstances.Engine.CommandManager is ICommandManager5)
+                                        if (APEnvironment.Engine.CommandManager is ICommandManager5)
                                         {
-                                            name = ((ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandContextlessName(commandGuid);
-                                            smallIcon = ((ICommandManager5)SystemInstances.Engine.CommandManager).GetCommandSmallIcon(commandGuid);
+                                            name = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(commandGuid);
+                                            smallIcon = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(commandGuid);
                                         }
-                                        else if (SystemInstances.Engine.CommandManager is ICommandManager3)
+                                        else if (APEnvironment.Engine.CommandManager is ICommandManager3)
                                         {
-                                            name = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandName(commandGuid);
-                                            smallIcon = ((ICommandManager3)SystemInstances.Engine.CommandManager).GetCommandSmallIcon(commandGuid);
+                                            name = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandName(commandGuid);
+                                            smallIcon = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(commandGuid);
                                         }
                                         else
                                         {

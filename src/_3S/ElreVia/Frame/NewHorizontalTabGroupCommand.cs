@@ -2,12 +2,12 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
 	/// <summary>
 	/// Splits the editor area into a new horizontal tab group; available in the main menu and in a
@@ -85,7 +85,7 @@ namespace _3S.ElreVia.Frame
 		
 		public void AddedToUI() { }
 		
-		public Icon SmallIcon { get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.Frame.Resources.NewHorizontalTabGroupSmall.ico"); } }
+		public Icon SmallIcon { get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.NewHorizontalTabGroupSmall.ico"); } }
 		
 		public void RemovedFromUI() { }
 		

@@ -8,9 +8,9 @@ using System.Windows.Automation.Provider;
 using Newtonsoft.Json;
 using TD.SandBar;
 
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
     [ComVisible(true)]
     internal class ToolBarItemBaseProvider : AbstractFragmentProvider, IInvokeProvider, IValueProvider

@@ -4,12 +4,10 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Utilities;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
 
-namespace _3S.ElreVia.Frame
+namespace PELTELOR.ElreVia.Frame
 {
     /// <summary>
     /// Resolves view and editor factories by their type GUID and keeps one default editor factory

@@ -1,0 +1,106 @@
+using System;
+using System.Windows.Forms;
+
+using PELTELOR.ElreVia.Core;
+
+namespace PELTELOR.ElreVia.Frame
+{
+	/// <summary>
+	/// The frame's message service. Messages and prompts are shown in a
+	/// <see cref="MessageBoxWithDetails"/> owned by the active form, captioned with the product
+	/// name.
+	/// </summary>
+	internal class MessageService : IMessageService
+	{
+		public MessageService()
+		{
+		}
+
+		#region IMessageService Member
+
+		public void Error(string stMessage)
+		{
+			Show(stMessage, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
+		}
+
+		public void Warning(string stMessage)
+		{
+			Show(stMessage, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+		}
+
+		public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult)
+		{
+			MessageBoxButtons buttons;
+			MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1;
+			switch (choice)
+			{
+				case PromptChoice.Ok:
+					buttons = MessageBoxButtons.OK;
+					break;
+				case PromptChoice.OkCancel:
+					buttons = MessageBoxButtons.OKCancel;
+					if (defaultResult == PromptResult.Cancel)
+						defaultButton = MessageBoxDefaultButton.Button2;
+					break;
+				case PromptChoice.RetryCancel:
+					buttons = MessageBoxButtons.RetryCancel;
+					if (defaultResult == PromptResult.Cancel)
+						defaultButton = MessageBoxDefaultButton.Button2;
+					break;
+				case PromptChoice.YesNo:
+					buttons = MessageBoxButtons.YesNo;
+					if (defaultResult == PromptResult.No)
+						defaultButton = MessageBoxDefaultButton.Button2;
+					break;
+				case PromptChoice.YesNoCancel:
+					buttons = MessageBoxButtons.YesNoCancel;
+					if (defaultResult == PromptResult.No)
+						defaultButton = MessageBoxDefaultButton.Button2;
+					else if (defaultResult == PromptResult.Cancel)
+						defaultButton = MessageBoxDefaultButton.Button3;
+					break;
+				case PromptChoice.AbortRetryIgnore:
+					buttons = MessageBoxButtons.AbortRetryIgnore;
+					if (defaultResult == PromptResult.Retry)
+						defaultButton = MessageBoxDefaultButton.Button2;
+					else if (defaultResult == PromptResult.Ignore)
+						defaultButton = MessageBoxDefaultButton.Button3;
+					break;
+				default:
+					throw new ArgumentOutOfRangeException("choice");
+			}
+
+			switch (Show(stMessage, buttons, MessageBoxIcon.Question, defaultButton))
+			{
+				case DialogResult.OK:
+					return PromptResult.Ok;
+				case DialogResult.Yes:
+					return PromptResult.Yes;
+				case DialogResult.No:
+					return PromptResult.No;
+				case DialogResult.Retry:
+					return PromptResult.Retry;
+				case DialogResult.Abort:
+					return PromptResult.Abort;
+				case DialogResult.Ignore:
+					return PromptResult.Ignore;
+				default:
+					// Closing the box by other means gives the answer of its Esc button.
+					if (choice == PromptChoice.Ok)
+						return PromptResult.Ok;
+					if (choice == PromptChoice.YesNo)
+						return PromptResult.No;
+					if (choice == PromptChoice.AbortRetryIgnore)
+						return PromptResult.Ignore;
+					return PromptResult.Cancel;
+			}
+		}
+
+		#endregion
+
+		private static DialogResult Show(string stMessage, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
+		{
+			return MessageBoxWithDetails.Show(Form.ActiveForm, stMessage, MainForm.AppBaseName, buttons, icon, defaultButton, null, null);
+		}
+	}
+}
