@@ -1,10 +1,11 @@
-// Stand-in for the ElreVia host framework's component model (namespaces PELTELOR.ElreVia.Core.Components and
-// PELTELOR.ElreVia.Core.ComponentModel): type GUIDs, dependency-injection attributes and provider interfaces, the
-// component manager with its plug-in cache, profiles, and the frame-form wrapper.
+// Stand-in for the ElreVia host framework's component model (namespace PELTELOR.ElreVia.Core.Components): type GUIDs,
+// dependency-injection attributes and provider interfaces, plug-in information, profiles, and the frame-form wrapper
+// interfaces. The behaviour (component manager, plug-in cache, dependency injection) is in ComponentModel.cs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Views;
 
@@ -154,45 +155,22 @@ namespace PELTELOR.ElreVia.Core.Components
 		public IEnumerable<DependentLicenseAgreementResourceInfo> DependentLicenseAgreementResourceInfos { get; set; }
 	}
 
-	public class PlugInCache
-	{
-		public IEnumerable<Guid> GetPlugInsFast() { return new Guid[0]; }
-		public IEnumerable<Version> GetPlugInVersionsFast(Guid plugInGuid) { return null; }
-		public PlugInInformation GetPlugInInformation(PlugInName name) { return null; }
-	}
-
 	public class VersionConstraint
 	{
-		public Version FindVersionFast(IEnumerable<Version> versions) { return null; }
+		/// <summary>The newest of the versions (the stand-in's profile accepts every version).</summary>
+		public Version FindVersionFast(IEnumerable<Version> versions) { return versions?.Max(); }
 	}
 
+	/// <summary>The active profile: every loaded plug-in at any version, no extensions.</summary>
 	public class Profile
 	{
 		public bool HasExtensions() { return false; }
 		public bool IsExtension(Guid plugInGuid) { return false; }
-		public VersionConstraint GetVersionConstraint(Guid plugInGuid) { return null; }
-	}
 
-	public class ComponentManager
-	{
-		public static ComponentManager Singleton { get; } = new ComponentManager();
-
-		public PlugInCache PlugInCache { get; } = new PlugInCache();
-		public bool SameStartupCultureAsOS { get; set; } = true;
-		public CultureInfo SpecificStartupCulture { get; set; } = CultureInfo.InvariantCulture;
-
-		public object CreateInstance(Guid typeGuid) { return null; }
-		public Type GetPlugInType(Guid typeGuid, bool bThrow) { return null; }
-	}
-}
-
-namespace PELTELOR.ElreVia.Core.ComponentModel
-{
-	public class ComponentModel
-	{
-		public static ComponentModel Singleton { get; } = new ComponentModel();
-
-		public void InjectDependencies(object target, Type type) { }
+		public VersionConstraint GetVersionConstraint(Guid plugInGuid)
+		{
+			return ComponentManager.Singleton.PlugInCache.GetPlugInVersionsFast(plugInGuid) == null ? null : new VersionConstraint();
+		}
 	}
 }
 

@@ -145,6 +145,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// <summary>Moves the form to the primary screen if no screen shows any of it.</summary>
 		public static void AssureFormIsVisibleOnScreen(Form form)
 		{
+			if (form.Width < 100 || form.Height < 50)
+				form.Bounds = Screen.PrimaryScreen.WorkingArea;
 			foreach (Screen screen in Screen.AllScreens)
 				if (screen.WorkingArea.IntersectsWith(form.Bounds))
 					return;
@@ -180,9 +182,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public ProgressControl()
 		{
 			_abortButton.Click += delegate { Aborting = true; _abortButton.Enabled = false; };
-			Controls.Add(_abortButton);
 			Controls.Add(_progressBar);
 			Controls.Add(_taskLabel);
+			Controls.Add(_abortButton);
 		}
 
 		public bool Abortable
@@ -262,11 +264,13 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 	public interface ITreeTableViewEditor { }
 
-	/// <summary>The columns and root nodes behind an AbstractTreeTableModel.</summary>
+	/// <summary>The columns and root nodes behind an AbstractTreeTableModel; every change tells the views through Changed.</summary>
 	public class DefaultTreeTableModel
 	{
 		private readonly List<Column> _columns = new List<Column>();
 		private readonly RootNode _sentinel = new RootNode();
+
+		internal event EventHandler Changed;
 
 		/// <summary>The invisible parent of the root nodes.</summary>
 		public ITreeTableNode Sentinel { get { return _sentinel; } }
@@ -278,18 +282,20 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 		public void InsertColumn(int nIndex, string stText, HorizontalAlignment alignment, ITreeTableViewRenderer renderer, ITreeTableViewEditor editor, bool bEditable)
 		{
-			_columns.Insert(nIndex, new Column { Text = stText, Alignment = alignment, Renderer = renderer, Editor = editor, Editable = bEditable });
+			_columns.Insert(nIndex, new Column { Text = stText ?? string.Empty, Alignment = alignment, Renderer = renderer ?? LabelTreeTableViewRenderer.NormalString, Editor = editor, Editable = bEditable });
+			OnChanged();
 		}
 
-		public void AddRootNode(ITreeTableNode node) { _sentinel.Children.Add(node); }
-		public void InsertRootNode(int nIndex, ITreeTableNode node) { _sentinel.Children.Insert(nIndex, node); }
-		public void RemoveRootNode(int nIndex) { _sentinel.Children.RemoveAt(nIndex); }
-		public void ClearRootNodes() { _sentinel.Children.Clear(); }
+		public void AddRootNode(ITreeTableNode node) { _sentinel.Children.Add(node); OnChanged(); }
+		public void InsertRootNode(int nIndex, ITreeTableNode node) { _sentinel.Children.Insert(nIndex, node); OnChanged(); }
+		public void RemoveRootNode(int nIndex) { _sentinel.Children.RemoveAt(nIndex); OnChanged(); }
+		public void ClearRootNodes() { _sentinel.Children.Clear(); OnChanged(); }
 
 		internal int ColumnCount { get { return _columns.Count; } }
-		internal HorizontalAlignment GetAlignment(int nColumnIndex) { return _columns[nColumnIndex].Alignment; }
+		internal Column GetColumn(int nColumnIndex) { return _columns[nColumnIndex]; }
+		internal void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
 
-		private class Column
+		internal class Column
 		{
 			public string Text;
 			public HorizontalAlignment Alignment;
@@ -319,7 +325,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 	}
 
-	/// <summary>Base of the plug-in's tree table models: columns and root nodes live in UnderlyingModel.</summary>
+	/// <summary>Base of the plug-in's tree table models: columns and root nodes live in UnderlyingModel; Raise* makes the views show the change.</summary>
 	public abstract class AbstractTreeTableModel
 	{
 		private readonly DefaultTreeTableModel _underlyingModel = new DefaultTreeTableModel();
@@ -329,13 +335,13 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public ITreeTableNode Sentinel { get { return _underlyingModel.Sentinel; } }
 
 		/// <summary>Reports a node inserted below e.ParentNode at e.Index.</summary>
-		public void RaiseInserted(TreeTableModelEventArgs e) { }
+		public void RaiseInserted(TreeTableModelEventArgs e) { _underlyingModel.OnChanged(); }
 
 		/// <summary>Reports a node removed from below e.ParentNode at e.Index.</summary>
-		public void RaiseRemoved(TreeTableModelEventArgs e) { }
+		public void RaiseRemoved(TreeTableModelEventArgs e) { _underlyingModel.OnChanged(); }
 
 		/// <summary>Reports a changed node.</summary>
-		public void RaiseChanged(TreeTableModelEventArgs e) { }
+		public void RaiseChanged(TreeTableModelEventArgs e) { _underlyingModel.OnChanged(); }
 	}
 
 	public enum CellBoundsPortion { Entire }
@@ -343,29 +349,27 @@ namespace PELTELOR.ElreVia.Controls.Controls
 	/// <summary>A row of a TreeTableView, standing for one node of its model.</summary>
 	public class TreeTableViewNode
 	{
-		private readonly ITreeTableNode _modelNode;
-		private bool _selected;
-
 		internal TreeTableViewNode(TreeTableView view, ITreeTableNode modelNode)
 		{
 			View = view;
-			_modelNode = modelNode;
+			ModelNode = modelNode;
 		}
 
-		internal ITreeTableNode ModelNode { get { return _modelNode; } }
+		internal ITreeTableNode ModelNode { get; }
+		internal TreeTableViewNode ParentNode;
+		internal int Depth;
+		/// <summary>Index among the shown rows; -1 while a collapsed parent hides the node.</summary>
+		internal int Row = -1;
+		internal int Generation;
+		internal bool Expanded;
+		internal bool SelectedState;
 
 		public TreeTableView View { get; }
 
 		public bool Selected
 		{
-			get { return _selected; }
-			set
-			{
-				if (_selected == value)
-					return;
-				_selected = value;
-				View.OnNodeSelectionChanged();
-			}
+			get { return SelectedState; }
+			set { View.SetSelected(this, value); }
 		}
 
 		/// <summary>The values of the node's cells, one per column.</summary>
@@ -376,15 +380,15 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				int nCount = View.Model != null ? View.Model.UnderlyingModel.ColumnCount : 0;
 				object[] values = new object[nCount];
 				for (int i = 0; i < nCount; i++)
-					values[i] = _modelNode.GetValue(i);
+					values[i] = ModelNode.GetValue(i);
 				return values;
 			}
 		}
 
-		public void Focus(int nColumnIndex) { View.FocusedNode = this; }
-		public void EnsureVisible(int nColumnIndex) { }
-		public void BeginEdit(int nColumnIndex) { }
-		public Rectangle GetBounds(int nColumnIndex, CellBoundsPortion portion) { return Rectangle.Empty; }
+		public void Focus(int nColumnIndex) { View.SetFocusedNode(this); }
+		public void EnsureVisible(int nColumnIndex) { View.EnsureNodeVisible(this); }
+		public void BeginEdit(int nColumnIndex) { View.BeginEdit(this, nColumnIndex); }
+		public Rectangle GetBounds(int nColumnIndex, CellBoundsPortion portion) { return View.GetCellBounds(this, nColumnIndex); }
 	}
 
 	public interface ITreeTableViewEventListener
@@ -394,12 +398,37 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		bool ShallOpenToolTip();
 	}
 
-	/// <summary>Shows an AbstractTreeTableModel as a table whose first column is a tree; Nodes are the root rows.</summary>
+	/// <summary>
+	/// Shows an AbstractTreeTableModel as a table whose first column is a tree, drawn by the columns' renderers: an optional
+	/// header, plus/minus glyphs, selection by mouse and keyboard, in-place edit of editable cells (a text box, or a click
+	/// that toggles a check box), scroll bars. Any change of the model marks the rows for a rebuild.
+	/// </summary>
 	public class TreeTableView : UserControl
 	{
 		private static readonly List<ITreeTableViewEventListener> s_listeners = new List<ITreeTableViewEventListener>();
 		private readonly Dictionary<ITreeTableNode, TreeTableViewNode> _viewNodes = new Dictionary<ITreeTableNode, TreeTableViewNode>();
+		private readonly List<TreeTableViewNode> _all = new List<TreeTableViewNode>();
+		private readonly List<TreeTableViewNode> _rows = new List<TreeTableViewNode>();
+		private readonly VScrollBar _vScroll = new VScrollBar { Dock = DockStyle.Right, Visible = false, TabStop = false };
+		private readonly EditBox _editBox = new EditBox { BorderStyle = BorderStyle.FixedSingle };
 		private AbstractTreeTableModel _model;
+		private int[] _widths = new int[0];
+		private bool _bDirty = true;
+		private int _nGeneration;
+		private TreeTableViewNode _focused, _anchor, _editNode;
+		private int _nEditColumn;
+		private object _editValue;
+		private Point _lastMouseDown;
+
+		public TreeTableView()
+		{
+			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
+			BackColor = SystemColors.Window;
+			_vScroll.ValueChanged += delegate { EndEdit(true); Invalidate(); };
+			_editBox.KeyDown += OnEditBoxKeyDown;
+			_editBox.Leave += delegate { EndEdit(true, true); };
+			Controls.Add(_vScroll);
+		}
 
 		public static void RegisterEventListener(ITreeTableViewEventListener listener)
 		{
@@ -414,10 +443,19 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			get { return _model; }
 			set
 			{
+				EndEdit(false);
+				bool bHadSelection = _model != null && SelectedNodes.Count > 0;
+				if (_model != null)
+					_model.UnderlyingModel.Changed -= OnModelChanged;
 				_model = value;
+				if (_model != null)
+					_model.UnderlyingModel.Changed += OnModelChanged;
 				_viewNodes.Clear();
-				FocusedNode = null;
-				OnNodeSelectionChanged();
+				_focused = _anchor = null;
+				_vScroll.Value = 0;
+				OnModelChanged(this, EventArgs.Empty);
+				if (bHadSelection)
+					OnSelectionChanged();
 			}
 		}
 
@@ -426,11 +464,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		{
 			get
 			{
-				List<TreeTableViewNode> nodes = new List<TreeTableViewNode>();
-				if (_model != null)
-					for (int i = 0; i < _model.Sentinel.ChildCount; i++)
-						nodes.Add(GetViewNode(_model.Sentinel.GetChild(i)));
-				return nodes.AsReadOnly();
+				EnsureRows();
+				return _all.FindAll(node => node.ParentNode == null).AsReadOnly();
 			}
 		}
 
@@ -439,23 +474,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		{
 			get
 			{
-				List<TreeTableViewNode> nodes = new List<TreeTableViewNode>();
-				if (_model != null)
-					CollectSelected(_model.Sentinel, nodes);
-				return nodes.AsReadOnly();
-			}
-		}
-
-		private void CollectSelected(ITreeTableNode parent, List<TreeTableViewNode> nodes)
-		{
-			for (int i = 0; i < parent.ChildCount; i++)
-			{
-				ITreeTableNode child = parent.GetChild(i);
-				TreeTableViewNode viewNode;
-				if (_viewNodes.TryGetValue(child, out viewNode) && viewNode.Selected)
-					nodes.Add(viewNode);
-				if (child.HasChildren)
-					CollectSelected(child, nodes);
+				EnsureRows();
+				return _all.FindAll(node => node.SelectedState).AsReadOnly();
 			}
 		}
 
@@ -464,27 +484,25 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			return viewNode != null ? viewNode.ModelNode : null;
 		}
 
+		/// <summary>The row of a node of the model, or null when the node is not in the model's tree.</summary>
 		public TreeTableViewNode GetViewNode(ITreeTableNode node)
 		{
-			if (node == null)
-				return null;
+			EnsureRows();
 			TreeTableViewNode viewNode;
-			if (!_viewNodes.TryGetValue(node, out viewNode))
-				_viewNodes[node] = viewNode = new TreeTableViewNode(this, node);
-			return viewNode;
+			return node != null && _viewNodes.TryGetValue(node, out viewNode) ? viewNode : null;
 		}
 
 		public void DeselectAll()
 		{
-			foreach (TreeTableViewNode node in new List<TreeTableViewNode>(_viewNodes.Values))
-				node.Selected = false;
-		}
-
-		internal TreeTableViewNode FocusedNode { get; set; }
-
-		internal void OnNodeSelectionChanged()
-		{
-			SelectionChanged?.Invoke(this, EventArgs.Empty);
+			EnsureRows();
+			bool bChanged = false;
+			foreach (TreeTableViewNode node in _all)
+			{
+				bChanged |= node.SelectedState;
+				node.SelectedState = false;
+			}
+			if (bChanged)
+				OnSelectionChanged();
 		}
 
 		public bool AllowColumnReorder { get; set; }
@@ -508,6 +526,604 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public bool ShowRootLines { get; set; } = true;
 		public ImageList SmallImageList { get; set; }
 		public bool ToggleOnDblClk { get; set; }
+
+		#region Rows and layout
+
+		private int RowHeight { get { return Math.Max(Font.Height, SystemInformation.SmallIconSize.Height) + 4; } }
+		private int HeaderHeight { get { return HeaderStyle == ColumnHeaderStyle.None ? 0 : Font.Height + 8; } }
+		private int Top { get { return _vScroll.Visible ? _vScroll.Value : 0; } }
+		private int VisibleRows { get { return Math.Max(1, RowsArea.Height / RowHeight); } }
+
+		private Rectangle RowsArea
+		{
+			get
+			{
+				return new Rectangle(0, HeaderHeight, ClientSize.Width - (_vScroll.Visible ? _vScroll.Width : 0), Math.Max(0, ClientSize.Height - HeaderHeight));
+			}
+		}
+
+		private DefaultTreeTableModel.Column GetColumn(int nColumnIndex) { return _model.UnderlyingModel.GetColumn(nColumnIndex); }
+
+		/// <summary>Where column 0's cell starts: the depth's indentation plus the plus/minus glyph of root rows.</summary>
+		private int ContentIndent(TreeTableViewNode node)
+		{
+			return (node.Depth + (ShowRootLines && ShowPlusMinus ? 1 : 0)) * Indent;
+		}
+
+		private void OnModelChanged(object sender, EventArgs e)
+		{
+			_bDirty = true;
+			Invalidate();
+		}
+
+		/// <summary>Walks the model's tree when it has changed: shown rows, depths, parents; forgets the rows of removed nodes.</summary>
+		private void EnsureRows()
+		{
+			if (!_bDirty)
+				return;
+			_bDirty = false;
+			_nGeneration++;
+			_all.Clear();
+			_rows.Clear();
+			if (_model != null)
+				Walk(_model.Sentinel, null, 0, true);
+			bool bLostSelection = false;
+			foreach (TreeTableViewNode node in new List<TreeTableViewNode>(_viewNodes.Values))
+				if (node.Generation != _nGeneration)
+				{
+					_viewNodes.Remove(node.ModelNode);
+					bLostSelection |= node.SelectedState;
+					if (node == _focused)
+						_focused = null;
+					if (node == _anchor)
+						_anchor = null;
+				}
+			UpdateLayout();
+			if (bLostSelection)
+				OnSelectionChanged();
+		}
+
+		private void Walk(ITreeTableNode parent, TreeTableViewNode parentView, int nDepth, bool bShown)
+		{
+			for (int i = 0; i < parent.ChildCount; i++)
+			{
+				ITreeTableNode child = parent.GetChild(i);
+				TreeTableViewNode node;
+				if (!_viewNodes.TryGetValue(child, out node))
+					_viewNodes[child] = node = new TreeTableViewNode(this, child);
+				node.ParentNode = parentView;
+				node.Depth = nDepth;
+				node.Generation = _nGeneration;
+				node.Row = bShown ? _rows.Count : -1;
+				_all.Add(node);
+				if (bShown)
+					_rows.Add(node);
+				if (child.HasChildren)
+					Walk(child, node, nDepth + 1, bShown && node.Expanded);
+			}
+		}
+
+		/// <summary>Column widths from the header texts and the shown cells, stretched or shrunk to the width; the scroll bar.</summary>
+		private void UpdateLayout()
+		{
+			int nCount = _model != null ? _model.UnderlyingModel.ColumnCount : 0;
+			int[] widths = new int[nCount];
+			for (int c = 0; c < nCount; c++)
+			{
+				widths[c] = TextRenderer.MeasureText(GetColumn(c).Text, Font).Width + 12;
+				foreach (TreeTableViewNode node in _rows)
+					widths[c] = Math.Max(widths[c], (c == 0 ? ContentIndent(node) : 0) + MeasureValue(node.ModelNode.GetValue(c)));
+			}
+			bool bVertical = _rows.Count * RowHeight > ClientSize.Height - HeaderHeight;
+			int nTotal = 0, nWidth = ClientSize.Width - (bVertical ? _vScroll.Width : 0);
+			foreach (int w in widths)
+				nTotal += w;
+			if (nCount > 0 && nTotal < nWidth)
+				widths[nCount - 1] += nWidth - nTotal;
+			else
+				for (int c = 0; c < nCount; c++)
+					widths[c] = Math.Max(16, (int)((long)widths[c] * Math.Max(nWidth, 0) / nTotal));
+			_widths = widths;
+			if (_vScroll.Visible != bVertical)
+				_vScroll.Visible = bVertical;
+			_vScroll.Maximum = Math.Max(0, _rows.Count - 1);
+			_vScroll.LargeChange = VisibleRows;
+			_vScroll.Value = Math.Max(0, Math.Min(_vScroll.Value, _rows.Count - VisibleRows));
+			Invalidate();
+		}
+
+		private int MeasureValue(object value)
+		{
+			if (value is bool)
+				return 24;
+			IconLabelTreeTableViewCellData cellData = value as IconLabelTreeTableViewCellData;
+			if (cellData != null)
+				return SystemInformation.SmallIconSize.Width + 12 + TextRenderer.MeasureText(Convert.ToString(cellData.Label), Font).Width;
+			return TextRenderer.MeasureText(Convert.ToString(value), Font).Width + 12;
+		}
+
+		internal Rectangle GetCellBounds(TreeTableViewNode node, int nColumnIndex)
+		{
+			if (node.Row < 0 || nColumnIndex < 0 || nColumnIndex >= _widths.Length)
+				return Rectangle.Empty;
+			int x = 0, nWidth = _widths[nColumnIndex];
+			for (int c = 0; c < nColumnIndex; c++)
+				x += _widths[c];
+			if (nColumnIndex == 0)
+			{
+				x += ContentIndent(node);
+				nWidth = Math.Max(0, nWidth - ContentIndent(node));
+			}
+			return new Rectangle(x, HeaderHeight + (node.Row - Top) * RowHeight, nWidth, RowHeight);
+		}
+
+		private void SetTop(int nRow)
+		{
+			if (_vScroll.Visible)
+				_vScroll.Value = Math.Max(0, Math.Min(nRow, _rows.Count - VisibleRows));
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			_bDirty = true;
+			EnsureRows();
+		}
+
+		protected override void OnFontChanged(EventArgs e)
+		{
+			base.OnFontChanged(e);
+			_bDirty = true;
+			EnsureRows();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && _model != null)
+				_model.UnderlyingModel.Changed -= OnModelChanged;
+			base.Dispose(disposing);
+		}
+
+		#endregion
+
+		#region Painting
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			EnsureRows();
+			Graphics g = e.Graphics;
+			Rectangle area = RowsArea;
+			int nHeader = HeaderHeight, x = 0;
+			for (int c = 0; c < _widths.Length && nHeader > 0; c++)
+			{
+				Rectangle r = new Rectangle(x, 0, _widths[c], nHeader);
+				g.FillRectangle(SystemBrushes.Control, r);
+				ControlPaint.DrawBorder3D(g, r, Border3DStyle.Etched, Border3DSide.Right | Border3DSide.Bottom);
+				HorizontalAlignment alignment = GetColumn(c).Alignment;
+				TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis
+					| (alignment == HorizontalAlignment.Right ? TextFormatFlags.Right : alignment == HorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter : TextFormatFlags.Left);
+				TextRenderer.DrawText(g, GetColumn(c).Text, Font, Rectangle.Inflate(r, -4, 0), SystemColors.ControlText, flags);
+				x += _widths[c];
+			}
+			bool bShowSelection = ContainsFocus || !HideSelection;
+			for (int nRow = Top; nRow < _rows.Count; nRow++)
+			{
+				TreeTableViewNode node = _rows[nRow];
+				Rectangle row = new Rectangle(area.Left, area.Top + (nRow - Top) * RowHeight, area.Width, RowHeight);
+				if (row.Top >= area.Bottom)
+					break;
+				if (node.SelectedState && bShowSelection)
+					using (Brush brush = new SolidBrush(ContainsFocus ? ControlsContrib.Common.ColorHelper.GetVSNetSelectionColor() : SystemColors.Control))
+						g.FillRectangle(brush, row);
+				if (ShowPlusMinus && node.ModelNode.HasChildren && ContentIndent(node) >= Indent)
+					DrawGlyph(g, new Rectangle(ContentIndent(node) - Indent, row.Top, Indent, RowHeight), node.Expanded);
+				for (int c = 0; c < _widths.Length; c++)
+				{
+					g.SetClip(Rectangle.Intersect(GetCellBounds(node, c), area));
+					GetColumn(c).Renderer.DrawCell(node, c, g);
+					g.ResetClip();
+				}
+				if (GridLines)
+					g.DrawLine(SystemPens.Control, row.Left, row.Bottom - 1, row.Right, row.Bottom - 1);
+				if (node == _focused && Focused)
+					ControlPaint.DrawFocusRectangle(g, row);
+			}
+		}
+
+		private static void DrawGlyph(Graphics g, Rectangle area, bool bExpanded)
+		{
+			Rectangle box = new Rectangle(area.Left + (area.Width - 9) / 2, area.Top + (area.Height - 9) / 2, 8, 8);
+			g.FillRectangle(SystemBrushes.Window, box);
+			g.DrawRectangle(SystemPens.GrayText, box);
+			g.DrawLine(SystemPens.WindowText, box.Left + 2, box.Top + 4, box.Right - 2, box.Top + 4);
+			if (!bExpanded)
+				g.DrawLine(SystemPens.WindowText, box.Left + 4, box.Top + 2, box.Left + 4, box.Bottom - 2);
+		}
+
+		protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); Invalidate(); }
+		protected override void OnLostFocus(EventArgs e) { base.OnLostFocus(e); Invalidate(); }
+		protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); Invalidate(); }
+
+		#endregion
+
+		#region Selection, focus, expansion
+
+		internal void OnSelectionChanged()
+		{
+			Invalidate();
+			SelectionChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		internal void SetSelected(TreeTableViewNode node, bool bSelected)
+		{
+			if (bSelected && !MultiSelect)
+				SelectOnly(node);
+			else if (node.SelectedState != bSelected)
+			{
+				node.SelectedState = bSelected;
+				OnSelectionChanged();
+			}
+		}
+
+		private void SelectOnly(TreeTableViewNode selected)
+		{
+			SelectWhere(node => node == selected);
+		}
+
+		private void SelectRange(TreeTableViewNode from, TreeTableViewNode to)
+		{
+			int nFirst = Math.Min(from.Row, to.Row), nLast = Math.Max(from.Row, to.Row);
+			SelectWhere(node => node.Row >= nFirst && node.Row <= nLast && node.Row >= 0);
+		}
+
+		private void SelectWhere(Predicate<TreeTableViewNode> predicate)
+		{
+			EnsureRows();
+			bool bChanged = false;
+			foreach (TreeTableViewNode node in _all)
+			{
+				bool bSelected = predicate(node);
+				bChanged |= node.SelectedState != bSelected;
+				node.SelectedState = bSelected;
+			}
+			if (bChanged)
+				OnSelectionChanged();
+		}
+
+		internal void SetFocusedNode(TreeTableViewNode node)
+		{
+			_focused = _anchor = node;
+			Invalidate();
+		}
+
+		private static bool IsBelow(TreeTableViewNode node, TreeTableViewNode ancestor)
+		{
+			for (TreeTableViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+				if (parent == ancestor)
+					return true;
+			return false;
+		}
+
+		/// <summary>Expands or collapses a row; collapsing deselects the rows it hides.</summary>
+		private void SetExpanded(TreeTableViewNode node, bool bExpanded)
+		{
+			if (node.Expanded == bExpanded)
+				return;
+			EndEdit(true);
+			node.Expanded = bExpanded;
+			bool bLostSelection = false;
+			if (!bExpanded)
+				foreach (TreeTableViewNode child in _all)
+					if (IsBelow(child, node))
+					{
+						bLostSelection |= child.SelectedState;
+						child.SelectedState = false;
+						if (child == _focused)
+							_focused = _anchor = node;
+					}
+			_bDirty = true;
+			EnsureRows();
+			if (bLostSelection)
+				OnSelectionChanged();
+		}
+
+		/// <summary>Expands the parents of a row and scrolls it into view.</summary>
+		internal void EnsureNodeVisible(TreeTableViewNode node)
+		{
+			EnsureRows();
+			for (TreeTableViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+				if (!parent.Expanded)
+				{
+					parent.Expanded = true;
+					_bDirty = true;
+				}
+			EnsureRows();
+			if (node.Row >= 0 && node.Row < Top)
+				SetTop(node.Row);
+			else if (node.Row >= Top + VisibleRows)
+				SetTop(node.Row - VisibleRows + 1);
+		}
+
+		#endregion
+
+		#region Mouse and keyboard
+
+		private TreeTableViewNode HitTest(Point p, out int nColumnIndex, out bool bGlyph)
+		{
+			EnsureRows();
+			nColumnIndex = -1;
+			bGlyph = false;
+			if (!RowsArea.Contains(p))
+				return null;
+			int nRow = Top + (p.Y - HeaderHeight) / RowHeight;
+			if (nRow >= _rows.Count)
+				return null;
+			TreeTableViewNode node = _rows[nRow];
+			int x = p.X, nLeft = 0;
+			for (int c = 0; c < _widths.Length && nColumnIndex < 0; nLeft += _widths[c++])
+				if (x < nLeft + _widths[c])
+					nColumnIndex = c;
+			int nIndent = ContentIndent(node);
+			bGlyph = nColumnIndex == 0 && ShowPlusMinus && node.ModelNode.HasChildren && x < nIndent && x >= nIndent - Indent;
+			if (nColumnIndex == 0 && x < nIndent)
+				nColumnIndex = -1;
+			return node;
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			EndEdit(true);
+			if (!Focused)
+				Focus();
+			base.OnMouseDown(e);
+			_lastMouseDown = e.Location;
+			int nColumnIndex;
+			bool bGlyph;
+			TreeTableViewNode node = HitTest(e.Location, out nColumnIndex, out bGlyph);
+			if (node == null)
+			{
+				if (e.Button == MouseButtons.Left && ModifierKeys == Keys.None && RowsArea.Contains(e.Location))
+					DeselectAll();
+				return;
+			}
+			if (bGlyph)
+			{
+				SetExpanded(node, !node.Expanded);
+				return;
+			}
+			bool bWasSelected = node.SelectedState;
+			if (MultiSelect && e.Button == MouseButtons.Left && (ModifierKeys & Keys.Control) != 0)
+			{
+				SetFocusedNode(node);
+				SetSelected(node, !bWasSelected);
+				return;
+			}
+			if (MultiSelect && e.Button == MouseButtons.Left && (ModifierKeys & Keys.Shift) != 0 && _anchor != null)
+			{
+				SelectRange(_anchor, node);
+				_focused = node;
+				return;
+			}
+			if (e.Button != MouseButtons.Right || !bWasSelected)
+			{
+				SetFocusedNode(node);
+				SelectOnly(node);
+			}
+			if (e.Button == MouseButtons.Left && nColumnIndex >= 0 && (ImmediateEdit || (bWasSelected && IsCheckBoxColumn(nColumnIndex))))
+				BeginEdit(node, nColumnIndex);
+		}
+
+		protected override void OnDoubleClick(EventArgs e)
+		{
+			int nColumnIndex;
+			bool bGlyph;
+			TreeTableViewNode node = HitTest(_lastMouseDown, out nColumnIndex, out bGlyph);
+			if (node == null || bGlyph)
+				return;
+			if (ToggleOnDblClk && node.ModelNode.HasChildren)
+				SetExpanded(node, !node.Expanded);
+			if (OpenEditOnDblClk && nColumnIndex >= 0 && !IsCheckBoxColumn(nColumnIndex))
+				BeginEdit(node, nColumnIndex);
+			base.OnDoubleClick(e);
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e);
+			SetTop(Top - e.Delta / 40);
+		}
+
+		protected override bool IsInputKey(Keys keyData)
+		{
+			switch (keyData & Keys.KeyCode)
+			{
+				case Keys.Up: case Keys.Down: case Keys.Left: case Keys.Right:
+				case Keys.Home: case Keys.End: case Keys.PageUp: case Keys.PageDown:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			EnsureRows();
+			if (e.Handled || _rows.Count == 0)
+				return;
+			TreeTableViewNode focused = _focused != null && _focused.Row >= 0 ? _focused : null;
+			int nRow = focused != null ? focused.Row : -1, nTarget = -1;
+			switch (e.KeyCode)
+			{
+				case Keys.Up: nTarget = Math.Max(0, nRow - 1); break;
+				case Keys.Down: nTarget = Math.Min(_rows.Count - 1, nRow + 1); break;
+				case Keys.Home: nTarget = 0; break;
+				case Keys.End: nTarget = _rows.Count - 1; break;
+				case Keys.PageUp: nTarget = Math.Max(0, nRow - VisibleRows); break;
+				case Keys.PageDown: nTarget = Math.Min(_rows.Count - 1, Math.Max(0, nRow) + VisibleRows); break;
+				case Keys.Right:
+				case Keys.Add:
+					if (focused != null && focused.ModelNode.HasChildren && !focused.Expanded)
+						SetExpanded(focused, true);
+					else if (focused != null && focused.ModelNode.HasChildren && e.KeyCode == Keys.Right)
+						nTarget = nRow + 1;
+					break;
+				case Keys.Left:
+				case Keys.Subtract:
+					if (focused != null && focused.Expanded)
+						SetExpanded(focused, false);
+					else if (focused != null && focused.ParentNode != null && e.KeyCode == Keys.Left)
+						nTarget = focused.ParentNode.Row;
+					break;
+				case Keys.F2:
+				case Keys.Space:
+					for (int c = 0; focused != null && c < _widths.Length; c++)
+						if (IsCheckBoxColumn(c) == (e.KeyCode == Keys.Space) && IsEditable(focused, c))
+						{
+							BeginEdit(focused, c);
+							break;
+						}
+					break;
+				case Keys.A:
+					if (e.Control && MultiSelect)
+						SelectWhere(node => node.Row >= 0);
+					break;
+			}
+			if (nTarget < 0 || nTarget >= _rows.Count)
+				return;
+			e.Handled = true;
+			TreeTableViewNode target = _rows[nTarget];
+			if (e.Shift && MultiSelect && _anchor != null)
+				SelectRange(_anchor, target);
+			else
+			{
+				_anchor = target;
+				SelectOnly(target);
+			}
+			_focused = target;
+			EnsureNodeVisible(target);
+		}
+
+		#endregion
+
+		#region In-place edit
+
+		private bool IsCheckBoxColumn(int nColumnIndex)
+		{
+			return GetColumn(nColumnIndex).Editor is CheckBoxTreeTableViewEditor;
+		}
+
+		private bool IsEditable(TreeTableViewNode node, int nColumnIndex)
+		{
+			return !ReadOnly && _model != null && nColumnIndex >= 0 && nColumnIndex < _model.UnderlyingModel.ColumnCount
+				&& GetColumn(nColumnIndex).Editable && GetColumn(nColumnIndex).Editor != null && node.ModelNode.IsEditable(nColumnIndex);
+		}
+
+		private static string GetEditText(object value)
+		{
+			IconLabelTreeTableViewCellData cellData = value as IconLabelTreeTableViewCellData;
+			return Convert.ToString(cellData != null ? cellData.Label : value);
+		}
+
+		/// <summary>A check box cell toggles; other cells get a text box over the cell (after the icon), committed by Enter or leaving it.</summary>
+		internal void BeginEdit(TreeTableViewNode node, int nColumnIndex)
+		{
+			EndEdit(true);
+			EnsureRows();
+			if (!IsEditable(node, nColumnIndex))
+				return;
+			object value = node.ModelNode.GetValue(nColumnIndex);
+			if (IsCheckBoxColumn(nColumnIndex))
+			{
+				Commit(node, nColumnIndex, !(value is bool && (bool)value));
+				return;
+			}
+			EnsureNodeVisible(node);
+			Rectangle bounds = GetCellBounds(node, nColumnIndex);
+			if (value is IconLabelTreeTableViewCellData)
+			{
+				bounds.X += SystemInformation.SmallIconSize.Width + 4;
+				bounds.Width -= SystemInformation.SmallIconSize.Width + 4;
+			}
+			_editNode = node;
+			_nEditColumn = nColumnIndex;
+			_editValue = value;
+			_editBox.Font = Font;
+			_editBox.Bounds = bounds;
+			_editBox.Text = GetEditText(value);
+			Controls.Add(_editBox);
+			_editBox.BringToFront();
+			_editBox.Focus();
+			_editBox.SelectAll();
+			foreach (ITreeTableViewEventListener listener in s_listeners.ToArray())
+				listener.OnBeginEdit(this);
+		}
+
+		private void EndEdit(bool bCommit)
+		{
+			EndEdit(bCommit, false);
+		}
+
+		/// <summary>Ends a text edit; while focus is leaving the text box, the box is removed afterwards.</summary>
+		private void EndEdit(bool bCommit, bool bLeaving)
+		{
+			TreeTableViewNode node = _editNode;
+			if (node == null)
+				return;
+			_editNode = null;
+			if (bLeaving && IsHandleCreated)
+				BeginInvoke(new MethodInvoker(delegate { if (_editNode == null) Controls.Remove(_editBox); }));
+			else
+			{
+				bool bFocus = _editBox.ContainsFocus;
+				Controls.Remove(_editBox);
+				if (bFocus)
+					Focus();
+			}
+			if (bCommit && _editBox.Text != GetEditText(_editValue))
+			{
+				IconLabelTreeTableViewCellData cellData = _editValue as IconLabelTreeTableViewCellData;
+				Commit(node, _nEditColumn, cellData != null ? new IconLabelTreeTableViewCellData(cellData.Image, _editBox.Text) : (object)_editBox.Text);
+			}
+			foreach (ITreeTableViewEventListener listener in s_listeners.ToArray())
+				listener.OnEndEdit(this);
+		}
+
+		/// <summary>Sets the value; a value the node refuses (it throws) is reported and the old value stays.</summary>
+		private void Commit(TreeTableViewNode node, int nColumnIndex, object value)
+		{
+			try
+			{
+				node.ModelNode.SetValue(nColumnIndex, value);
+			}
+			catch (Exception ex)
+			{
+				bool bFocused = ContainsFocus;
+				MessageBox.Show(this, ex.Message, MessageBoxes.DisplayMessage.Caption ?? Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				if (bFocused)
+					Focus();
+			}
+			Invalidate();
+		}
+
+		private void OnEditBoxKeyDown(object sender, KeyEventArgs e)
+		{
+			if (e.KeyCode != Keys.Enter && e.KeyCode != Keys.Escape)
+				return;
+			e.Handled = e.SuppressKeyPress = true;
+			EndEdit(e.KeyCode == Keys.Enter);
+		}
+
+		/// <summary>Keeps Enter and Escape from the dialog's accept and cancel buttons.</summary>
+		private class EditBox : TextBox
+		{
+			protected override bool IsInputKey(Keys keyData)
+			{
+				Keys key = keyData & Keys.KeyCode;
+				return key == Keys.Enter || key == Keys.Escape || base.IsInputKey(keyData);
+			}
+		}
+
+		#endregion
 	}
 
 	/// <summary>Draws a cell's value as text.</summary>
@@ -525,16 +1141,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public virtual void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
 			Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Entire);
-			object value = node.CellValues[nColumnIndex];
+			bounds.X += 2;
+			bounds.Width -= 2;
 			using (Brush brush = GetForeColorBrush(node, nColumnIndex))
 			using (StringFormat sf = GetStringFormat(node.View, nColumnIndex))
-				g.DrawString(ConvertToString(value), node.View.Font, brush, bounds, sf);
+				g.DrawString(ConvertToString(node.CellValues[nColumnIndex]), node.View.Font, brush, bounds, sf);
 		}
 
 		/// <summary>Returns a new brush; the caller disposes it.</summary>
 		protected virtual Brush GetForeColorBrush(TreeTableViewNode node, int nColumnIndex)
 		{
-			return new SolidBrush(node.Selected ? SystemColors.HighlightText : SystemColors.WindowText);
+			return new SolidBrush(node.View.Enabled ? SystemColors.WindowText : SystemColors.GrayText);
 		}
 
 		protected virtual string ConvertToString(object value)
@@ -550,7 +1167,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			StringFormat sf = new StringFormat(StringFormatFlags.NoWrap);
 			sf.LineAlignment = StringAlignment.Center;
 			sf.Trimming = _bPathEllipsis ? StringTrimming.EllipsisPath : StringTrimming.EllipsisCharacter;
-			HorizontalAlignment alignment = view != null && view.Model != null ? view.Model.UnderlyingModel.GetAlignment(nColumnIndex) : HorizontalAlignment.Left;
+			HorizontalAlignment alignment = view != null && view.Model != null ? view.Model.UnderlyingModel.GetColumn(nColumnIndex).Alignment : HorizontalAlignment.Left;
 			sf.Alignment = alignment == HorizontalAlignment.Right ? StringAlignment.Far : alignment == HorizontalAlignment.Center ? StringAlignment.Center : StringAlignment.Near;
 			return sf;
 		}
@@ -567,11 +1184,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		{
 			IconLabelTreeTableViewCellData cellData = node.CellValues[nColumnIndex] as IconLabelTreeTableViewCellData;
 			Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Entire);
-			int nIconWidth = SystemInformation.SmallIconSize.Width;
+			Size icon = SystemInformation.SmallIconSize;
 			if (cellData != null && cellData.Image != null)
-				g.DrawImage(cellData.Image, bounds.Left + 2, bounds.Top + (bounds.Height - nIconWidth) / 2, nIconWidth, nIconWidth);
-			bounds.X += nIconWidth + 4;
-			bounds.Width -= nIconWidth + 4;
+				g.DrawImage(cellData.Image, bounds.Left + 2, bounds.Top + (bounds.Height - icon.Height) / 2, icon.Width, icon.Height);
+			bounds.X += icon.Width + 6;
+			bounds.Width -= icon.Width + 6;
 			using (Brush brush = GetForeColorBrush(node, nColumnIndex))
 			using (StringFormat sf = GetStringFormat(node.View, nColumnIndex))
 				g.DrawString(ConvertToString(cellData), node.View.Font, brush, bounds, sf);
@@ -586,9 +1203,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
 			Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Entire);
-			bool bChecked = node.CellValues[nColumnIndex] is bool && (bool)node.CellValues[nColumnIndex];
+			object value = node.CellValues[nColumnIndex];
 			int nSize = Math.Min(13, bounds.Height);
-			ControlPaint.DrawCheckBox(g, bounds.Left + 2, bounds.Top + (bounds.Height - nSize) / 2, nSize, nSize, bChecked ? ButtonState.Checked : ButtonState.Normal);
+			HorizontalAlignment alignment = node.View.Model.UnderlyingModel.GetColumn(nColumnIndex).Alignment;
+			int x = alignment == HorizontalAlignment.Left ? bounds.Left + 4 : alignment == HorizontalAlignment.Right ? bounds.Right - nSize - 4 : bounds.Left + (bounds.Width - nSize) / 2;
+			ButtonState state = (value is bool && (bool)value ? ButtonState.Checked : ButtonState.Normal) | (node.View.Enabled ? 0 : ButtonState.Inactive);
+			ControlPaint.DrawCheckBox(g, x, bounds.Top + (bounds.Height - nSize) / 2, nSize, nSize, state);
 		}
 	}
 
@@ -604,16 +1224,19 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public object Label { get; }
 	}
 
+	/// <summary>Edits a cell's value as text; SetValue gets the string.</summary>
 	public class TextBoxTreeTableViewEditor : ITreeTableViewEditor
 	{
 		public static readonly TextBoxTreeTableViewEditor TextBox = new TextBoxTreeTableViewEditor();
 	}
 
+	/// <summary>Edits the label of an IconLabelTreeTableViewCellData; SetValue gets a new cell data with the same image.</summary>
 	public class IconTextBoxTreeTableViewEditor : ITreeTableViewEditor
 	{
 		public static readonly IconTextBoxTreeTableViewEditor TextBox = new IconTextBoxTreeTableViewEditor();
 	}
 
+	/// <summary>Toggles a bool cell value; SetValue gets the new bool.</summary>
 	public class CheckBoxTreeTableViewEditor : ITreeTableViewEditor
 	{
 		public static readonly CheckBoxTreeTableViewEditor CheckBox = new CheckBoxTreeTableViewEditor();
