@@ -22,6 +22,8 @@ namespace PELTELOR.ElreVia.Example
 			string stSettings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings");
 			string stUser = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ElreVia");
 			Engine engine = new Engine(stSettings, stUser, args);
+			// The news feed: the local one beside the exe stands in for the news server.
+			engine.OEMCustomization.SetValue("Frame", "NotificationFeedUri", new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NewsFeed", "news.json")).AbsoluteUri);
 
 			ComponentManager.Singleton.RegisterAssembly("PELTELOR.ElreVia.Frame");
 			Form frame = (Form)ComponentManager.Singleton.CreateInstance(FRAME);

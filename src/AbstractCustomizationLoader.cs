@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.Frame
 				}
 				catch
 				{
-					APEnvironment.MessageService.Error(canNotLoad, CannotLoadStringResource);
+					APEnvironment.MessageService.Error(string.Format(canNotLoad, commandLineOption), CannotLoadStringResource);
 					return(false);
 				}
 			}
@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.Frame
 			{
 			}
 
-			APEnvironment.MessageService.Error(canNotLoad, CannotLoadStringResource);
+			APEnvironment.MessageService.Error(string.Format(canNotLoad, GetStandardOptPath()), CannotLoadStringResource);
 			return(false);
 		}
 

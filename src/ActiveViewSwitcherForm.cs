@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.Frame
             foreach (IView view in views)
             {
                 // Skip all invisible views.
-                if (frame.GetVisibility(view) == ViewVisibility.Invisible)
+                if (frame.GetVisibility(view) == ViewVisibility.None)
                     continue;
 
                 // Get the small icon of the view.

@@ -1034,7 +1034,16 @@ namespace PELTELOR.ElreVia.Frame
 			var cmdGuid = _cmdIconCommandPanel2.SelectedCommandGuids.FirstOrDefault();
 			if (cmdGuid == Guid.Empty)
 				return;
-			Icon smallIcon = new Icon(_selectIconFileDialog.FileName);
+			Icon smallIcon;
+			try
+			{
+				smallIcon = new Icon(_selectIconFileDialog.FileName);
+			}
+			catch (Exception exc)
+			{
+				APEnvironment.Engine.MessageService.Error(exc.Message);
+				return;
+			}
 			_commandIconConfiguration.AssignSmallIcon(cmdGuid, smallIcon);
 			UpdateCommandIconsControlStates();
 		}
@@ -1055,7 +1064,16 @@ namespace PELTELOR.ElreVia.Frame
 			var cmdGuid = _cmdIconCommandPanel2.SelectedCommandGuids.FirstOrDefault();
 			if (cmdGuid == Guid.Empty)
 				return;
-			Icon largeIcon = new Icon(_selectIconFileDialog.FileName);
+			Icon largeIcon;
+			try
+			{
+				largeIcon = new Icon(_selectIconFileDialog.FileName);
+			}
+			catch (Exception exc)
+			{
+				APEnvironment.Engine.MessageService.Error(exc.Message);
+				return;
+			}
 			_commandIconConfiguration.AssignLargeIcon(cmdGuid, largeIcon);
 			UpdateCommandIconsControlStates();
 		}

@@ -86,8 +86,8 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		public void SetVisibility(ViewVisibility visibility)
 		{
-			bool fOldIsVisible = (_visibility == ViewVisibility.Visible);
-			bool fIsVisible = (visibility == ViewVisibility.Visible);
+			bool fOldIsVisible = (_visibility == ViewVisibility.Focused);
+			bool fIsVisible = (visibility == ViewVisibility.Focused);
 			if (fOldIsVisible != fIsVisible)
 			{
 				INotifyOnVisibilityChanged notify = _view as INotifyOnVisibilityChanged;

@@ -2451,7 +2451,7 @@ namespace PELTELOR.ElreVia.Frame
 
 		public bool IsVisible( IView viewOrEditorView )
 		{
-			return _viewMgr.GetVisibility( viewOrEditorView ) == ViewVisibility.Visible;
+			return _viewMgr.GetVisibility( viewOrEditorView ) == ViewVisibility.Focused;
 		}
 
 		public ViewVisibility GetVisibility( IView viewOrEditorView )

@@ -869,11 +869,14 @@ namespace PELTELOR.ElreVia.Frame
 			// determine last visible menu item
 			ToolStripItem lastVisibleMenuItem = null;
 			// Hidden trailing items are skipped, so the breadcrumb starts after the last item
-			// actually shown.
+			// actually shown. It ends before the right-aligned indicators that are shown.
+			int nRight = _menuBar.Bounds.Width;
 			for (int nCurrent = _menuBar.Items.Count - 1; nCurrent >= 0; nCurrent--)
 			{
 				ToolStripItem item = _menuBar.Items[nCurrent];
-				if (item.Visible)
+				if (item.Visible && item.Alignment == ToolStripItemAlignment.Right)
+					nRight = Math.Min(nRight, item.Bounds.X);
+				else if (item.Visible)
 				{
 					lastVisibleMenuItem = item;
 					break;
@@ -890,7 +893,7 @@ namespace PELTELOR.ElreVia.Frame
 				// H=20 in a 1000 px bar gives x=366, y=1, width=618, height=22.
 				bounds = new Rectangle(lastVisibleMenuItem.Bounds.X + lastVisibleMenuItem.Bounds.Width + 16, 
                     lastVisibleMenuItem.Bounds.Y - 1,
-					_menuBar.Bounds.Width - lastVisibleMenuItem.Bounds.X - lastVisibleMenuItem.Bounds.Width - 32, 
+					nRight - lastVisibleMenuItem.Bounds.X - lastVisibleMenuItem.Bounds.Width - 32, 
                     lastVisibleMenuItem.Bounds.Height + 2);
             }
 

@@ -7,8 +7,10 @@ namespace PELTELOR.ElreVia.Frame
 {
 	/// <summary>
 	/// The frame's message service. Messages and prompts are shown in a
-	/// <see cref="MessageBoxWithDetails"/> owned by the active form, captioned with the product
-	/// name.
+	/// <see cref="MessageBoxWithDetails"/>, prompts with a checked list in an
+	/// <see cref="ExtMessageBox"/> and choices among 2–6 options in a
+	/// <see cref="MultipleChoiceMessageBox"/>; each box is owned by the active form and captioned
+	/// with the product name.
 	/// </summary>
 	internal class MessageService : IMessageService
 	{
@@ -97,6 +99,34 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Prompt with a checked list of items, every item checked at first. selection gets the
+		/// checked state of each item, or null when the box was closed without an answer button.
+		/// </summary>
+		public PromptResult Prompt(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, EventHandler detailsClickHandler, EventArgs detailsClickArgs, out bool[] selection)
+		{
+			using (ExtMessageBox box = new ExtMessageBox())
+			{
+				box.Initialize(MainForm.AppBaseName, stMessage, items, choice, defaultResult, detailsClickHandler, detailsClickArgs);
+				box.ShowDialog(Form.ActiveForm);
+				selection = box.Selection;
+				return box.Result;
+			}
+		}
+
+		/// <summary>
+		/// Lets the user choose one of two to six options. Returns the index of the chosen option,
+		/// or -1 when the box was cancelled.
+		/// </summary>
+		public int MultipleChoicePrompt(string stMessage, string[] options, int nInitialSelection, bool bCancellable, EventHandler detailsClickHandler, EventArgs detailsClickArgs)
+		{
+			using (MultipleChoiceMessageBox box = new MultipleChoiceMessageBox())
+			{
+				box.Initialize(MainForm.AppBaseName, stMessage, options, nInitialSelection, bCancellable, detailsClickHandler, detailsClickArgs);
+				return box.ShowDialog(Form.ActiveForm) == DialogResult.OK ? box.FinalSelection : -1;
+			}
+		}
 
 		private static DialogResult Show(string stMessage, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
 		{

@@ -197,9 +197,9 @@ namespace PELTELOR.ElreVia.Frame
 			// Remembered so that focus can go back to the same view after the layout changes.
 			IView activeView = _viewMgr.ActiveView;
 
-			// Missing layout data means this perspective has never been captured, so its views are
-			// built by the initializers rather than restored.
-			if (perspective.ViewInfoTable == null || perspective.DockingManager == null)
+			// Missing layout data (empty once exported and read back) means this perspective has
+			// never been captured, so its views are built by the initializers rather than restored.
+			if (string.IsNullOrEmpty(perspective.ViewInfoTable) || string.IsNullOrEmpty(perspective.DockingManager))
 			{
 				// this perspective has never been activated
 				List<IPerspectiveInitializer> initializers = new List<IPerspectiveInitializer>(APEnvironment.PerspectiveInitializers);
@@ -266,6 +266,8 @@ namespace PELTELOR.ElreVia.Frame
 					if (!viewsSkip.Contains(view))
 						_viewMgr.CloseView(view);
 				}
+				if (activeView != null && !viewsSkip.Contains(activeView))
+					activeView = null;
 
 				// Captures the new layout straight away, so the next activation restores it
 				// instead of running the initializers again.
@@ -280,10 +282,12 @@ namespace PELTELOR.ElreVia.Frame
 				if (e.Cancel)
 					return;
 				_viewMgr.LoadViews(perspective.ViewInfoTable, perspective.DockingManager, retainCurrentViewPositions, false);
+				if (activeView != null && _viewMgr.GetVisibility(activeView) == ViewVisibility.None)
+					activeView = null;
 			}
 
-			// Only restored when a view was active beforehand; a view closed during the switch is
-			// still assigned here.
+			// Only restored when a view was active beforehand and was not closed during the
+			// switch.
 			if (activeView != null)
 				_viewMgr.ActiveView = activeView;
 
@@ -515,9 +519,9 @@ namespace PELTELOR.ElreVia.Frame
 			LList<IViewInfo> list = new LList<IViewInfo>();
 
 			var xmlDoc = new XmlDocument();
-			// ViewInfoTable may be an empty string after import or reload, and LoadXml throws on
-			// that.
-			xmlDoc.LoadXml(ViewInfoTable);
+			// A perspective never captured has no table (empty after import or reload) and lists
+			// only the open views.
+			xmlDoc.LoadXml(string.IsNullOrEmpty(ViewInfoTable) ? "<ViewInfoTable/>" : ViewInfoTable);
 
 			foreach (XmlElement entry in xmlDoc.DocumentElement.GetElementsByTagName("View"))
 			{
@@ -614,10 +618,11 @@ namespace PELTELOR.ElreVia.Frame
 
 		private static TD.SandDock.DockSituation ConvertToSandDockFormat(DockSituation dockSituation)
 		{
-			// Docking maps to Docked and Tabbed maps to Document; any other value becomes None.
+			// Standard maps to Docked and Tabbed maps to Document, the reverse of PublicViewInfo;
+			// any other value becomes None.
 			switch (dockSituation)
 			{
-				case DockSituation.Docking:
+				case DockSituation.Standard:
 					return TD.SandDock.DockSituation.Docked;
 				case DockSituation.Floating:
 					return TD.SandDock.DockSituation.Floating;

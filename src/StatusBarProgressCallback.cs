@@ -7,8 +7,9 @@ namespace PELTELOR.ElreVia.Frame
 {
 	/// <summary>
 	/// Progress of a lengthy operation, shown in the main window's progress strip (through its
-	/// StatusFieldManager) until Finish is called. A boxing callback also shows the tasks of the
-	/// operations nested in it (see DummyProgressCallback).
+	/// StatusFieldManager) until Finish is called; meanwhile the menus and toolbars are not
+	/// refreshed. A boxing callback also shows the tasks of the operations nested in it (see
+	/// DummyProgressCallback).
 	/// </summary>
 	internal class StatusBarProgressCallback : IProgressCallback
 	{
@@ -20,6 +21,9 @@ namespace PELTELOR.ElreVia.Frame
 
 			_mainForm = mainForm;
 			_bBoxing = bBoxing;
+			// Menu and toolbar refreshes are suspended until Finish.
+			_mainForm.MenuHandler?.EnterLengthyOperation();
+			_mainForm.ToolbarHandler?.EnterLengthyOperation();
 		}
 		#endregion
 
@@ -60,6 +64,8 @@ namespace PELTELOR.ElreVia.Frame
 			if (_bFinished)
 				return;
 			_bFinished = true;
+			_mainForm.MenuHandler?.LeaveLengthyOperation();
+			_mainForm.ToolbarHandler?.LeaveLengthyOperation();
 			if (_bShown && _mainForm.StatusFieldMgr != null)
 				_mainForm.StatusFieldMgr.HideProgress();
 			_bShown = false;

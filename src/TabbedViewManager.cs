@@ -563,7 +563,7 @@ namespace PELTELOR.ElreVia.Frame
 			if (dockContainers != null)
 			{
 				foreach (TD.SandDock.DockContainer dockContainer in dockContainers)
-					CollectDockControlData(predicate, dockContainer.LayoutSystem, result);
+					CollectDockControlData(dcd => !_viewsToCloseQueue.Contains(dcd.View) && predicate(dcd), dockContainer.LayoutSystem, result);
 			}
 
 			DockControl[] dockControls = _sandDockManager.GetDockControls();

@@ -68,6 +68,8 @@ namespace PELTELOR.ElreVia.Core.Components
 					Company = AssemblyAttribute<AssemblyCompanyAttribute>(assembly)?.Company ?? string.Empty,
 					Copyright = AssemblyAttribute<AssemblyCopyrightAttribute>(assembly)?.Copyright ?? string.Empty,
 					CulturesFast = new[] { CultureInfo.InvariantCulture },
+					// A plug-in's licence text is the manifest resource it embeds as "….License.txt".
+					LicenseAgreementResourceName = assembly.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith(".License.txt", StringComparison.Ordinal)),
 				};
 				OwningPlugInComponent owner = new OwningPlugInComponent { PlugInInfo = info };
 				List<TypeInformation> typeInfos = new List<TypeInformation>();

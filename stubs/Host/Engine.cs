@@ -1,10 +1,11 @@
 // Stand-in for the ElreVia host's engine and the services it hands to plug-ins (namespace PELTELOR.ElreVia.Host, the
 // stand-in's own): resources from the plug-in assemblies, OEM customization (no values unless set), message boxes,
-// settings and user folders, the exe's command line, projects (none), objects (none), editors, online help and
-// packages (none). A start or a test creates one Engine; it is the shared IEngine10 of the component manager.
+// settings and user folders, the exe's command line, projects and objects (Projects.cs; none open), editors, online
+// help and packages (none). A start or a test creates one Engine; it is the shared IEngine10 of the component manager.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -39,6 +40,7 @@ namespace PELTELOR.ElreVia.Host
 			ComponentManager.Singleton.ClearSharedInstances();
 			ComponentManager.Singleton.SetSharedInstance(this);
 			ComponentManager.Singleton.SetSharedInstance(MessageService);
+			ComponentManager.Singleton.SetSharedInstance(Projects.ObjectManager);
 			Current = this;
 		}
 
@@ -60,8 +62,14 @@ namespace PELTELOR.ElreVia.Host
 		public OEMCustomization OEMCustomization { get; } = new OEMCustomization();
 		public CommandLineManager CommandLineManager { get; }
 		public FileReferenceManager FileReferenceManager { get; } = new FileReferenceManager();
-		public bool IsInOptionProtectionMode => false;
-		public bool LengthyOperationIsActive => false;
+		/// <summary>The online help culture the user chose (null: as the user interface); kept for the help service.</summary>
+		public CultureInfo OnlineHelpCulture { get; set; }
+		/// <summary>The help topics the online help service showed, in order; "" is the homepage.</summary>
+		public List<string> ShownHelpTopics { get; } = new List<string>();
+		/// <summary>Options may be changed unless a start or a test sets this.</summary>
+		public bool IsInOptionProtectionMode { get; set; }
+		/// <summary>The frame runs the lengthy operations.</summary>
+		public bool LengthyOperationIsActive => Frame != null && Frame.LengthyOperationIsActive;
 
 		/// <summary>True once the frame has called ReportUIReady; UIReady is raised then.</summary>
 		public bool IsUIReady { get; private set; }
@@ -322,26 +330,6 @@ namespace PELTELOR.ElreVia.Host
 		}
 	}
 
-	/// <summary>The projects: none is open unless a test sets PrimaryProject.</summary>
-	public class ProjectManager : IProjectManager
-	{
-		IProject _primaryProject;
-
-		public IProject PrimaryProject
-		{
-			get { return _primaryProject; }
-			set
-			{
-				IProject oldProject = _primaryProject;
-				_primaryProject = value;
-				if (oldProject != value)
-					PrimaryProjectSwitched?.Invoke(oldProject, value);
-			}
-		}
-
-		public event PrimaryProjectSwitchedEventHandler PrimaryProjectSwitched;
-	}
-
 	/// <summary>The open editors; saving an editor saves its object.</summary>
 	public class EditorManager : IEditorManager
 	{
@@ -405,26 +393,14 @@ namespace PELTELOR.ElreVia.Host
 	public class FileReferenceManager : IFileReferenceManager
 	{
 		public event EventHandler<FileReferenceCancelEventArgs> FileReferencePromptUpdate;
-	}
 
-	/// <summary>The object manager: no projects and no objects.</summary>
-	[TypeGuid("{5C1B2E7A-3D4F-4A86-9E21-7B0C8D9F1A03}")]
-	public class ObjectManager : IObjectManager8
-	{
-		public IObjectFactoryManager ObjectFactoryManager => null;
-		public bool ExistsProject(int nProjectHandle) { return false; }
-		public bool ExistsObject(int nProjectHandle, Guid objectGuid) { return false; }
-		public Guid[] GetAllObjects(int nProjectHandle) { return new Guid[0]; }
-		public Guid[] GetAllObjects(int nProjectHandle, string[] path) { return new Guid[0]; }
-		public IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid) { return null; }
-		public IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid) { return null; }
-		public IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid) { return null; }
-		public void SetObject(IMetaObject metaObject, bool bCommit, IEditor editor) { throw new InvalidProjectHandleException("No project is open."); }
-		public void RenameObject(int nProjectHandle, Guid objectGuid, string stNewName) { throw new InvalidProjectHandleException("No project is open."); }
-		public string GetFullName(int nProjectHandle, Guid objectGuid) { return null; }
-		public IProjectStructure GetProjectStructure(int nProjectHandle) { return null; }
-		public event ProjectClosingEventHandler ProjectClosing;
-		public event ObjectRenamedEventHandler ObjectRenamed;
+		/// <summary>What the host does when a referenced file changed on disk: asks whether to reload it (true: reload).</summary>
+		public bool PromptUpdate(FileReference fileReference)
+		{
+			FileReferenceCancelEventArgs e = new FileReferenceCancelEventArgs(fileReference);
+			FileReferencePromptUpdate?.Invoke(this, e);
+			return !e.Cancel;
+		}
 	}
 
 	[TypeGuid("{5C1B2E7A-3D4F-4A86-9E21-7B0C8D9F1A04}")]
@@ -432,14 +408,52 @@ namespace PELTELOR.ElreVia.Host
 	{
 	}
 
-	/// <summary>The host's online help service (the GUID the frame asks for): no help files here.</summary>
+	/// <summary>
+	/// The host's online help service (the GUID the frame asks for). There are no help files or viewer here: a topic
+	/// shown is added to the engine's ShownHelpTopics (the homepage as ""). A context has help when it names a topic
+	/// (IHasAssociatedOnlineHelpTopic, or an [AssociatedOnlineHelpTopic] on its class); the deep search also asks the
+	/// parents of a control. The help culture is kept by the engine; no help culture is installed.
+	/// </summary>
 	[TypeGuid("{EF0330CE-5108-4f66-BA7A-100F9D4AF87D}")]
-	public class OnlineHelpService : IOnlineHelpService
+	public class OnlineHelpService : IOnlineHelpService2
 	{
-		public bool HasContextSensitiveHelp(object context, bool bDeep) { return false; }
-		public void ShowContextSensitiveHelp(object context) { }
-		public void ShowTopic(string stTopic) { }
-		public void ShowHomepage() { }
+		public bool HasContextSensitiveHelp(object context, bool bDeep) { return Find(context, bDeep) != null; }
+
+		public void ShowContextSensitiveHelp(object context)
+		{
+			object found = Find(context, true);
+			// A context that shows its own help answers null.
+			string stTopic = found is IHasAssociatedOnlineHelpTopic hasTopic ? hasTopic.GetOnlineHelpUrl() : found == null ? null : Topic(found);
+			if (stTopic != null)
+				ShowTopic(stTopic);
+		}
+
+		public void ShowTopic(string stTopic) { Engine.Current.ShownHelpTopics.Add(stTopic); }
+		public void ShowHomepage() { ShowTopic(string.Empty); }
+
+		public CultureInfo ActiveCulture
+		{
+			get { return Engine.Current.OnlineHelpCulture; }
+			set { Engine.Current.OnlineHelpCulture = value; }
+		}
+
+		public CultureInfo[] GetAvailableCultures() { return new CultureInfo[0]; }
+
+		static object Find(object context, bool bDeep)
+		{
+			for (object current = context; current != null; current = bDeep ? (current as Control)?.Parent : null)
+			{
+				if (current is IHasAssociatedOnlineHelpTopic || !string.IsNullOrEmpty(Topic(current)))
+					return current;
+			}
+			return null;
+		}
+
+		static string Topic(object context)
+		{
+			object[] attributes = context.GetType().GetCustomAttributes(typeof(AssociatedOnlineHelpTopicAttribute), true);
+			return attributes.Length == 0 ? null : ((AssociatedOnlineHelpTopicAttribute)attributes[0]).Topic;
+		}
 	}
 
 	/// <summary>The package engine: no packages installed.</summary>

@@ -133,20 +133,49 @@ namespace PELTELOR.ElreVia.Core.Options
 			Changed(root);
 		}
 
+		/// <summary>Each key directly under a root (a plug-in's options) is one exportable option.</summary>
 		public IEnumerable<IExportableOption> AllExportableOptions
 		{
-			get { return new IExportableOption[0]; }
+			get
+			{
+				List<IExportableOption> options = new List<IExportableOption>();
+				foreach (OptionRoot root in Enum.GetValues(typeof(OptionRoot)))
+					options.AddRange(GetRoot(root).SubKeyNames.Select(name => (IExportableOption)new ExportableOption(name, root)));
+				return options;
+			}
 		}
 
+		/// <summary>Writes &lt;ExportedOptions&gt; with one &lt;Key Root Name&gt; element per option, in the format of Save.</summary>
 		public void Export(IEnumerable<IExportableOption> options, Stream stream)
 		{
-			using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { CloseOutput = false }))
-				writer.WriteElementString("ExportedOptions", string.Empty);
+			XmlWriterSettings settings = new XmlWriterSettings { Indent = true, IndentChars = "\t", NewLineHandling = NewLineHandling.Entitize, CloseOutput = false };
+			using (XmlWriter writer = XmlWriter.Create(stream, settings))
+			{
+				writer.WriteStartElement("ExportedOptions");
+				foreach (IExportableOption option in options)
+				{
+					OptionKey key = (OptionKey)GetRoot(option.Root).OpenSubKey(option.Name);
+					if (key == null)
+						continue;
+					writer.WriteStartElement("Key");
+					writer.WriteAttributeString("Root", option.Root.ToString());
+					writer.WriteAttributeString("Name", option.Name);
+					key.Write(writer);
+					writer.WriteEndElement();
+				}
+				writer.WriteEndElement();
+			}
 		}
 
+		/// <summary>Replaces each key of an exported file in its root; the changed roots are written.</summary>
 		public void Import(Stream stream)
 		{
-			ReadDocument(stream);
+			foreach (XmlElement element in ReadDocument(stream).ChildNodes.OfType<XmlElement>().Where(e => e.Name == "Key"))
+			{
+				OptionRoot root = (OptionRoot)Enum.Parse(typeof(OptionRoot), element.GetAttribute("Root"));
+				((OptionKey)GetRoot(root).CreateSubKey(element.GetAttribute("Name"))).Read(element);
+				Changed(root);
+			}
 		}
 
 		internal void Changed(OptionRoot root)
@@ -231,6 +260,14 @@ namespace PELTELOR.ElreVia.Core.Options
 		}
 	}
 
+	class ExportableOption : IExportableOption
+	{
+		public ExportableOption(string stName, OptionRoot root) { Name = stName; Root = root; }
+
+		public string Name { get; }
+		public OptionRoot Root { get; }
+	}
+
 	/// <summary>A key of the OptionStorage: named sub keys and named values of type int, long, bool, string, byte[], float or double.</summary>
 	class OptionKey : IOptionKey
 	{
@@ -270,6 +307,8 @@ namespace PELTELOR.ElreVia.Core.Options
 			OptionKey key;
 			return name != null && _subKeys.TryGetValue(name, out key) ? key : null;
 		}
+
+		internal string[] SubKeyNames { get { return _subKeys.Keys.ToArray(); } }
 
 		public bool HasSubKey(string name)
 		{

@@ -104,6 +104,7 @@ namespace TD.SandDock
 		public SandDockManager() { }
 
 		public event EventHandler<DockControlEventArgs> DockControlActivated;
+		/// <summary>Raised when a closed tool window (not a document: its opener announces it) opens.</summary>
 		public event EventHandler<DockControlEventArgs> DockControlAdded;
 		public event EventHandler<DockControlClosingEventArgs> DockControlClosing;
 		public event EventHandler<DockControlEventArgs> DockControlRemoved;
@@ -146,6 +147,12 @@ namespace TD.SandDock
 					}
 					Documents.Parent = _host;
 					ArrangeZOrder();
+					if (_clickFilter == null)
+					{
+						_clickFilter = new ClickFilter(this);
+						Application.AddMessageFilter(_clickFilter);
+						_host.Disposed += (s, e) => Application.RemoveMessageFilter(_clickFilter);
+					}
 				}
 			}
 		}
@@ -241,6 +248,7 @@ namespace TD.SandDock
 		private readonly List<DockContainer> _containers = new List<DockContainer>();
 		private DockContainer _documents;
 		private DockControl _active;
+		private ClickFilter _clickFilter;
 
 		internal DockContainer Documents
 		{
@@ -368,7 +376,7 @@ namespace TD.SandDock
 			_host.ResumeLayout();
 		}
 
-		/// <summary>Adds dc to group (moving it if it is open elsewhere); raises DockControlAdded if it was closed.</summary>
+		/// <summary>Adds dc to group (moving it if it is open elsewhere); raises DockControlAdded if a tool window was closed.</summary>
 		internal void Attach(DockControl dc, ControlLayoutSystem group)
 		{
 			bool wasOpen = dc.IsOpen;
@@ -398,7 +406,7 @@ namespace TD.SandDock
 			container.Relayout();
 			if (container.Form != null)
 				container.Form.UpdateText();
-			if (!wasOpen)
+			if (!wasOpen && !(dc is TabbedDocument))
 				DockControlAdded?.Invoke(this, new DockControlEventArgs(dc));
 		}
 
@@ -460,6 +468,35 @@ namespace TD.SandDock
 			foreach (DockContainer c in _containers)
 				c.Invalidate();
 			DockControlActivated?.Invoke(this, new DockControlEventArgs(dc));
+		}
+
+		/// <summary>
+		/// A mouse button pressed in a dock control's content activates it (the focus alone does not tell when it
+		/// comes back from another window).
+		/// </summary>
+		private sealed class ClickFilter : IMessageFilter
+		{
+			private readonly SandDockManager _manager;
+
+			internal ClickFilter(SandDockManager manager) { _manager = manager; }
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				if (m.Msg == 0x201 || m.Msg == 0x204 || m.Msg == 0x207)
+				{
+					for (Control c = Control.FromChildHandle(m.HWnd); c != null; c = c.Parent)
+					{
+						DockControl dc = c as DockControl;
+						if (dc != null)
+						{
+							if (_manager._controls.Contains(dc))
+								_manager.SetActive(dc);
+							break;
+						}
+					}
+				}
+				return false;
+			}
 		}
 
 		internal void RaiseContextMenu(DockControl dc, Point position) { ShowControlContextMenu?.Invoke(this, new ShowControlContextMenuEventArgs(dc, position)); }

@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
@@ -254,15 +255,39 @@ namespace PELTELOR.ElreVia.PInvoke
 			return IntPtr.Zero;
 		}
 
-		public static IntPtr SendMessage(IntPtr hWnd, int nMsg, uint wParam, uint lParam) { return IntPtr.Zero; }
+		/// <summary>
+		/// Hands the message to the window procedure of the window's control, as Windows does. Windows edit controls
+		/// answer WM_CUT, WM_COPY, WM_PASTE and WM_UNDO themselves and Mono's text boxes do not, so for a text box
+		/// these run its Cut, Copy, Paste and Undo.
+		/// </summary>
+		public static IntPtr SendMessage(IntPtr hWnd, int nMsg, uint wParam, uint lParam)
+		{
+			Control control = hWnd == IntPtr.Zero ? null : Control.FromChildHandle(hWnd);
+			if (control == null)
+				return IntPtr.Zero;
+			if (control is TextBoxBase textBox)
+			{
+				switch (nMsg)
+				{
+					case 0x0300: textBox.Cut(); return IntPtr.Zero;
+					case 0x0301: textBox.Copy(); return IntPtr.Zero;
+					case 0x0302: textBox.Paste(); return IntPtr.Zero;
+					case 0x0304: textBox.Undo(); return IntPtr.Zero;
+				}
+			}
+			object[] args = { Message.Create(hWnd, nMsg, (IntPtr)wParam, (IntPtr)lParam) };
+			typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, args);
+			return ((Message)args[0]).Result;
+		}
 	}
 
 	public static class Shell32
 	{
-		/// <summary>Opens the file or URL with the desktop opener (xdg-open) if there is one; otherwise does nothing.</summary>
+		/// <summary>Opens the file or URL with the desktop opener (xdg-open on the PATH) if there is one; otherwise does nothing.</summary>
 		public static IntPtr ShellExecute(IntPtr hwnd, string stOperation, string stFile, string stParameters, string stDirectory, int nShowCmd)
 		{
-			string opener = new[] { "/usr/bin/xdg-open", "/usr/local/bin/xdg-open", "/bin/xdg-open" }.FirstOrDefault(File.Exists);
+			string opener = (Environment.GetEnvironmentVariable("PATH") ?? string.Empty).Split(Path.PathSeparator)
+				.Where(stFolder => stFolder.Length > 0).Select(stFolder => Path.Combine(stFolder, "xdg-open")).FirstOrDefault(File.Exists);
 			if (opener == null || string.IsNullOrEmpty(stFile))
 				return IntPtr.Zero;
 			try

@@ -28,6 +28,7 @@ namespace PELTELOR.ElreVia.Core.Views
 		void CloseView(IView view);
 		IView[] GetViews();
 		Icon GetIconForObject(IMetaObjectStub mos, bool bLargeIcon);
+		bool LengthyOperationIsActive { get; }
 	}
 
 	public interface IFrame2 : IFrame { }
@@ -115,9 +116,7 @@ namespace PELTELOR.ElreVia.Core.Views
 	public enum ViewVisibility
 	{
 		None,
-		Invisible,
 		Hidden,
-		Visible,
 		Focused,
 		NotFocused,
 		Persistent
