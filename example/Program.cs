@@ -30,6 +30,8 @@ namespace PELTELOR.ElreVia.Example
 			engine.Frame = (IFrame)frame;
 			engine.FrameForm = frame;
 
+			// As the host does, an error that a window's event leaves unhandled is reported, not fatal.
+			Application.ThreadException += (sender, e) => engine.MessageService.Error(e.Exception.Message);
 			Application.Run(frame);
 		}
 	}
