@@ -1034,16 +1034,7 @@ namespace PELTELOR.ElreVia.Frame
 			var cmdGuid = _cmdIconCommandPanel2.SelectedCommandGuids.FirstOrDefault();
 			if (cmdGuid == Guid.Empty)
 				return;
-			Icon smallIcon;
-			try
-			{
-				smallIcon = new Icon(_selectIconFileDialog.FileName);
-			}
-			catch (Exception exc)
-			{
-				APEnvironment.Engine.MessageService.Error(exc.Message);
-				return;
-			}
+			Icon smallIcon = new Icon(_selectIconFileDialog.FileName);
 			_commandIconConfiguration.AssignSmallIcon(cmdGuid, smallIcon);
 			UpdateCommandIconsControlStates();
 		}
@@ -1064,16 +1055,7 @@ namespace PELTELOR.ElreVia.Frame
 			var cmdGuid = _cmdIconCommandPanel2.SelectedCommandGuids.FirstOrDefault();
 			if (cmdGuid == Guid.Empty)
 				return;
-			Icon largeIcon;
-			try
-			{
-				largeIcon = new Icon(_selectIconFileDialog.FileName);
-			}
-			catch (Exception exc)
-			{
-				APEnvironment.Engine.MessageService.Error(exc.Message);
-				return;
-			}
+			Icon largeIcon = new Icon(_selectIconFileDialog.FileName);
 			_commandIconConfiguration.AssignLargeIcon(cmdGuid, largeIcon);
 			UpdateCommandIconsControlStates();
 		}

@@ -81,7 +81,7 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
-		/// The view is told only when it crosses between Visible and any other state; changes among
+		/// The view is told only when it crosses between Focused and any other state; changes among
 		/// non-visible states are stored silently.
 		/// </summary>
 		public void SetVisibility(ViewVisibility visibility)

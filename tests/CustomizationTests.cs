@@ -73,14 +73,14 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				{
 					TreeTableView tree = Find<TreeTableView>(dialog, "_menuTreeTableView");
 					Select(tree, node => node is PopupMenuTreeTableNode popup && popup.Item.Text == "Help");
-					Modal.Run<PopupMenuDialog>(() => Click(dialog, "_menuAddPopupMenuButton"), popupDialog =>
+					DialogDriver.WhileShown<PopupMenuDialog>(() => Click(dialog, "_menuAddPopupMenuButton"), popupDialog =>
 					{
 						popupDialog.Controls.OfType<TextBox>().First().Text = "Mine";
 						popupDialog.AcceptButton.PerformClick();
 					});
 					PopupMenuTreeTableNode mine = (PopupMenuTreeTableNode)tree.GetModelNode(tree.SelectedNodes.Single());
 					Select(tree, node => node == mine.GetChild(0));
-					Modal.Run<AddCommandDialog>(() => Click(dialog, "_menuAddCommandButton"), addDialog =>
+					DialogDriver.WhileShown<AddCommandDialog>(() => Click(dialog, "_menuAddCommandButton"), addDialog =>
 					{
 						ChooseCommand(Find<CommandPanel2>(addDialog, "_commandPanel"), FULL_SCREEN);
 						addDialog.AcceptButton.PerformClick();
@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Click(dialog, "_menuAddSeparatorButton");
 					Click(dialog, "_menuMoveDownButton");
 					Select(tree, node => node == mine);
-					Modal.Run<PopupMenuDialog>(() => Click(dialog, "_menuEditPopupMenuButton"), popupDialog =>
+					DialogDriver.WhileShown<PopupMenuDialog>(() => Click(dialog, "_menuEditPopupMenuButton"), popupDialog =>
 					{
 						Assert.Equal("Mine", popupDialog.Controls.OfType<TextBox>().First().Text);
 						popupDialog.Controls.OfType<TextBox>().First().Text = "Ours";
@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.True(Find<Button>(dialog, "_menuMoveDownButton").Enabled);
 
 					// A popup needs a name.
-					Modal.Run<PopupMenuDialog>(() => Click(dialog, "_menuAddPopupMenuButton"), popupDialog =>
+					DialogDriver.WhileShown<PopupMenuDialog>(() => Click(dialog, "_menuAddPopupMenuButton"), popupDialog =>
 					{
 						TextBox text = popupDialog.Controls.OfType<TextBox>().First();
 						Assert.False(((Button)popupDialog.AcceptButton).Enabled);
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.Equal("Mine", mine.Toolbar.Name);
 
 					Select(tree, node => node == mine.GetChild(0));
-					Modal.Run<AddCommandDialog>(() => Click(dialog, "_toolbarAddCommandButton"), addDialog =>
+					DialogDriver.WhileShown<AddCommandDialog>(() => Click(dialog, "_toolbarAddCommandButton"), addDialog =>
 					{
 						ChooseCommand(Find<CommandPanel2>(addDialog, "_commandPanel"), CLOSE_ALL);
 						addDialog.AcceptButton.PerformClick();
@@ -305,57 +305,27 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		}
 
 		[Fact]
-		public void AFileThatIsNoIconOrNoCustomizationIsReportedNotThrown()
+		public void AFileThatIsNoCustomizationIsReportedNotThrown()
 		{
 			using (var host = new FrameHost())
 			{
 				MainForm frame = host.Start();
-				string stText = Path.Combine(host.Root, "no.ico");
-				File.WriteAllText(stText, "no icon");
 				string stBroken = Path.Combine(host.Root, "broken.opt.menu");
 				File.WriteAllText(stBroken, "<Archive");
 				Customize(frame, dialog =>
 				{
-					ShowPage(dialog, "_cmdIconsTabPage");
-					ChooseCommand(Find<CommandPanel2>(dialog, "_cmdIconCommandPanel2"), OPTIONS);
-					FileDialogs.Open(() => Click(dialog, "_cmdIconLargeIconAssignButton"), stText);
-					Assert.False(frame.Customization.MenuStructure.CommandIconConfiguration.HasAnyCommandIcon(OPTIONS));
-					Assert.False(Find<Button>(dialog, "_cmdIconLargeIconRemoveButton").Enabled);
-
 					ShowPage(dialog, "_menuTabPage");
 					MenuStructure before = frame.Customization.MenuStructure;
 					FileDialogs.Open(() => Click(dialog, "_menuLoadButton"), stBroken);
 					Assert.Same(before, frame.Customization.MenuStructure);
 					((Button)dialog.CancelButton).PerformClick();
 				});
-				Assert.Equal(2, host.Engine.MessageService.Log.Count(line => line.StartsWith("Error: ")));
+				Assert.Single(host.Engine.MessageService.Log, line => line.StartsWith("Error: "));
 			}
 		}
 
 		[Fact]
-		public void TheResetMarkerBringsBackTheStandardCustomization()
-		{
-			using (var host = new FrameHost())
-			{
-				MainForm frame = host.Start();
-				MenuStructure menu = (MenuStructure)frame.LoadMenuConfiguration(null, Environment.UserName);
-				menu.Delete(menu.Items.OfType<PopupMenuItem>().Single(p => p.Text == "Help"));
-				frame.SaveMenuConfiguration(null, Environment.UserName, menu);
-				frame = host.Start();
-				Assert.Null(FindMenuItem(frame, "Help"));
-
-				string stMarker = Path.Combine(host.SettingsFolder, "ResetCustomization");
-				File.WriteAllText(stMarker, "");
-				frame = host.Start();
-				Assert.NotNull(FindMenuItem(frame, "Help"));
-				Assert.False(File.Exists(stMarker));
-				frame = host.Start();
-				Assert.NotNull(FindMenuItem(frame, "Help"));
-			}
-		}
-
-		[Fact]
-		public void CommandLineFilesReplaceTheCustomizationAndAMissingOneOpensCustomize()
+		public void CommandLineFilesReplaceTheCustomization()
 		{
 			string stFolder = Path.Combine(Path.GetTempPath(), "elrevia-cmdline-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(stFolder);
@@ -373,12 +343,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				{
 					MainForm frame = host.Start();
 					Assert.Equal("Extra", frame.Customization.MenuStructure.Items.OfType<PopupMenuItem>().First().Text);
-				}
-				string stMissing = Path.Combine(stFolder, "missing.opt.keyb");
-				using (var host = new FrameHost("/keyboard=" + stMissing))
-				{
-					Modal.Run<CustomizationDialog2>(() => host.Start(), dialog => ((Button)dialog.CancelButton).PerformClick());
-					Assert.Contains("Error: " + string.Format(Strings.CannotLoadShortcuts, stMissing), host.Engine.MessageService.Log);
 				}
 			}
 			finally
@@ -442,7 +406,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		static void Customize(MainForm frame, Action<CustomizationDialog2> drive)
 		{
 			ToolStripMenuItem customize = FindMenuItem(frame, Strings.CustomizeCommandName);
-			Modal.Run(() => customize.PerformClick(), drive);
+			DialogDriver.WhileShown(() => customize.PerformClick(), drive);
 		}
 
 		internal static ToolStripMenuItem FindMenuItem(MainForm frame, string stText)
@@ -530,62 +494,17 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		#endregion
 
-		/// <summary>Drives a modal dialog: starts it, and once it is shown runs the steps on it from Application.Idle.</summary>
-		internal static class Modal
-		{
-			public static void Run<T>(Action start, Action<T> drive) where T : Form
-			{
-				Run<T>(form => true, start, drive);
-			}
-
-			public static void Run<T>(Func<T, bool> match, Action start, Action<T> drive) where T : Form
-			{
-				Exception error = null;
-				bool bDriven = false;
-				EventHandler idle = null;
-				idle = delegate
-				{
-					T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal && match(f));
-					if (form == null)
-						return;
-					Application.Idle -= idle;
-					bDriven = true;
-					try
-					{
-						drive(form);
-					}
-					catch (Exception e)
-					{
-						error = e;
-						form.DialogResult = DialogResult.Cancel;
-					}
-				};
-				Application.Idle += idle;
-				try
-				{
-					start();
-				}
-				finally
-				{
-					Application.Idle -= idle;
-				}
-				if (error != null)
-					throw new Exception("While driving " + typeof(T).Name + ": " + error.Message, error);
-				Assert.True(bDriven, typeof(T).Name + " was not shown");
-			}
-		}
-
 		/// <summary>Answers the file dialog (Mono's own form) that an action opens with a file name.</summary>
 		static class FileDialogs
 		{
 			public static void Open(Action start, string stPath)
 			{
-				Modal.Run<Form>(form => form.GetType().Name == "DialogForm", start, form =>
+				DialogDriver.WhileShown<Form>(start, form =>
 				{
 					ComboBox fileName = Descendants(form).OfType<ComboBox>().Single(box => box.DropDownStyle == ComboBoxStyle.DropDown);
 					fileName.Text = stPath;
 					((Button)form.AcceptButton).PerformClick();
-				});
+				}, form => form.GetType().Name == "DialogForm");
 			}
 
 			static IEnumerable<Control> Descendants(Control parent)

@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		static void ImportExport(MainForm frame, Action<ImportExportOptionsDialog> drive)
 		{
 			ToolStripMenuItem item = FindMenuItem(frame, Strings.ImportExportOptionsCommandName);
-			Modal.Run(() => item.PerformClick(), drive);
+			DialogDriver.WhileShown(() => item.PerformClick(), drive);
 		}
 
 		/// <summary>Ticks the option's check box, as a click on it does.</summary>

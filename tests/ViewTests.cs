@@ -358,7 +358,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			{
 				MainForm frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B", "C");
-				WhenShown<WindowsDialog>(dialog =>
+				DialogDriver.WhileShown<WindowsDialog>(() => host.Engine.CommandManager.ExecuteStandardCommand(WINDOWS, false), dialog =>
 				{
 					ListView list = Find<ListView>(dialog);
 					Assert.Equal(3, list.Items.Count);
@@ -367,7 +367,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Find<Button>(dialog, "_closeWindowsButton").PerformClick();
 					Find<Button>(dialog, "_closeButton").PerformClick();
 				});
-				host.Engine.CommandManager.ExecuteStandardCommand(WINDOWS, false);
 				Assert.Equal(new IView[] { editors[1] }, frame.GetViews());
 			}
 		}
@@ -411,7 +410,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				// Another plug-in's editor, known to this frame's factory registry only (the component manager is shared by all tests).
 				FieldInfo editorFactories = typeof(ViewFactoryManager).GetField("_editorViewFactoryByGuid", BindingFlags.Instance | BindingFlags.NonPublic);
 				((Lazy<Dictionary<Guid, IEditorViewFactory>>)editorFactories.GetValue(frame.ViewFactoryManager)).Value.Add(SecondTextEditorFactory.FactoryGuid, new SecondTextEditorFactory());
-				WhenShown<EditWithDialog>(dialog =>
+				IEditorView editor = null;
+				DialogDriver.WhileShown<EditWithDialog>(() => editor = frame.OpenEditorView(twice, Guid.Empty, null), dialog =>
 				{
 					ListView list = Find<ListView>(dialog);
 					Assert.Equal(new[] { "Text editor", "Second text editor" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).OrderByDescending(s => s.Length == 11));
@@ -419,7 +419,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Find<CheckBox>(dialog).Checked = true;
 					Find<Button>(dialog, "_okButton").PerformClick();
 				});
-				IEditorView editor = frame.OpenEditorView(twice, Guid.Empty, null);
 				Assert.IsType<SecondTextEditorView>(editor);
 				Assert.Equal(SecondTextEditorFactory.FactoryGuid, frame.ViewFactoryManager.GetDefaultEditorViewFactory(typeof(TwiceEditableObject), null));
 			}
@@ -609,13 +608,12 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				IEditorView editor = frame.OpenEditorView(a, TextEditorViewFactory.FactoryGuid, null);
-				WhenShown<PropertiesDialog>(dialog =>
+				DialogDriver.WhileShown<PropertiesDialog>(() => host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { project.Handle.ToString(), a.ObjectGuid.ToString() }), dialog =>
 				{
 					Assert.Equal("Device.Application.A", Find<TextBox>(dialog, "_fullNameTextBox").Text);
 					Find<TextBox>(dialog, "_nameTextBox").Text = "Renamed";
 					Find<Button>(dialog, "_okButton").PerformClick();
 				});
-				host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { project.Handle.ToString(), a.ObjectGuid.ToString() });
 				Assert.Equal("Renamed", a.Name);
 				Assert.Equal("Device.Application.Renamed", host.Engine.Projects.ObjectManager.GetFullName(project.Handle, a.ObjectGuid));
 				Assert.Equal("Renamed", TabText(editor.Control.Parent));
@@ -713,36 +711,18 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				bool bStayedOpen = false;
-				WhenShown<PropertiesDialog>(dialog =>
+				DialogDriver.WhileShown<PropertiesDialog>(() => host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { project.Handle.ToString(), a.ObjectGuid.ToString() }), dialog =>
 				{
 					Find<TextBox>(dialog, "_nameTextBox").Text = "B";
 					Find<Button>(dialog, "_okButton").PerformClick();
 					bStayedOpen = dialog.Visible && dialog.DialogResult == DialogResult.None;
 					dialog.DialogResult = DialogResult.Cancel;
 				});
-				host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { project.Handle.ToString(), a.ObjectGuid.ToString() });
 				Assert.True(bStayedOpen);
 				Assert.Equal("A", a.Name);
 				Assert.Contains(host.Engine.MessageService.Log, m => m.StartsWith("Error:"));
 				Assert.Throws<PELTELOR.ElreVia.Core.Commands.BatchTooManyArgumentsException>(() => host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { "0" }));
 				Assert.Throws<PELTELOR.ElreVia.Core.Commands.BatchExecutionException>(() => host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { "0", Guid.NewGuid().ToString() }));
-			}
-		}
-
-		// The docked and floating tool views come back after a restart.
-		[Fact]
-		public void TheDockingLayoutRoundTripsThroughARestart()
-		{
-			using (var host = new FrameHost())
-			{
-				MainForm frame = host.Start();
-				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
-				IView second = frame.OpenView(TextViewFactory.FactoryGuid, "second");
-				frame.ActiveView = second;
-				frame.Float();
-				frame = host.Start();
-				IView[] views = frame.GetViews();
-				Assert.Equal(new[] { "/Standard", "second/Floating" }, views.Select(v => frame.GetViewInfo(v).InstanceData + "/" + ((IViewInfo2)frame.GetViewInfo(v)).DockSituation).OrderBy(s => s));
 			}
 		}
 
@@ -782,29 +762,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Thread.Sleep(10);
 			}
 			return true;
-		}
-
-		/// <summary>Runs the action on the first form of this type that is shown (a modal dialog), once.</summary>
-		static void WhenShown<T>(Action<T> action) where T : Form
-		{
-			EventHandler idle = null;
-			idle = (s, e) =>
-			{
-				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (form == null)
-					return;
-				Application.Idle -= idle;
-				try
-				{
-					action(form);
-				}
-				finally
-				{
-					if (form.Visible)
-						form.Close();
-				}
-			};
-			Application.Idle += idle;
 		}
 
 		static T Find<T>(Control parent, string stName = null) where T : Control

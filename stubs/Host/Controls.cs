@@ -46,18 +46,13 @@ namespace PELTELOR.ElreVia.ControlsContrib.Common
 {
 	public static class ColorHelper
 	{
-		/// <summary>The light selection color of Visual Studio .NET style menus.</summary>
+		/// <summary>The light selection color of menus: three tenths of the highlight color on the window color.</summary>
 		public static Color GetVSNetSelectionColor()
 		{
 			Color h = SystemColors.Highlight, w = SystemColors.Window;
 			return Color.FromArgb((h.R * 3 + w.R * 7) / 10, (h.G * 3 + w.G * 7) / 10, (h.B * 3 + w.B * 7) / 10);
 		}
 	}
-}
-
-namespace PELTELOR.ElreVia.ControlsContrib.CommandBar
-{
-	internal static class ControlsContribCommandBarNamespace { }
 }
 
 namespace PELTELOR.ElreVia.Controls.Common

@@ -21,11 +21,6 @@ namespace TD.SandDock.Rendering
 	{
 		public RendererBase() { }
 	}
-
-	public class Office2003Renderer : RendererBase
-	{
-		public Office2003Renderer() { }
-	}
 }
 
 namespace TD.SandDock
