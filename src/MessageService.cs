@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.Frame
 	/// <see cref="MultipleChoiceMessageBox"/>; each box is owned by the active form and captioned
 	/// with the product name.
 	/// </summary>
-	internal class MessageService : IMessageService
+	internal class MessageService : IMessageService2
 	{
 		public MessageService()
 		{

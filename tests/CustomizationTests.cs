@@ -243,7 +243,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Application.DoEvents();
 				Message m = Message.Create(frame.Handle, WM_KEYDOWN, (IntPtr)Keys.F9, IntPtr.Zero);
 				Assert.True(frame.PreProcessMessage(ref m));
-				Assert.True(frame.FullScreen);
+				Assert.True(host.Engine.Frame.FullScreen);
 			}
 		}
 
@@ -338,9 +338,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			using (var host = new FrameHost())
 			{
 				MainForm frame = host.Start();
-				MenuStructure menu = (MenuStructure)frame.LoadMenuConfiguration(null, Environment.UserName);
+				IFrameConfiguration configuration = ((IFrame7)host.Engine.Frame).Configuration;
+				MenuStructure menu = (MenuStructure)configuration.LoadMenuConfiguration(null, Environment.UserName);
 				menu.Delete(menu.Items.OfType<PopupMenuItem>().Single(p => p.Text == "Help"));
-				frame.SaveMenuConfiguration(null, Environment.UserName, menu);
+				configuration.SaveMenuConfiguration(null, Environment.UserName, menu);
 				frame = host.Start();
 				Assert.Null(FindMenuItem(frame, "Help"));
 
@@ -393,7 +394,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			using (var host = new FrameHost())
 			{
 				MainForm frame = host.Start();
-				MainForm configuration = frame;
+				IFrameConfiguration configuration = ((IFrame7)host.Engine.Frame).Configuration;
 				string stUser = Environment.UserName;
 
 				MenuStructure menu = (MenuStructure)configuration.LoadMenuConfiguration(null, stUser);
@@ -432,10 +433,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 		}
 
-		static string[] UserFiles(MainForm frame)
+		static string[] UserFiles(IFrameConfiguration configuration)
 		{
 			string stUser = Environment.UserName;
-			return new[] { frame.GetMenuConfigurationFilePath(null, stUser), frame.GetKeyboardConfigurationFilePath(null, stUser), frame.GetToolbarConfigurationFilePath(null, stUser) };
+			return new[] { configuration.GetMenuConfigurationFilePath(null, stUser), configuration.GetKeyboardConfigurationFilePath(null, stUser), configuration.GetToolbarConfigurationFilePath(null, stUser) };
 		}
 
 		/// <summary>Tools › Customize…, then the steps on the dialog.</summary>

@@ -331,13 +331,13 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				frame.WindowState = FormWindowState.Normal;
 				frame.Bounds = new Rectangle(50, 40, 640, 480);
 				DialogDriver.ClickMenu(frame, "View", "Full Screen");
-				Assert.True(frame.FullScreen);
+				Assert.True(host.Engine.Frame.FullScreen);
 				Assert.Equal(FormBorderStyle.None, frame.FormBorderStyle);
 				Assert.Equal(Screen.PrimaryScreen.Bounds, frame.Bounds);
 				Assert.True(host.Engine.CommandManager.GetToggleCommandChecked(TypeGuidAttribute.FromObject(new FullScreenCommand()).Guid));
 
 				DialogDriver.ClickMenu(frame, "View", "Full Screen");
-				Assert.False(frame.FullScreen);
+				Assert.False(host.Engine.Frame.FullScreen);
 				Assert.Equal(FormBorderStyle.Sizable, frame.FormBorderStyle);
 				Assert.Equal(new Rectangle(50, 40, 640, 480), frame.Bounds);
 			}
@@ -355,24 +355,24 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				MetaObjectStub folder = project.AddObject("Folder", new TextObject());
 				MetaObjectStub pou = project.AddObject("POU", new TextObject("decl", "impl"), folder.ObjectGuid);
 				host.Engine.Projects.PrimaryProject = project;
-				var navigator = (NavigatorView)frame.OpenView(NavigatorViewFactory.FactoryGuid, null);
-				IEditorView editor = frame.OpenEditorView(pou, TextEditorViewFactory.FactoryGuid, null);
+				var navigator = (NavigatorView)host.Engine.Frame.OpenView(NavigatorViewFactory.FactoryGuid, null);
+				IEditorView editor = host.Engine.Frame.OpenEditorView(pou, TextEditorViewFactory.FactoryGuid, null);
 				Guid selectObject = TypeGuidAttribute.FromObject(new SelectObjectInNavigatorCommand()).Guid;
 				Guid selectParent = TypeGuidAttribute.FromObject(new SelectParentObjectInNavigatorCommand()).Guid;
 
 				// Both are offered in a tab's context menu only: the frame is showing one while its entries run.
 				frame.InShowControlContextMenu = true;
-				frame.ActiveView = editor;
+				host.Engine.Frame.ActiveView = editor;
 				Assert.True(host.Engine.CommandManager.IsCommandVisible(selectObject, true));
 				host.Engine.CommandManager.ExecuteStandardCommand(selectObject, true);
 				Assert.Equal(new[] { pou }, navigator.SelectedSVNodes);
-				Assert.Same(navigator, frame.ActiveView);
+				Assert.Same(navigator, host.Engine.Frame.ActiveView);
 
 				Assert.False(host.Engine.CommandManager.IsCommandVisible(selectParent, true));
 				host.Engine.CommandManager.ExecuteStandardCommand(selectParent, true);
 				Assert.Equal(new[] { pou }, navigator.SelectedSVNodes);
 
-				frame.ActiveView = editor;
+				host.Engine.Frame.ActiveView = editor;
 				host.Engine.CommandManager.ExecuteStandardCommand(selectParent, true);
 				Assert.Equal(new[] { folder }, navigator.SelectedSVNodes);
 			}
@@ -389,8 +389,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Project project = host.Engine.Projects.OpenProject(Path.Combine(host.Root, "p.project"));
 				MetaObjectStub pou = project.AddObject("POU", new TextObject("decl", "impl"));
 				host.Engine.Projects.PrimaryProject = project;
-				var editor = (IViewHasMovableSplitter)frame.OpenEditorView(pou, TextEditorViewFactory.FactoryGuid, null);
-				frame.ActiveView = (IView)editor;
+				var editor = (IViewHasMovableSplitter)host.Engine.Frame.OpenEditorView(pou, TextEditorViewFactory.FactoryGuid, null);
+				host.Engine.Frame.ActiveView = (IView)editor;
 				DialogDriver.ClickMenu(frame, "Window", "Tool Window 1");
 				Assert.Equal(MovableSplitterPosition.Left, editor.MovableSplitterPosition);
 				DialogDriver.ClickMenu(frame, "Window", "Tool Window 1");
@@ -400,7 +400,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				DialogDriver.ClickMenu(frame, "Window", "Tool Window 2");
 				Assert.Equal(MovableSplitterPosition.Center, editor.MovableSplitterPosition);
 
-				frame.ActiveView = frame.OpenView(TextViewFactory.FactoryGuid, null);
+				host.Engine.Frame.ActiveView = host.Engine.Frame.OpenView(TextViewFactory.FactoryGuid, null);
 				ToolStripMenuItem entry = DialogDriver.OpenMenu(frame, "Window", "Tool Window 1");
 				Assert.False(entry.Available);
 				((ToolStripMenuItem)entry.OwnerItem).HideDropDown();
@@ -492,9 +492,9 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				using (DialogDriver.Activate(frame))
 				{
 					Assert.True(KeyDown(frame, Keys.F11));
-					Assert.True(frame.FullScreen);
+					Assert.True(host.Engine.Frame.FullScreen);
 					Assert.True(KeyDown(frame, Keys.F11));
-					Assert.False(frame.FullScreen);
+					Assert.False(host.Engine.Frame.FullScreen);
 
 					frame.Customization.Keyboard.AssignShortcut(TypeGuidAttribute.FromObject(new OptionsCommand()).Guid, Shortcut.F11);
 					string warning = null;
@@ -504,24 +504,24 @@ namespace PELTELOR.ElreVia.Frame.Tests
 						DialogDriver.PressEnter(box);
 					});
 					Assert.Equal(Strings.ShortcutConflict, warning);
-					Assert.False(frame.FullScreen);
+					Assert.False(host.Engine.Frame.FullScreen);
 
 					Project project = host.Engine.Projects.OpenProject(Path.Combine(host.Root, "p.project"));
 					MetaObjectStub pou = project.AddObject("POU", new TextObject("decl", "impl"));
 					host.Engine.Projects.PrimaryProject = project;
-					IEditorView editor = frame.OpenEditorView(pou, TextEditorViewFactory.FactoryGuid, null);
-					IView tool = frame.OpenView(TextViewFactory.FactoryGuid, null);
-					frame.ActiveView = tool;
+					IEditorView editor = host.Engine.Frame.OpenEditorView(pou, TextEditorViewFactory.FactoryGuid, null);
+					IView tool = host.Engine.Frame.OpenView(TextViewFactory.FactoryGuid, null);
+					host.Engine.Frame.ActiveView = tool;
 					Application.DoEvents();
 					TextBox text = (TextBox)tool.Control;
 					text.Focus();
 					Application.DoEvents();
 					frame.Customization.Keyboard.AssignShortcut(TypeGuidAttribute.FromObject(new FullScreenCommand()).Guid, Shortcut.Del);
 					Assert.True(KeyDown(frame, Keys.Delete));
-					Assert.False(frame.FullScreen);
+					Assert.False(host.Engine.Frame.FullScreen);
 
 					KeyDown(frame, Keys.Escape);
-					Assert.Same(editor, frame.ActiveView);
+					Assert.Same(editor, host.Engine.Frame.ActiveView);
 				}
 			}
 		}

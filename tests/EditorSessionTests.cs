@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		static MetaObjectStub Object(Project project, Guid objectGuid) { return project.Objects.Single(o => o.ObjectGuid == objectGuid); }
 
-		static IEditorView Open(MainForm frame, Project project, Guid objectGuid)
+		static IEditorView Open(IFrame frame, Project project, Guid objectGuid)
 		{
 			return frame.OpenEditorView(Object(project, objectGuid), TextEditorViewFactory.FactoryGuid, null);
 		}
@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				IEditorView main = Open(frame, project, MAIN);
 				IEditorView lib = Open(frame, project, LIB);
@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				frame.SetFloatingRectangle(lib, new Rectangle(120, 110, 400, 300), false);
 				frame.ActiveView = main;
 				main.Select(9, 6);
-				PumpUntilSelectionTracked(frame, main, 9);
+				PumpUntilSelectionTracked(host.Frame, main, 9);
 				project.Close();
 
 				frame = host.Start();
@@ -97,7 +97,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				Open(frame, project, MAIN);
 				Open(frame, project, LIB);
@@ -161,7 +161,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				BreadcrumbControl bar = Private<BreadcrumbControl>(frame, "_breadcrumbControl");
 				Assert.False(frame.ShowBreadcrumbs);
@@ -169,11 +169,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Assert.True(bar.Visible);
 
 				Open(frame, project, MAIN);
-				PumpUntilCrumbs(frame, bar, "", "App", "POUs", "Main");
+				PumpUntilCrumbs(host.Frame, bar, "", "App", "POUs", "Main");
 
 				Click(bar, "App", false);
 				Assert.Equal(APP, frame.EditorViewInFront.Editor.ObjectGuid);
-				PumpUntilCrumbs(frame, bar, "", "App");
+				PumpUntilCrumbs(host.Frame, bar, "", "App");
 			}
 		}
 
@@ -182,45 +182,45 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				BreadcrumbControl bar = Private<BreadcrumbControl>(frame, "_breadcrumbControl");
 				frame.ShowBreadcrumbs = true;
-				PumpUntilCrumbs(frame, bar);
+				PumpUntilCrumbs(host.Frame, bar);
 
 				IEditorView main = Open(frame, project, MAIN);
-				PumpUntilCrumbs(frame, bar, "", "App", "POUs", "Main");
-				int nItems = frame.MainMenuStrip.Items.Count;
+				PumpUntilCrumbs(host.Frame, bar, "", "App", "POUs", "Main");
+				int nItems = host.Frame.MainMenuStrip.Items.Count;
 				Click(bar, "POUs", true);
-				Assert.Equal(nItems, frame.MainMenuStrip.Items.Count);
+				Assert.Equal(nItems, host.Frame.MainMenuStrip.Items.Count);
 				Assert.Same(main, frame.EditorViewInFront);
 
 				frame.CloseView(main);
-				PumpUntilCrumbs(frame, bar);
+				PumpUntilCrumbs(host.Frame, bar);
 			}
 			using (var host = new FrameHost())
 			{
 				// The bar ends before the notification flag.
 				host.Engine.OEMCustomization.SetValue("Frame", "NotificationFeedUri", NotificationTests.FeedUri);
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				BreadcrumbControl bar = Private<BreadcrumbControl>(frame, "_breadcrumbControl");
 				ToolStripItem flag = Private<ToolStripItem>(frame, "_notificationIndicator");
 				frame.ShowBreadcrumbs = true;
 				Open(frame, project, MAIN);
-				NotificationTests.PumpUntil(frame, () => flag.Text == "3");
-				PumpUntilCrumbs(frame, bar, "", "App", "POUs", "Main");
+				NotificationTests.PumpUntil(host.Frame, () => flag.Text == "3");
+				PumpUntilCrumbs(host.Frame, bar, "", "App", "POUs", "Main");
 				Assert.Equal(flag.Bounds.X - 16, bar.Right);
 			}
 			using (var host = new FrameHost())
 			{
 				host.Engine.OEMCustomization.SetValue("Frame", "HideBreadcrumbControl", true);
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				BreadcrumbControl bar = Private<BreadcrumbControl>(frame, "_breadcrumbControl");
 				frame.ShowBreadcrumbs = true;
 				Open(frame, project, MAIN);
-				PumpUntilCrumbs(frame, bar);
+				PumpUntilCrumbs(host.Frame, bar);
 			}
 		}
 
@@ -233,7 +233,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				IEditorView main = Open(frame, project, MAIN);
 				int nClicks = 0;
@@ -257,7 +257,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				IEditorViewDecorationHandler handler = frame.EditorViewDecorationHandler;
 				IEditorView main = Open(frame, project, MAIN);
@@ -293,7 +293,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				int nOpened = 0, nClosed = 0, nActivated = 0, nReset = 0, nClosing = 0;
 				IView last = null;
@@ -314,10 +314,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 				int nBefore = nActivated;
 				frame.ActiveView = main;
-				NotificationTests.PumpUntil(frame, () => nActivated > nBefore);
+				NotificationTests.PumpUntil(host.Frame, () => nActivated > nBefore);
 
 				frame.CloseView(main);
-				NotificationTests.PumpUntil(frame, () => nClosed == 1);
+				NotificationTests.PumpUntil(host.Frame, () => nClosed == 1);
 				Assert.Same(main, last);
 
 				frame.ViewOpened -= opened;
@@ -371,7 +371,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenDemo(host);
 				IEditorView main = Open(frame, project, MAIN);
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
@@ -396,7 +396,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Assert.True(tree.Focused);
 				Assert.False(window.Collapsed);
 				text.Control.Focus();
-				NotificationTests.PumpUntil(frame, () => window.Collapsed);
+				NotificationTests.PumpUntil(host.Frame, () => window.Collapsed);
 			}
 		}
 

@@ -15,16 +15,16 @@ namespace PELTELOR.ElreVia.Frame.Tests
 	/// <summary>Perspectives (J67), the view-startup configuration (J68) and the splitter storage (J71).</summary>
 	public class LayoutConfigTests
 	{
-		static IView[] TextViews(MainForm frame) { return frame.GetViews().Where(v => v is TextView).ToArray(); }
+		static IView[] TextViews(IFrame18 frame) { return frame.GetViews().Where(v => v is TextView).ToArray(); }
 
 		/// <summary>The instance data of the text views shown (a closed tool window may stay known to the docking manager, hidden).</summary>
-		static string[] Shown(MainForm frame)
+		static string[] Shown(IFrame18 frame)
 		{
 			return TextViews(frame).Where(v => frame.GetVisibility(v) != ViewVisibility.None).Select(v => frame.GetViewInfo(v).InstanceData).OrderBy(s => s).ToArray();
 		}
 
 		/// <summary>Runs the frame's timers (they refresh the visibility of the views) until the shown text views are these.</summary>
-		static void AssertShown(MainForm frame, params string[] expected)
+		static void AssertShown(IFrame18 frame, params string[] expected)
 		{
 			DateTime deadline = DateTime.Now.AddSeconds(10);
 			while (!Shown(frame).SequenceEqual(expected) && DateTime.Now < deadline)
@@ -42,7 +42,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IPerspective debug = frame.PerspectiveMgr.CreatePerspective("Debug");
 				debug.Activate(false);
 				frame.OpenView(TextViewFactory.FactoryGuid, "watch");
@@ -79,7 +79,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				frame.PerspectiveMgr.CreatePerspective("Fresh");
 				frame = host.Start();
 				IView keep = frame.OpenView(TextViewFactory.FactoryGuid, "keep");
@@ -107,7 +107,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IPerspectiveManager mgr = frame.PerspectiveMgr;
 				IPerspective debug = mgr.CreatePerspective("Debug");
 				mgr.CreatePerspective("Edit");
@@ -162,16 +162,16 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
-				IViewStartupConfiguration cfg = frame.LoadViewStartupConfiguration(null);
+				IFrame18 frame = host.Start();
+				IViewStartupConfiguration cfg = frame.Configuration.LoadViewStartupConfiguration(null);
 				cfg.OpenViewInNextSession(TextViewFactory.FactoryGuid, "test");
-				frame.SaveViewStartupConfiguration(null, cfg);
+				frame.Configuration.SaveViewStartupConfiguration(null, cfg);
 				Assert.Empty(TextViews(frame));
-				Assert.True(frame.LoadViewStartupConfiguration(null).WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "test"));
+				Assert.True(frame.Configuration.LoadViewStartupConfiguration(null).WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "test"));
 
 				frame = host.Start();
 				Assert.Single(TextViews(frame));
-				Assert.False(frame.LoadViewStartupConfiguration(null).WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "test"));
+				Assert.False(frame.Configuration.LoadViewStartupConfiguration(null).WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "test"));
 			}
 		}
 
@@ -187,25 +187,25 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
-				Assert.Throws<ArgumentNullException>(() => frame.SaveViewStartupConfiguration(null, null));
-				Assert.Throws<ArgumentException>(() => frame.SaveViewStartupConfiguration(null, new ForeignConfiguration()));
+				IFrame18 frame = host.Start();
+				Assert.Throws<ArgumentNullException>(() => frame.Configuration.SaveViewStartupConfiguration(null, null));
+				Assert.Throws<ArgumentException>(() => frame.Configuration.SaveViewStartupConfiguration(null, new ForeignConfiguration()));
 
 				// A duplicate is one entry: one revert removes it. Requests are per originator and per profile.
-				IViewStartupConfiguration cfg = frame.LoadViewStartupConfiguration(null);
+				IViewStartupConfiguration cfg = frame.Configuration.LoadViewStartupConfiguration(null);
 				cfg.OpenViewInNextSession(TextViewFactory.FactoryGuid, "a");
 				cfg.OpenViewInNextSession(TextViewFactory.FactoryGuid, "a");
 				cfg.OpenViewInNextSession(TextViewFactory.FactoryGuid, "b");
 				cfg.RevertOpenViewInNextSession(TextViewFactory.FactoryGuid, "a");
 				Assert.False(cfg.WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "a"));
 				Assert.True(cfg.WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
-				frame.SaveViewStartupConfiguration("Other", cfg);
-				Assert.True(frame.LoadViewStartupConfiguration("Other").WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
-				Assert.False(frame.LoadViewStartupConfiguration(null).WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
+				frame.Configuration.SaveViewStartupConfiguration("Other", cfg);
+				Assert.True(frame.Configuration.LoadViewStartupConfiguration("Other").WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
+				Assert.False(frame.Configuration.LoadViewStartupConfiguration(null).WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
 
 				// Data that cannot be read gives an empty configuration.
 				OptionsHelper.SaveViewStartupConfiguration("Other", Encoding.UTF8.GetBytes("<broken"));
-				Assert.False(frame.LoadViewStartupConfiguration("Other").WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
+				Assert.False(frame.Configuration.LoadViewStartupConfiguration("Other").WillOpenViewInNextSession(TextViewFactory.FactoryGuid, "b"));
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IOptionKey key = APEnvironment.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("SplitterTest");
 				Guid persistence = Guid.NewGuid();
 				frame.MovableSplitterStorage.StoreSplitterParameters(new RatioSplitView { MovableSplitterPosition = MovableSplitterPosition.Panel2Minimized, RestoredSplitterRatio = 0.3 }, key, persistence);
@@ -245,7 +245,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IMovableSplitterStorage storage = frame.MovableSplitterStorage;
 				IOptionKey key = APEnvironment.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("SplitterTest");
 				Assert.Throws<ArgumentNullException>(() => storage.StoreSplitterParameters(null, key, Guid.Empty));

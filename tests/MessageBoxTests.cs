@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Views;
 using Xunit;
 
 namespace PELTELOR.ElreVia.Frame.Tests
@@ -15,7 +16,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				var messages = (MessageService)host.Start().MessageService;
+				var messages = (IMessageService2)((IFrame2)host.Start()).MessageService;
 				bool[] selection = null;
 				PromptResult result = PromptResult.Cancel;
 				DialogDriver.WhileShown<ExtMessageBox>(
@@ -40,7 +41,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				var messages = (MessageService)host.Start().MessageService;
+				var messages = (IMessageService2)((IFrame2)host.Start()).MessageService;
 				bool[] selection;
 				Assert.Throws<ArgumentNullException>(() => messages.Prompt("?", null, PromptChoice.YesNo, PromptResult.Yes, null, null, out selection));
 				Assert.Throws<InvalidOperationException>(() => messages.Prompt("?", new object[] { "A" }, PromptChoice.YesNoCancel, PromptResult.Yes, null, null, out selection));
@@ -54,7 +55,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				IMessageService messages = host.Start().MessageService;
+				IMessageService messages = ((IFrame2)host.Start()).MessageService;
 				PromptResult result = PromptResult.Yes;
 				DialogDriver.WhileShown<MessageBoxWithDetails>(
 					() => result = messages.Prompt("Save the changes?", PromptChoice.YesNo, PromptResult.No),
@@ -107,7 +108,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				var messages = (MessageService)host.Start().MessageService;
+				var messages = (IMessageService2)((IFrame2)host.Start()).MessageService;
 				int nChoice = -2;
 				DialogDriver.WhileShown<MultipleChoiceMessageBox>(
 					() => nChoice = messages.MultipleChoicePrompt("How should the object be inserted?", new[] { "A", "B", "C" }, 1, true, null, null),
@@ -133,7 +134,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				var messages = (MessageService)host.Start().MessageService;
+				var messages = (IMessageService2)((IFrame2)host.Start()).MessageService;
 				Assert.Throws<ArgumentException>(() => messages.MultipleChoicePrompt("?", new[] { "A" }, 0, true, null, null));
 				Assert.Throws<ArgumentException>(() => messages.MultipleChoicePrompt("?", new[] { "1", "2", "3", "4", "5", "6", "7" }, 0, true, null, null));
 				Assert.Throws<ArgumentNullException>(() => messages.MultipleChoicePrompt("?", null, 0, true, null, null));

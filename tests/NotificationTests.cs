@@ -66,8 +66,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Assert.Same(Flag("BITMAP_FLAG"), indicator.Image);
 
 				// Clicking the flag opens the view of this factory (a WPF view: not opened under Mono).
-				Assert.Contains(NOTIFICATION_VIEW_FACTORY, frame.ViewFactoryManager.ViewFactories);
-				Assert.IsType<NotificationViewFactory>(frame.ViewFactoryManager.GetViewFactory(NOTIFICATION_VIEW_FACTORY));
+				Assert.Contains(NOTIFICATION_VIEW_FACTORY, host.Engine.Frame.ViewFactoryManager.ViewFactories);
+				Assert.IsType<NotificationViewFactory>(host.Engine.Frame.ViewFactoryManager.GetViewFactory(NOTIFICATION_VIEW_FACTORY));
 			}
 		}
 

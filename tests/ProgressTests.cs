@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
 using Xunit;
 
 namespace PELTELOR.ElreVia.Frame.Tests
@@ -111,20 +112,20 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				StatusStrip strip = (StatusStrip)frame.Controls["_progressStatusStrip"];
 				Assert.False(strip.Visible);
 
-				IProgressCallback callback = frame.StartLengthyOperation();
+				IProgressCallback callback = host.Engine.Frame.StartLengthyOperation();
 				callback.NextTask("Loading", 4, "files");
 				callback.TaskProgress("a.txt");
 				Assert.True(strip.Visible);
 				Assert.Equal("Loading: a.txt (1 / 4 files)", strip.Items[0].Text);
 				Assert.Equal(1, ((ToolStripProgressBar)strip.Items[1]).Value);
 				Assert.False(strip.Items[2].Visible);	// not abortable
-				Assert.True(frame.LengthyOperationIsActive);
+				Assert.True(host.Engine.Frame.LengthyOperationIsActive);
 				Assert.True(host.Engine.LengthyOperationIsActive);
 
 				// A menu click runs no command meanwhile.
 				ToolStripMenuItem fullScreen = MenuItems(frame.MainMenuStrip.Items).Single(i => (i.Tag as CommandMenuItem)?.CommandGuid == FULL_SCREEN_COMMAND);
 				fullScreen.PerformClick();
-				Assert.False(frame.FullScreen);
+				Assert.False(host.Engine.Frame.FullScreen);
 
 				// The menu is not refreshed meanwhile: the flag does not show the news that have arrived.
 				ToolStripMenuItem flag = MenuItems(frame.MainMenuStrip.Items).Single(i => i.Alignment == ToolStripItemAlignment.Right && i.Margin.Right == 8);
@@ -136,11 +137,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				callback.Finish();
 				NotificationTests.PumpUntil(frame, () => flag.Text == "3");
 				Assert.False(strip.Visible);
-				Assert.False(frame.LengthyOperationIsActive);
+				Assert.False(host.Engine.Frame.LengthyOperationIsActive);
 				Assert.False(host.Engine.LengthyOperationIsActive);
 				fullScreen.PerformClick();
-				Assert.True(frame.FullScreen);
-				frame.FullScreen = false;
+				Assert.True(host.Engine.Frame.FullScreen);
+				host.Engine.Frame.FullScreen = false;
 			}
 		}
 
@@ -153,21 +154,21 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				StatusStrip strip = (StatusStrip)frame.Controls["_progressStatusStrip"];
 
 				// Plain: the nested callback shows nothing, and the operation lasts until both finish.
-				IProgressCallback outer = frame.StartLengthyOperation();
-				IProgressCallback inner = frame.StartLengthyOperation();
+				IProgressCallback outer = host.Engine.Frame.StartLengthyOperation();
+				IProgressCallback inner = host.Engine.Frame.StartLengthyOperation();
 				Assert.IsType<DummyProgressCallback>(inner);
 				inner.NextTask("Inner", 2, null);
 				Assert.False(strip.Visible);
 				outer.Finish();
-				Assert.True(frame.LengthyOperationIsActive);
+				Assert.True(host.Engine.Frame.LengthyOperationIsActive);
 				inner.Finish();
 				inner.Finish();
-				Assert.False(frame.LengthyOperationIsActive);
+				Assert.False(host.Engine.Frame.LengthyOperationIsActive);
 
 				// Boxing: the nested tasks show in the strip, and an abort reaches the nested callback.
-				IProgressCallback box = frame.StartBoxingLengthyOperation();
+				IProgressCallback box = ((IFrame18)host.Engine.Frame).StartBoxingLengthyOperation();
 				box.Abortable = true;
-				inner = frame.StartLengthyOperation();
+				inner = host.Engine.Frame.StartLengthyOperation();
 				inner.NextTask("Inner", 2, null);
 				inner.TaskProgress("x", 2);
 				Assert.Equal("Inner: x (2 / 2)", strip.Items[0].Text);
@@ -178,8 +179,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				inner.Finish();
 				box.Finish();
 				Assert.False(strip.Visible);
-				Assert.False(frame.LengthyOperationIsActive);
-				IProgressCallback next = frame.StartLengthyOperation();
+				Assert.False(host.Engine.Frame.LengthyOperationIsActive);
+				IProgressCallback next = host.Engine.Frame.StartLengthyOperation();
 				Assert.IsType<StatusBarProgressCallback>(next);
 				next.Finish();
 			}

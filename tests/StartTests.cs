@@ -120,10 +120,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			{
 				MainForm frame = host.Start();
 				Item(frame, "View", "Full Screen").PerformClick();
-				Assert.True(frame.FullScreen);
+				Assert.True(host.Engine.Frame.FullScreen);
 				Assert.True(Item(frame, "View", "Full Screen").Checked);
 				Item(frame, "View", "Full Screen").PerformClick();
-				Assert.False(frame.FullScreen);
+				Assert.False(host.Engine.Frame.FullScreen);
 				Assert.False(Item(frame, "View", "Full Screen").Checked);
 
 				using (var answer = new ModalAnswer(DialogResult.Cancel))
@@ -171,10 +171,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				ToolStripButton button = (ToolStripButton)Button(frame, FULLSCREEN);
 				Assert.EndsWith(" (F11)", button.ToolTipText);
 				button.PerformClick();
-				Assert.True(frame.FullScreen);
+				Assert.True(host.Engine.Frame.FullScreen);
 				Idle();
 				Assert.True(button.Checked);
-				frame.FullScreen = false;
+				host.Engine.Frame.FullScreen = false;
 				Idle();
 				Assert.False(button.Checked);
 			}
@@ -188,14 +188,14 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			{
 				MainForm frame = host.Start();
 				Assert.Equal("ElreVia", frame.Text.Trim());
-				TestProject project = new TestProject(Path.Combine(host.Root, "a.project"));
+				Project project = host.Engine.Projects.OpenProject(ReadOnlyFile(host));
 				host.Engine.Projects.PrimaryProject = project;
-				Assert.Equal("a.project - ElreVia", frame.Text.Trim());
-				project.SetDirty(true);
-				Assert.Equal("a.project* - ElreVia", frame.Text.Trim());
-				project.SetDirty(false);
-				project.Mode = ProjectWriteProtectionMode.ReadOnlyModeActive;
 				Assert.Equal("a.project [Read-only] - ElreVia", frame.Text.Trim());
+				project.MakeWriteable(ProjectWriteProtectionMode.ReadOnlyAttributeActive);
+				Assert.Equal("a.project - ElreVia", frame.Text.Trim());
+				project.Dirty = true;
+				Assert.Equal("a.project* - ElreVia", frame.Text.Trim());
+				project.Dirty = false;
 				host.Engine.OEMCustomization.SetValue("Frame", "Caption", "Plant");
 				host.Engine.Projects.PrimaryProject = null;
 				Assert.Equal("Plant", frame.Text);
@@ -213,7 +213,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Idle();
 				Assert.False(indicator.Visible);
 
-				TestProject project = new TestProject(Path.Combine(host.Root, "a.project")) { Mode = ProjectWriteProtectionMode.ReadOnlyModeActive };
+				Project project = host.Engine.Projects.OpenProject(ReadOnlyFile(host));
 				host.Engine.Projects.PrimaryProject = project;
 				Idle();
 				Assert.True(indicator.Visible);
@@ -223,18 +223,22 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Application.DoEvents();
 				string[] fixes = indicator.DropDownItems.Cast<ToolStripItem>().Where(i => i.Available).Select(i => i.Text).ToArray();
 				indicator.HideDropDown();
-				Assert.Equal(new[] { Strings.ProjectReadOnly_SaveAsDifferentFile, Strings.ProjectReadOnly_LeaveReadOnlyMode }, fixes);
+				Assert.Equal(new[] { Strings.ProjectReadOnly_SaveAsDifferentFile, Strings.ProjectReadOnly_RemoveReadOnlyAttribute }, fixes);
 
-				project.MakeWriteableFails = new UnauthorizedAccessException("Access denied.");
-				indicator.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == Strings.ProjectReadOnly_LeaveReadOnlyMode).PerformClick();
-				Idle();
-				Assert.True(indicator.Visible);
-				Assert.Equal(new[] { "Error: Access denied." }, host.Engine.MessageService.Log);
-
-				project.MakeWriteableFails = null;
-				indicator.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == Strings.ProjectReadOnly_LeaveReadOnlyMode).PerformClick();
+				ToolStripItem remove = indicator.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == Strings.ProjectReadOnly_RemoveReadOnlyAttribute);
+				remove.PerformClick();
 				Idle();
 				Assert.False(indicator.Visible);
+				Assert.False(new FileInfo(project.Path).IsReadOnly);
+				Assert.Empty(host.Engine.MessageService.Log);
+
+				// A project file that is gone cannot be made writeable: the failure is reported.
+				File.SetAttributes(project.Path, FileAttributes.ReadOnly);
+				Idle();
+				Assert.True(indicator.Visible);
+				File.Delete(project.Path);
+				remove.PerformClick();
+				Assert.StartsWith("Error: ", Assert.Single(host.Engine.MessageService.Log));
 				host.Engine.Projects.PrimaryProject = null;
 			}
 		}
@@ -253,24 +257,24 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Assert.Equal(frame.ClientRectangle.Bottom, statusBar.Bottom);
 				Assert.False(progress.Visible);
 
-				IProgressCallback outer = frame.StartLengthyOperation();
+				IProgressCallback outer = host.Engine.Frame.StartLengthyOperation();
 				outer.NextTask("Loading", 4, "files");
 				outer.TaskProgress("a.txt");
 				Assert.True(progress.Visible);
 				Assert.Equal("Loading: a.txt (1 / 4 files)", progress.Items[0].Text);
-				IProgressCallback inner = frame.StartLengthyOperation();
+				IProgressCallback inner = host.Engine.Frame.StartLengthyOperation();
 				Assert.IsType<DummyProgressCallback>(inner);
 
 				// Menu clicks and the toolbar refresh wait until the operation ends.
 				Item(frame, "View", "Full Screen").PerformClick();
-				Assert.False(frame.FullScreen);
-				frame.FullScreen = true;
+				Assert.False(host.Engine.Frame.FullScreen);
+				host.Engine.Frame.FullScreen = true;
 				Idle();
 				Assert.False(((ToolStripButton)Button(frame, FULLSCREEN)).Checked);
 				outer.Finish();
-				Assert.True(frame.LengthyOperationIsActive);
+				Assert.True(host.Engine.Frame.LengthyOperationIsActive);
 				inner.Finish();
-				Assert.False(frame.LengthyOperationIsActive);
+				Assert.False(host.Engine.Frame.LengthyOperationIsActive);
 				Assert.False(progress.Visible);
 				Idle();
 				Assert.True(((ToolStripButton)Button(frame, FULLSCREEN)).Checked);
@@ -306,9 +310,9 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			using (var host = new FrameHost())
 			{
 				MainForm frame = host.Start();
-				TestProject project = new TestProject(Path.Combine(host.Root, "a.project"));
+				Project project = host.Engine.Projects.OpenProject(Path.Combine(host.Root, "a.project"));
 				host.Engine.Projects.PrimaryProject = project;
-				project.SetDirty(true);
+				project.Dirty = true;
 
 				host.Engine.OEMCustomization.SetValue("Frame", "CheckUnsavedChangesOnClose", false);
 				frame.Close();
@@ -321,14 +325,14 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Application.DoEvents();
 				Assert.Single(answer.Seen);
 				Assert.True(frame.Visible);
-				Assert.Equal(0, project.Closed);
+				Assert.Same(project, host.Engine.Projects.PrimaryProject);
 				Assert.Equal(new[] { "Prompt: " + host.Engine.ResourceManager.GetString(typeof(Strings), "ProjectUnsavedChanges") }, host.Engine.MessageService.Log);
 
 				answer.Result = DialogResult.No;
 				frame.Close();
 				Application.DoEvents();
 				Assert.False(frame.Visible);
-				Assert.Equal(1, project.Closed);
+				Assert.Null(host.Engine.Projects.PrimaryProject);
 			}
 		}
 
@@ -389,6 +393,15 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				i is PopupMenuItem p ? p.Text + "(" + Describe(p.Items) + ")" : i is CommandMenuItem c ? c.CommandGuid.ToString() : i.GetType().Name));
 		}
 
+		/// <summary>An empty project file a.project in the test's folder, with the read-only attribute.</summary>
+		static string ReadOnlyFile(FrameHost host)
+		{
+			string stPath = Path.Combine(host.Root, "a.project");
+			File.WriteAllText(stPath, string.Empty);
+			File.SetAttributes(stPath, FileAttributes.ReadOnly);
+			return stPath;
+		}
+
 		/// <summary>Waits past the 250 ms throttle of the menu and toolbar updates and lets Application.Idle run.</summary>
 		static void Idle()
 		{
@@ -424,44 +437,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			public List<string> Seen { get; } = new List<string>();
 
 			public void Dispose() { _timer.Dispose(); }
-		}
-
-		/// <summary>A primary project as the host's project manager hands it out.</summary>
-		sealed class TestProject : IProject6
-		{
-			ProjectWriteProtectionMode _mode;
-
-			public TestProject(string stPath) { Path = stPath; }
-
-			public int Handle => 1;
-			public string Path { get; }
-			public bool Dirty { get; private set; }
-			public Guid ActiveApplication => Guid.Empty;
-			public ISVNode[] SelectedSVNodes => new ISVNode[0];
-			public ProjectWriteProtectionMode Mode
-			{
-				get { return _mode; }
-				set { _mode = value; WriteProtectionModeChanged?.Invoke(this); }
-			}
-			public Exception MakeWriteableFails { get; set; }
-			public int Closed { get; private set; }
-
-			public void SetDirty(bool bDirty) { Dirty = bDirty; DirtyChanged?.Invoke(this); }
-			public void Close() { Closed++; }
-			public bool HasAttribute(ProjectAttributes attribute) { return false; }
-			public ProjectWriteProtectionMode GetWriteProtectionMode() { return Mode; }
-			public bool IsConcurrentlyUsed(out string stUser, out string stComputer, out int nPID) { stUser = stComputer = null; nPID = 0; return false; }
-
-			public void MakeWriteable(ProjectWriteProtectionMode mode)
-			{
-				if (MakeWriteableFails != null)
-					throw MakeWriteableFails;
-				Mode &= ~mode;
-			}
-
-			public event ProjectChangedEventHandler DirtyChanged;
-			public event ProjectChangedEventHandler PathChanged;
-			public event ProjectChangedEventHandler WriteProtectionModeChanged;
 		}
 	}
 }

@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView view = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				Assert.Same(view, frame.OpenView(TextViewFactory.FactoryGuid, null));
 				Assert.Equal(DockSituation.Standard, ((IViewInfo2)frame.GetViewInfo(view)).DockSituation);
@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				int nOpened = 0;
@@ -95,7 +95,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				IEditorView editor = frame.OpenEditorView(a, TextEditorViewFactory.FactoryGuid, null);
@@ -120,7 +120,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				IEditorView a = frame.OpenEditorView(Object(project, "A"), TextEditorViewFactory.FactoryGuid, null);
 				IEditorView b = frame.OpenEditorView(Object(project, "B"), TextEditorViewFactory.FactoryGuid, null);
@@ -144,7 +144,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				frame.ActiveView = text;
 				Assert.True(host.Engine.CommandManager.GetCommandEnabled(FLOAT));
@@ -160,7 +160,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				frame.ActiveView = text;
 				frame.Float();
@@ -177,7 +177,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				frame.ActiveView = text;
 				host.Engine.CommandManager.ExecuteToggleCommand(AUTOHIDE, false);
@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B", "C");
 				frame.ActiveView = editors[0];
 				Assert.True(host.Engine.CommandManager.IsCommandVisible(WINDOW2, false));
@@ -215,7 +215,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				frame.ActiveView = text;
 				frame.Float();
@@ -232,12 +232,12 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B");
 				Assert.False(host.Engine.CommandManager.IsCommandVisible(CLOSEEDITOR, false));
-				frame.InShowControlContextMenu = true;
+				host.Frame.InShowControlContextMenu = true;
 				Assert.True(host.Engine.CommandManager.IsCommandVisible(CLOSEEDITOR, true));
-				frame.InShowControlContextMenu = false;
+				host.Frame.InShowControlContextMenu = false;
 				host.Engine.CommandManager.ExecuteStandardCommand(CLOSEEDITOR, true);
 				Assert.Equal(new IView[] { editors[0] }, frame.GetViews());
 			}
@@ -249,7 +249,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				OpenEditors(host, frame, "A", "B", "C");
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				host.Engine.CommandManager.ExecuteStandardCommand(CLOSEALL, false);
@@ -265,7 +265,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B", "C");
 				frame.ActiveView = editors[1];
 				Assert.True(host.Engine.CommandManager.GetCommandEnabled(CLOSEALLBUTTHIS));
@@ -281,10 +281,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub device = Object(project, "Device");
-				MetaObjectStub app2 = project.AddObject("App2", new ApplicationObject(), device.ObjectGuid);
+				MetaObjectStub app2 = project.AddObject("App2", new AppObject(), device.ObjectGuid);
 				MetaObjectStub d = project.AddObject("D", new TextObject(), app2.ObjectGuid);
 				project.ActiveApplication = Object(project, "Application").ObjectGuid;
 				IEditorView a = frame.OpenEditorView(Object(project, "A"), TextEditorViewFactory.FactoryGuid, null);
@@ -303,7 +303,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B", "C");
 				Assert.Same(editors[2], frame.ActiveView);
 				host.Engine.CommandManager.ExecuteStandardCommand(NEXTEDITOR, false);
@@ -320,7 +320,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView editor = OpenEditors(host, frame, "A")[0];
 				Assert.True(editor.Panes[0].ContainsFocus);
 				host.Engine.CommandManager.ExecuteStandardCommand(NEXTPANE, false);
@@ -338,7 +338,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView a = OpenEditors(host, frame, "A")[0];
 				Assert.False(host.Engine.CommandManager.GetCommandEnabled(NEWHORZGROUP));
 				IEditorView b = OpenEditors(host, frame, "B")[0];
@@ -356,7 +356,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B", "C");
 				WhenShown<WindowsDialog>(dialog =>
 				{
@@ -378,7 +378,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Assert.Equal(Guid.Empty, frame.ViewFactoryManager.GetDefaultEditorViewFactory(typeof(TextObject), null));
 				Project project = OpenProject(host);
 				frame.OpenEditorView(Object(project, "A"), Guid.Empty, null);
@@ -405,7 +405,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub twice = project.AddObject("Twice", new TwiceEditableObject());
 				// Another plug-in's editor, known to this frame's factory registry only (the component manager is shared by all tests).
@@ -431,14 +431,14 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B");
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				frame.ActiveView = editors[1];
 				using (ActiveViewSwitcherForm switcher = new ActiveViewSwitcherForm())
 				{
-					switcher.Initialize(ViewHistory(frame));
-					switcher.Show(frame);
+					switcher.Initialize(ViewHistory(host.Frame));
+					switcher.Show(frame.Form);
 					// Without a window manager, X gives the keyboard to the window under the pointer.
 					Cursor.Position = switcher.PointToScreen(new Point(10, 10));
 					Assert.True(Pump(() => switcher.ContainsFocus));
@@ -457,7 +457,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				frame.DisplayContextMenu(Guid.Empty, null, null, text.Control, new Point(10, 10));
 				Assert.True(Pump(() => frame.IsContextMenuOpen));
@@ -474,7 +474,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B");
 				ClickTab(editors[0], MouseButtons.Right);
 				Assert.True(Pump(() => frame.IsContextMenuOpen));
@@ -493,7 +493,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "C", "A", "B");
 				ClickOverflowButton(editors[0]);
 				Assert.True(Pump(() => frame.IsContextMenuOpen));
@@ -511,14 +511,14 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B");
 				Control strip = DockContainer(editors[0]);
 				Rectangle tab = TabBounds(editors[0]);
 				Point x = new Point(tab.Right - 8, tab.Top + tab.Height / 2);
 				Message down = MouseMessage(0x0201, strip, x), up = MouseMessage(0x0202, strip, x);
-				Assert.True(frame.PreFilterMessage(ref down));
-				Assert.True(frame.PreFilterMessage(ref up));
+				Assert.True(host.Frame.PreFilterMessage(ref down));
+				Assert.True(host.Frame.PreFilterMessage(ref up));
 				Assert.True(Pump(() => !editors[0].Control.Visible));
 				Assert.Equal(new IView[] { editors[1] }, frame.GetViews());
 			}
@@ -530,7 +530,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				Assert.Equal(Rectangle.Empty, frame.GetFloatingRectangle(text, false));
 				frame.ActiveView = text;
@@ -552,7 +552,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				Control dockControl = text.Control.Parent;
 				frame.FlashView(text);
@@ -568,7 +568,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				Assert.NotNull(frame.GetIconForObject(Object(project, "A"), false));
 				Assert.NotNull(frame.GetComplexIconForObject(Object(project, "A"), false));
@@ -584,7 +584,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				IEditorView editor = frame.OpenEditorView(a, TextEditorViewFactory.FactoryGuid, null);
@@ -605,7 +605,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				IEditorView editor = frame.OpenEditorView(a, TextEditorViewFactory.FactoryGuid, null);
@@ -629,7 +629,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				List<OpenViewReason> reasons = new List<OpenViewReason>();
 				frame.ViewOpened += (s, e) => reasons.Add(((OpenViewEventArgs)e).Reason);
 				frame.SetOpenViewReason(OpenViewReason.SessionRestore);
@@ -653,7 +653,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				ViewCancelEventHandler cancel = (s, e) => e.Cancel = true;
 				frame.ViewOpening += cancel;
@@ -677,7 +677,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			using (var host = new FrameHost())
 			{
 				host.Engine.OEMCustomization.SetValue("Frame", "MaxNumberOfOpenedEditorViews", 2);
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				host.Engine.OEMCustomization.SetValue("Frame", "MaxNumberOfOpenedEditorViews", 2);
 				IEditorView[] editors = OpenEditors(host, frame, "A", "B");
 				Project project = (Project)host.Engine.Projects.PrimaryProject;
@@ -693,13 +693,13 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
-				MetaObjectStub plain = project.AddObject("Plain", new ApplicationObject());
+				MetaObjectStub plain = project.AddObject("Plain", new AppObject());
 				Assert.Null(frame.OpenEditorView(plain, Guid.Empty, null));
 				Assert.Null(frame.OpenEditorView(Object(project, "A"), Guid.NewGuid(), null));
 				Assert.Empty(frame.GetViews());
-				Assert.Equal(Guid.Empty, frame.ViewFactoryManager.GetDefaultEditorViewFactory(typeof(ApplicationObject), null));
+				Assert.Equal(Guid.Empty, frame.ViewFactoryManager.GetDefaultEditorViewFactory(typeof(AppObject), null));
 			}
 		}
 
@@ -709,7 +709,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				Project project = OpenProject(host);
 				MetaObjectStub a = Object(project, "A");
 				bool bStayedOpen = false;
@@ -735,7 +735,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			using (var host = new FrameHost())
 			{
-				MainForm frame = host.Start();
+				IFrame18 frame = host.Start();
 				IView text = frame.OpenView(TextViewFactory.FactoryGuid, null);
 				IView second = frame.OpenView(TextViewFactory.FactoryGuid, "second");
 				frame.ActiveView = second;
@@ -755,7 +755,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		{
 			Project project = host.Engine.Projects.OpenProject(Path.Combine(host.Root, "Demo.project"));
 			MetaObjectStub device = project.AddObject("Device", new TextObject());
-			MetaObjectStub application = project.AddObject("Application", new ApplicationObject(), device.ObjectGuid);
+			MetaObjectStub application = project.AddObject("Application", new AppObject(), device.ObjectGuid);
 			foreach (string stName in new[] { "A", "B", "C" })
 				project.AddObject(stName, new TextObject("PROGRAM " + stName, "// " + stName), application.ObjectGuid);
 			host.Engine.Projects.PrimaryProject = project;
@@ -764,7 +764,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		static MetaObjectStub Object(Project project, string stName) { return project.Objects.First(o => o.Name == stName); }
 
-		static IEditorView[] OpenEditors(FrameHost host, MainForm frame, params string[] names)
+		static IEditorView[] OpenEditors(FrameHost host, IFrame frame, params string[] names)
 		{
 			Project project = (Project)host.Engine.Projects.PrimaryProject ?? OpenProject(host);
 			return names.Select(n => frame.OpenEditorView(Object(project, n), TextEditorViewFactory.FactoryGuid, null)).ToArray();
@@ -867,12 +867,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		}
 
 		#endregion
-	}
-
-	/// <summary>An application object of the project (J22).</summary>
-	public class ApplicationObject : PELTELOR.ElreVia.ApplicationObject.IApplicationObject, PELTELOR.ElreVia.Core.Objects.IObject
-	{
-		public bool CanRename => true;
 	}
 
 	/// <summary>A kind of text object that a second editor (another plug-in's) also edits (J35).</summary>

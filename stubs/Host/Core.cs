@@ -70,6 +70,12 @@ namespace PELTELOR.ElreVia.Core
 		PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult);
 	}
 
+	public interface IMessageService2 : IMessageService
+	{
+		PromptResult Prompt(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, EventHandler detailsClickHandler, EventArgs detailsClickArgs, out bool[] selection);
+		int MultipleChoicePrompt(string stMessage, string[] options, int nInitialSelection, bool bCancellable, EventHandler detailsClickHandler, EventArgs detailsClickArgs);
+	}
+
 	public interface IMessageServiceWithKeys : IMessageService
 	{
 		void Error(string stMessage, string stMessageKey);

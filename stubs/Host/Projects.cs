@@ -1,7 +1,8 @@
 // Stand-in for what the host and other ElreVia plug-ins hand the frame so that it has views and editors to manage:
 // the project manager and the object manager with projects that hold objects (meta object stubs, project structure,
-// full names, rename), one plain view factory (a text view) and one plain editor view factory (a text editor of a
-// TextObject, with a declaration and an implementation pane). Nothing is open unless a caller opens it:
+// full names, rename) and are write-protected while their file is read-only, an application object kind, one plain
+// view factory (a text view) and one plain editor view factory (a text editor of a TextObject, with a declaration and
+// an implementation pane). Nothing is open unless a caller opens it:
 //	Project project = engine.Projects.OpenProject(path);
 //	MetaObjectStub pou = project.AddObject("POU", new TextObject("decl", "impl"), parentGuid);
 //	engine.Projects.PrimaryProject = project;
@@ -9,8 +10,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -65,8 +68,12 @@ namespace PELTELOR.ElreVia.Host
 		}
 	}
 
-	/// <summary>A project: its objects in a tree, a dirty flag, the active application and the navigator selection.</summary>
-	public class Project : IProject
+	/// <summary>
+	/// A project: its objects in a tree, a dirty flag, the active application and the navigator selection. It is
+	/// write-protected while its file has the read-only attribute (read from the attributes, not by trying to write:
+	/// root may write a read-only file).
+	/// </summary>
+	public class Project : IProject6
 	{
 		readonly ProjectManager _manager;
 		readonly List<MetaObjectStub> _objects = new List<MetaObjectStub>();
@@ -115,10 +122,32 @@ namespace PELTELOR.ElreVia.Host
 		/// <summary>Closes the project: ProjectClosing is raised and it stops being the primary project.</summary>
 		public void Close() { _manager.Remove(this); }
 
-		public bool HasAttribute(ProjectAttributes attribute) { return false; }
+		public bool HasAttribute(ProjectAttributes attribute) { return attribute == ProjectAttributes.ReadOnly && GetWriteProtectionMode() != ProjectWriteProtectionMode.None; }
+
+		public ProjectWriteProtectionMode GetWriteProtectionMode()
+		{
+			return File.Exists(Path) && (File.GetAttributes(Path) & FileAttributes.ReadOnly) != 0 ? ProjectWriteProtectionMode.ReadOnlyAttributeActive : ProjectWriteProtectionMode.None;
+		}
+
+		public bool IsConcurrentlyUsed(out string stUser, out string stComputer, out int nPID)
+		{
+			stUser = stComputer = null;
+			nPID = 0;
+			return false;
+		}
+
+		/// <summary>Clears the file's read-only attribute when asked to; a missing file throws.</summary>
+		public void MakeWriteable(ProjectWriteProtectionMode mode)
+		{
+			if ((mode & ProjectWriteProtectionMode.ReadOnlyAttributeActive) == 0)
+				return;
+			File.SetAttributes(Path, File.GetAttributes(Path) & ~FileAttributes.ReadOnly);
+			WriteProtectionModeChanged?.Invoke(this);
+		}
 
 		public event ProjectChangedEventHandler DirtyChanged;
 		public event ProjectChangedEventHandler PathChanged;
+		public event ProjectChangedEventHandler WriteProtectionModeChanged;
 
 		internal MetaObjectStub Find(Guid objectGuid) { return _objects.FirstOrDefault(o => o.ObjectGuid == objectGuid); }
 
@@ -162,6 +191,12 @@ namespace PELTELOR.ElreVia.Host
 		internal MetaObjectStub Stub { get; }
 		public IObject Object { get; }
 		public bool IsToModify { get; }
+	}
+
+	/// <summary>The object kind of an application; a project's ActiveApplication is one of them.</summary>
+	public class AppObject : IApplicationObject, IObject
+	{
+		public bool CanRename => true;
 	}
 
 	/// <summary>The object kind of the text editor: a declaration and an implementation text.</summary>

@@ -21,23 +21,62 @@ namespace PELTELOR.ElreVia.Core.Views
 	{
 		IView ActiveView { get; set; }
 		IEditorView EditorViewInFront { get; }
+		IView ViewInFront { get; }
 		IViewFactoryManager ViewFactoryManager { get; }
 		bool FullScreen { get; set; }
+		Form Form { get; }
 		IView OpenView(Guid factoryGuid, string stInstanceData);
+		IView OpenView(Guid factoryGuid, string stInstanceData, bool expandTemporarily);
 		IEditorView OpenEditorView(IMetaObjectStub metaObject, Guid factoryGuid, string stInstanceData);
 		void CloseView(IView view);
 		IView[] GetViews();
+		IView[] GetViews(Guid factoryGuid);
+		IEditorView[] GetEditorViews(IMetaObjectStub metaObject);
+		IEditorView[] GetEditorViews(int nProjectHandle, Guid objectGuid);
+		IEditorView[] GetEditorViews();
+		void UpdateCaption(IView view);
+		void NextEditorView();
+		void PreviousEditorView();
+		void NextPane();
+		void PreviousPane();
+		bool CanNewHorizontalTabGroup { get; }
+		bool CanNewVerticalTabGroup { get; }
+		bool CanFloat { get; }
+		bool CanDock { get; }
+		bool CanAutoHide { get; }
+		bool IsAutoHidden { get; }
+		void NewHorizontalTabGroup();
+		void NewVerticalTabGroup();
+		void Float();
+		void Dock();
+		void AutoHide();
 		Icon GetIconForObject(IMetaObjectStub mos, bool bLargeIcon);
+		IProgressCallback StartLengthyOperation();
 		bool LengthyOperationIsActive { get; }
+		void DisplayContextMenu(Guid defaultCommandGuid, Guid[] additionalCommandGuids, ContextMenuFilterCallback filterCallback, Control control, Point clientPos);
 	}
 
-	public interface IFrame2 : IFrame { }
-	public interface IFrame3 : IFrame2 { }
+	public interface IFrame2 : IFrame
+	{
+		IMessageService MessageService { get; }
+	}
+
+	public interface IFrame3 : IFrame2
+	{
+		Image GetComplexIconForObject(IMetaObjectStub mos, bool bLargeIcon);
+		Icon GetCommonIcon(string stIconName);
+	}
+
 	public interface IFrame4 : IFrame3 { }
 
 	public interface IFrame5 : IFrame4
 	{
 		IViewInfo GetViewInfo(IView view);
+		bool IsVisible(IView viewOrEditorView);
+		ViewVisibility GetVisibility(IView viewOrEditorView);
+		void SetOpenViewReason(OpenViewReason reason);
+		void ResetOpenViewReason();
+		Guid SelectEditorViewFactory(IMetaObjectStub mos);
 	}
 
 	public interface IFrame6 : IFrame5 { }
@@ -45,6 +84,17 @@ namespace PELTELOR.ElreVia.Core.Views
 	public interface IFrame7 : IFrame6
 	{
 		void ResetWindowLayout();
+		IFrameConfiguration Configuration { get; }
+		void FlashView(IView view);
+		void RaiseActiveViewChanged();
+		event ViewCancelEventHandler ViewOpening;
+		event ViewEventHandler ViewOpened;
+		event ViewCancelEventHandler ViewClosing;
+		event ViewEventHandler ViewClosed;
+		event ModalViewCancelEventHandler ModalViewOpening;
+		event EventHandler ActiveViewChanged;
+		event EventHandler WindowLayoutResetting;
+		event EventHandler MainFormClosing;
 	}
 
 	public interface IFrame8 : IFrame7 { }
@@ -54,17 +104,48 @@ namespace PELTELOR.ElreVia.Core.Views
 	public interface IFrame11 : IFrame10
 	{
 		Rectangle GetFloatingRectangle(IView view, bool inner);
+		void SetFloatingRectangle(IView view, Rectangle rect, bool inner);
+		IPerspectiveManager PerspectiveMgr { get; }
+		bool ShowBreadcrumbs { get; set; }
+		bool ConsiderOccasionalViews { get; set; }
 	}
 
 	public interface IFrame12 : IFrame11 { }
 	public interface IFrame13 : IFrame12 { }
 	public interface IFrame14 : IFrame13 { }
 	public interface IFrame15 : IFrame14 { }
-	public interface IFrame16 : IFrame15 { }
-	public interface IFrame17 : IFrame16 { }
-	public interface IFrame18 : IFrame17 { }
 
-	public interface IFrameConfiguration { }
+	public interface IFrame16 : IFrame15
+	{
+		IEditorViewDecorationHandler EditorViewDecorationHandler { get; }
+	}
+
+	public interface IFrame17 : IFrame16
+	{
+		IMovableSplitterStorage MovableSplitterStorage { get; }
+	}
+
+	public interface IFrame18 : IFrame17
+	{
+		bool IsContextMenuOpen { get; }
+		IProgressCallback StartBoxingLengthyOperation();
+	}
+
+	public interface IFrameConfiguration
+	{
+		IMenuConfiguration LoadMenuConfiguration(string stProfile, string stUser);
+		void SaveMenuConfiguration(string stProfile, string stUser, IMenuConfiguration menuConfiguration);
+		IToolbarConfiguration LoadToolbarConfiguration(string stProfile, string stUser);
+		void SaveToolbarConfiguration(string stProfile, string stUser, IToolbarConfiguration toolbarConfiguration);
+		IShortcutConfiguration LoadShortcutConfiguration(string stProfile, string stUser);
+		void SaveShortcutConfiguration(string stProfile, string stUser, IShortcutConfiguration shortcutConfiguration);
+		IViewStartupConfiguration LoadViewStartupConfiguration(string stProfile);
+		void SaveViewStartupConfiguration(string stProfile, IViewStartupConfiguration viewStartupConfiguration);
+		string GetMenuConfigurationFilePath(string stProfile, string stUser);
+		string GetToolbarConfigurationFilePath(string stProfile, string stUser);
+		string GetKeyboardConfigurationFilePath(string stProfile, string stUser);
+	}
+
 	public interface IFrameConfiguration2 : IFrameConfiguration { }
 
 	public delegate bool ContextMenuFilterCallback(Guid commandGuid);
