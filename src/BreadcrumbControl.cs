@@ -39,8 +39,8 @@ namespace PELTELOR.ElreVia.Frame
 			/// </summary>
 			public bool Chevron { get; set; }
 			/// <summary>
-			/// True only while OnMouseDown handles this crumb's dropdown, so OnPaint keeps the
-			/// crumb highlighted during that time.
+			/// True while this crumb's list is open, so OnPaint keeps the crumb highlighted during
+			/// that time.
 			/// </summary>
 			public bool ContextMenuOpen { get; set; }
 		}
@@ -199,14 +199,10 @@ namespace PELTELOR.ElreVia.Frame
 					IProjectStructure projectStructure = APEnvironment.ObjectMgr.GetProjectStructure(crumb.ProjectHandle);
 					IPSNode node = (projectStructure != null) ? projectStructure.FindNode(crumb.ObjectGuid, true) : null;
 
-					// The item is added to the menu bar and removed at once, so it never remains
-					// there. The highlight flag is set only around these calls.
 					crumb.ContextMenuOpen = true;
 					ToolStripMenuItem item = new ToolStripMenuItem();
 					PSNodeToMenuUp(node, item);
-					_menuBar.Items.Add(item);
-					_menuBar.Items.Remove(item);
-					crumb.ContextMenuOpen = false;
+					ShowList(crumb, item);
 				}
 				else if (arrow)
 				{
@@ -216,9 +212,7 @@ namespace PELTELOR.ElreVia.Frame
 					crumb.ContextMenuOpen = true;
 					ToolStripMenuItem item = new ToolStripMenuItem();
 					PSNodeToMenuDown(projectStructure, node, item);
-					_menuBar.Items.Add(item);
-					_menuBar.Items.Remove(item);
-					crumb.ContextMenuOpen = false;
+					ShowList(crumb, item);
 				}
 				else
 				{
@@ -228,6 +222,18 @@ namespace PELTELOR.ElreVia.Frame
 			Invalidate();
 		}
 		
+		/// <summary>
+		/// Shows the item's list under the crumb's arrow, on its own as the item is on no tool strip;
+		/// the crumb stays highlighted until the list closes.
+		/// </summary>
+		private void ShowList(Crumb crumb, ToolStripMenuItem item)
+		{
+			ToolStripDropDown list = item.DropDown;
+			list.OwnerItem = null;
+			list.Closed += (sender, e) => { crumb.ContextMenuOpen = false; Invalidate(); };
+			list.Show(this, new Point(crumb.ArrowBounds.Left, Height));
+		}
+
 		/// <summary>
 		/// A null node lists the project's top-level nodes. With no project structure as well, the
 		/// menu stays empty. Hidden objects are skipped, and entries are sorted by text.

@@ -203,7 +203,7 @@ namespace PELTELOR.ElreVia.Frame
 
     /// <summary>
     /// Inserts a command before the first slot whose category matches; if none matches, Finish uses
-    /// the last slot with an empty category.
+    /// the last slot with an empty category. It walks copies of the item lists, as it inserts into them.
     /// </summary>
     class AutoPlaceCommandVisitor : IMenuItemVisitor
     {
@@ -232,13 +232,13 @@ namespace PELTELOR.ElreVia.Frame
 
       public void Visit(MenuStructure item)
       {
-        foreach (MenuItem subItem in item.Items)
+        foreach (MenuItem subItem in new List<IMenuItemBase>(item.Items))
           subItem.Accept(this);
       }
 
       public void Visit(PopupMenuItem item)
       {
-        foreach (MenuItem subItem in item.Items)
+        foreach (MenuItem subItem in new List<IMenuItemBase>(item.Items))
           subItem.Accept(this);
       }
 

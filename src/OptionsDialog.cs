@@ -175,7 +175,6 @@ namespace PELTELOR.ElreVia.Frame
             // 
             // _okButton
             // 
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this._okButton, "_okButton");
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
@@ -327,8 +326,7 @@ namespace PELTELOR.ElreVia.Frame
                         {
                             focusControl.Focus();
                         }
-                        DialogResult = DialogResult.None;
-                        break;
+                        return;
                     }
                 }
             }
@@ -340,6 +338,8 @@ namespace PELTELOR.ElreVia.Frame
             {
                 Cursor = Cursors.Default;
             }
+            // OK carries no DialogResult: the dialog closes here, unless a page refused to save.
+            DialogResult = DialogResult.OK;
         }
         #endregion
 

@@ -276,7 +276,6 @@ namespace PELTELOR.ElreVia.Frame
 			// _okButton
 			// 
 			resources.ApplyResources(this._okButton, "_okButton");
-			this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this._okButton.Name = "_okButton";
 			this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 
@@ -536,9 +535,8 @@ namespace PELTELOR.ElreVia.Frame
 			IMetaObjectStub metaObject = APEnvironment.ObjectMgr.GetMetaObjectStub(_nProjectHandle, _objectGuid);
 			Debug.Assert(metaObject != null);
 
-			// OK already carries DialogResult.OK, so the dialog closes after this handler unless
-			// DialogResult is set to None here. A rename happens only when the name text has
-			// changed.
+			// OK carries no DialogResult, so the dialog closes only where this handler sets OK. A
+			// rename happens only when the name text has changed.
 			if (metaObject.Name != _nameTextBox.Text)
 			{
 				try
@@ -550,13 +548,12 @@ namespace PELTELOR.ElreVia.Frame
 					{
 						switch (result.Value)
 						{
-							// On Cancel the handler returns with DialogResult still OK, so the
-							// dialog closes without renaming.
-							case AutomaticRefactoringQueryResult.Cancel: return;
+							// On Cancel the dialog closes without renaming.
+							case AutomaticRefactoringQueryResult.Cancel: DialogResult = DialogResult.OK; return;
 							// After refactoring, the rename below still runs.
 							case AutomaticRefactoringQueryResult.Refactored:
 								break;
-							default: DialogResult = DialogResult.None; return;	// this is unexpected
+							default: return;	// this is unexpected
 						}
 					}
 					APEnvironment.ObjectMgr.RenameObject(_nProjectHandle, _objectGuid, _nameTextBox.Text);
@@ -564,10 +561,11 @@ namespace PELTELOR.ElreVia.Frame
 				catch (Exception ex)
 				{
 					APEnvironment.Engine.MessageService.Error(ex.Message);
-					// Setting None keeps the dialog open, so the user can correct the name.
-					DialogResult = DialogResult.None;
+					// The dialog stays open, so the user can correct the name.
+					return;
 				}
 			}
+			DialogResult = DialogResult.OK;
 		}
 
 		private void OnApplyButtonClick(object sender, EventArgs e)

@@ -420,6 +420,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				IViewStartupConfiguration views = configuration.LoadViewStartupConfiguration(null);
 				configuration.SaveViewStartupConfiguration(null, views);
 
+				// Auto-placing goes before the slot of the command's category (View) and answers true.
+				Assert.True(menu.AutoPlaceCommand(FULL_SCREEN));
+				IMenuItemBase[] view = menu.Items.OfType<PopupMenuItem>().Single(p => p.Text == "View").Items.Cast<IMenuItemBase>().ToArray();
+				Assert.Equal(FULL_SCREEN, ((CommandMenuItem)view[view.Length - 2]).CommandGuid);
+				Assert.IsType<SlotMenuItem>(view.Last());
 				Assert.False(menu.AutoPlaceCommand(Guid.NewGuid()));
 				Assert.Throws<ArgumentNullException>(() => configuration.SaveMenuConfiguration(null, stUser, null));
 				Assert.Throws<ArgumentException>(() => configuration.SaveShortcutConfiguration(null, stUser, new ForeignShortcuts()));

@@ -26,17 +26,22 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		static readonly Guid PROXY_EDITOR = new Guid("{B2F7C867-EBD6-4D2F-BECC-6D90D71FF99D}");
 		static readonly Guid OPTIONS_COMMAND = new Guid("{3E80809E-1BBE-4f49-8667-74991E16FE82}");
 
-		// J01: Help › Info… shows the About box with the profile and the bitness; the OEM value AboutDialog replaces it.
+		// J01: Help › Info… shows the About box with the profile, the bitness and the engine's copyright; the OEM value
+		// AboutDialog replaces it.
 		[Fact]
 		public void AboutShowsTheProfileOrTheOemDialog()
 		{
 			using (var host = new FrameHost())
 			{
 				MainForm frame = host.Start();
-				string profile = null;
-				DialogDriver.WhileShown<AboutDialog>(() => DialogDriver.ClickMenu(frame, "Help", "Info..."),
-					about => profile = DialogDriver.Find<Label>(about, "_profileLabel").Text);
+				string profile = null, copyright = null;
+				DialogDriver.WhileShown<AboutDialog>(() => DialogDriver.ClickMenu(frame, "Help", "Info..."), about =>
+				{
+					profile = DialogDriver.Find<Label>(about, "_profileLabel").Text;
+					copyright = DialogDriver.Find<Label>(about, "_copyrightLabel").Text;
+				});
 				Assert.Equal("ElreVia  (" + IntPtr.Size * 8 + "-bit)", profile);
+				Assert.Equal("Copyright © PELTELOR" + Environment.NewLine + " ElreVia stand-in host", copyright);
 
 				using (var oemAbout = new Form { Text = "OEM about" })
 				{
@@ -140,7 +145,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					DialogDriver.Find<RadioButton>(dialog, "_uiSpecificCultureRadioButton").Checked = true;
 					list.Nodes[1].Selected = true;
 					OptionsHelper.UseProxySettings = true;
+					bool bClosed = false;
+					dialog.FormClosed += (sender, e) => bClosed = true;
 					DialogDriver.PressEnter(dialog);
+					Assert.False(bClosed);
 					Assert.Equal(DialogResult.None, dialog.DialogResult);
 					Assert.IsType<I18NOptionControl>(Page(dialog));
 					Assert.Equal("Error: " + Strings.NoCultureSelected, host.Engine.MessageService.Log.Last());
@@ -158,7 +166,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		}
 
 		// J28: the language page stores the startup culture with the component manager and the help culture with the
-		// help service; the next opening shows both.
+		// help service; after a restart the page shows both.
 		[Fact]
 		public void LanguagePageStoresTheUiAndHelpCultures()
 		{
@@ -167,42 +175,37 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				MainForm frame = host.Start();
 				host.Engine.OEMCustomization.SetValue("Frame", "I18NOptionControlUICultures", new Dictionary<CultureInfo, string> { { new CultureInfo("de-DE"), null }, { new CultureInfo("fr-FR"), null } });
 				host.Engine.OEMCustomization.SetValue("Frame", "I18NOptionControlOnlineHelpCultures", new Dictionary<CultureInfo, string> { { new CultureInfo("en-US"), null } });
-				try
+				DialogDriver.WhileShown<OptionsDialog>(() => DialogDriver.ClickMenu(frame, "Tools", "Settings..."), dialog =>
 				{
-					DialogDriver.WhileShown<OptionsDialog>(() => DialogDriver.ClickMenu(frame, "Tools", "Settings..."), dialog =>
-					{
-						Assert.True(DialogDriver.Find<RadioButton>(dialog, "_uiOSRadioButton").Checked);
-						Assert.True(DialogDriver.Find<RadioButton>(dialog, "_onlineHelpUIRadioButton").Checked);
-						DialogDriver.Find<RadioButton>(dialog, "_uiSpecificCultureRadioButton").Checked = true;
-						SelectCulture(DialogDriver.Find<ComboBox>(dialog, "_uiComboBox"), "fr-FR");
-						DialogDriver.Find<RadioButton>(dialog, "_onlineHelpSpecificCultureRadioButton").Checked = true;
-						SelectCulture(DialogDriver.Find<ComboBox>(dialog, "_onlineHelpComboBox"), "en-US");
-						DialogDriver.PressEnter(dialog);
-						Assert.Equal(DialogResult.OK, dialog.DialogResult);
-					});
-					Assert.False(ComponentManager.Singleton.SameStartupCultureAsOS);
-					Assert.Equal("fr-FR", ComponentManager.Singleton.SpecificStartupCulture.Name);
-					Assert.Equal("en-US", host.Engine.OnlineHelpCulture.Name);
+					Assert.True(DialogDriver.Find<RadioButton>(dialog, "_uiOSRadioButton").Checked);
+					Assert.True(DialogDriver.Find<RadioButton>(dialog, "_onlineHelpUIRadioButton").Checked);
+					DialogDriver.Find<RadioButton>(dialog, "_uiSpecificCultureRadioButton").Checked = true;
+					SelectCulture(DialogDriver.Find<ComboBox>(dialog, "_uiComboBox"), "fr-FR");
+					DialogDriver.Find<RadioButton>(dialog, "_onlineHelpSpecificCultureRadioButton").Checked = true;
+					SelectCulture(DialogDriver.Find<ComboBox>(dialog, "_onlineHelpComboBox"), "en-US");
+					DialogDriver.PressEnter(dialog);
+					Assert.Equal(DialogResult.OK, dialog.DialogResult);
+				});
+				Assert.False(ComponentManager.Singleton.SameStartupCultureAsOS);
+				Assert.Equal("fr-FR", ComponentManager.Singleton.SpecificStartupCulture.Name);
+				Assert.Equal("en-US", host.Engine.OnlineHelpCulture.Name);
 
-					DialogDriver.WhileShown<OptionsDialog>(() => DialogDriver.ClickMenu(frame, "Tools", "Settings..."), dialog =>
-					{
-						Assert.True(DialogDriver.Find<RadioButton>(dialog, "_uiSpecificCultureRadioButton").Checked);
-						Assert.Equal("fr-FR", ((CultureComboBoxItem)DialogDriver.Find<ComboBox>(dialog, "_uiComboBox").SelectedItem).Culture.Name);
-						Assert.True(DialogDriver.Find<RadioButton>(dialog, "_onlineHelpSpecificCultureRadioButton").Checked);
-						// Back to the operating system's language and help as the UI.
-						DialogDriver.Find<RadioButton>(dialog, "_uiOSRadioButton").Checked = true;
-						DialogDriver.Find<RadioButton>(dialog, "_onlineHelpUIRadioButton").Checked = true;
-						DialogDriver.PressEnter(dialog);
-					});
-					Assert.True(ComponentManager.Singleton.SameStartupCultureAsOS);
-					Assert.Equal("fr-FR", ComponentManager.Singleton.SpecificStartupCulture.Name);
-					Assert.Null(host.Engine.OnlineHelpCulture);
-				}
-				finally
+				// Restarted without the OEM lists, the page offers and selects the stored cultures.
+				frame = host.Start();
+				DialogDriver.WhileShown<OptionsDialog>(() => DialogDriver.ClickMenu(frame, "Tools", "Settings..."), dialog =>
 				{
-					ComponentManager.Singleton.SameStartupCultureAsOS = true;
-					ComponentManager.Singleton.SpecificStartupCulture = CultureInfo.InvariantCulture;
-				}
+					Assert.True(DialogDriver.Find<RadioButton>(dialog, "_uiSpecificCultureRadioButton").Checked);
+					Assert.Equal("fr-FR", ((CultureComboBoxItem)DialogDriver.Find<ComboBox>(dialog, "_uiComboBox").SelectedItem).Culture.Name);
+					Assert.True(DialogDriver.Find<RadioButton>(dialog, "_onlineHelpSpecificCultureRadioButton").Checked);
+					Assert.Equal("en-US", ((CultureComboBoxItem)DialogDriver.Find<ComboBox>(dialog, "_onlineHelpComboBox").SelectedItem).Culture.Name);
+					// Back to the operating system's language and help as the UI.
+					DialogDriver.Find<RadioButton>(dialog, "_uiOSRadioButton").Checked = true;
+					DialogDriver.Find<RadioButton>(dialog, "_onlineHelpUIRadioButton").Checked = true;
+					DialogDriver.PressEnter(dialog);
+				});
+				Assert.True(ComponentManager.Singleton.SameStartupCultureAsOS);
+				Assert.Equal("fr-FR", ComponentManager.Singleton.SpecificStartupCulture.Name);
+				Assert.Null(host.Engine.OnlineHelpCulture);
 			}
 		}
 

@@ -137,12 +137,21 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			return crumbs == null ? null : crumbs.Cast<object>().Select(c => (string)c.GetType().GetProperty("Text").GetValue(c)).ToArray();
 		}
 
-		static void Click(BreadcrumbControl bar, string stCrumb, bool bArrow)
+		static object Crumb(BreadcrumbControl bar, string stCrumb)
 		{
-			object crumb = Private<IEnumerable>(bar, "_crumbs").Cast<object>().Single(c => (string)c.GetType().GetProperty("Text").GetValue(c) == stCrumb);
-			Rectangle bounds = (Rectangle)crumb.GetType().GetProperty(bArrow ? "ArrowBounds" : "TextBounds").GetValue(crumb);
+			return Private<IEnumerable>(bar, "_crumbs").Cast<object>().Single(c => (string)c.GetType().GetProperty("Text").GetValue(c) == stCrumb);
+		}
+
+		static T Property<T>(object crumb, string stName) { return (T)crumb.GetType().GetProperty(stName).GetValue(crumb); }
+
+		/// <summary>Presses the mouse on the crumb's text or arrow; returns the list then shown (among Mono's tool strips) or null.</summary>
+		static ToolStripDropDown Click(BreadcrumbControl bar, object crumb, bool bArrow)
+		{
+			Rectangle bounds = Property<Rectangle>(crumb, bArrow ? "ArrowBounds" : "TextBounds");
 			Point center = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
 			typeof(BreadcrumbControl).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, center.X, center.Y, 0) });
+			IEnumerable strips = (IEnumerable)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return strips.Cast<WeakReference>().Select(w => w.Target).OfType<ToolStripDropDown>().SingleOrDefault(d => d.Visible);
 		}
 
 		/// <summary>Runs the frame's idle work and the bar's repaints until it shows these crumbs after the last visible menu.</summary>
@@ -157,7 +166,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		}
 
 		[Fact]
-		public void TheBreadcrumbBarShowsThePathOfTheFrontEditorAndOpensACrumbsObject()
+		public void TheBreadcrumbBarShowsThePathOfTheFrontEditorAndOpensACrumbsOrAListedObject()
 		{
 			using (var host = new FrameHost())
 			{
@@ -171,14 +180,37 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Open(frame, project, MAIN);
 				PumpUntilCrumbs(frame, bar, "", "App", "POUs", "Main");
 
-				Click(bar, "App", false);
+				// The arrow after a crumb lists its children, the crumb highlighted while the list is open; an entry opens
+				// its object.
+				object pous = Crumb(bar, "POUs");
+				ToolStripDropDown list = Click(bar, pous, true);
+				Assert.Equal(new[] { "Lib", "Main" }, list.Items.Cast<ToolStripItem>().Select(i => i.Text));
+				Assert.True(Property<bool>(pous, "ContextMenuOpen"));
+				list.Items[0].PerformClick();
+				Application.DoEvents();
+				Assert.False(list.Visible);
+				Assert.False(Property<bool>(pous, "ContextMenuOpen"));
+				Assert.Equal(LIB, frame.EditorViewInFront.Editor.ObjectGuid);
+				PumpUntilCrumbs(frame, bar, "", "App", "POUs", "Lib");
+
+				// Narrowed, the bar folds the first crumbs into a chevron that lists the folded crumb and its ancestors.
+				int nWidth = bar.Width;
+				bar.Width = 80;
+				bar.Refresh();
+				list = Click(bar, Crumb(bar, "POUs"), true);
+				Assert.Equal(new[] { "POUs", "App" }, list.Items.Cast<ToolStripItem>().Select(i => i.Text));
+				list.Close();
+				bar.Width = nWidth;
+				bar.Refresh();
+
+				Click(bar, Crumb(bar, "App"), false);
 				Assert.Equal(APP, frame.EditorViewInFront.Editor.ObjectGuid);
 				PumpUntilCrumbs(frame, bar, "", "App");
 			}
 		}
 
 		[Fact]
-		public void TheBreadcrumbBarIsEmptyWithoutAnEditorAndItsArrowsListNothing()
+		public void TheBreadcrumbBarIsEmptyWithoutAnEditor()
 		{
 			using (var host = new FrameHost())
 			{
@@ -190,11 +222,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 				IEditorView main = Open(frame, project, MAIN);
 				PumpUntilCrumbs(frame, bar, "", "App", "POUs", "Main");
-				int nItems = frame.MainMenuStrip.Items.Count;
-				Click(bar, "POUs", true);
-				Assert.Equal(nItems, frame.MainMenuStrip.Items.Count);
-				Assert.Same(main, frame.EditorViewInFront);
-
 				frame.CloseView(main);
 				PumpUntilCrumbs(frame, bar);
 			}

@@ -715,9 +715,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				bool bStayedOpen = false;
 				WhenShown<PropertiesDialog>(dialog =>
 				{
+					bool bClosed = false;
+					dialog.FormClosed += (sender, e) => bClosed = true;
 					Find<TextBox>(dialog, "_nameTextBox").Text = "B";
 					Find<Button>(dialog, "_okButton").PerformClick();
-					bStayedOpen = dialog.Visible && dialog.DialogResult == DialogResult.None;
+					bStayedOpen = !bClosed && dialog.Visible && dialog.DialogResult == DialogResult.None;
 					dialog.DialogResult = DialogResult.Cancel;
 				});
 				host.Engine.CommandManager.ExecuteCommand(PROPERTIES, new[] { project.Handle.ToString(), a.ObjectGuid.ToString() });

@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.Core.Components
@@ -36,8 +37,21 @@ namespace PELTELOR.ElreVia.Core.Components
 		public static ComponentManager Singleton { get; } = new ComponentManager();
 
 		public PlugInCache PlugInCache { get; }
-		public bool SameStartupCultureAsOS { get; set; } = true;
-		public CultureInfo SpecificStartupCulture { get; set; } = CultureInfo.InvariantCulture;
+		/// <summary>The startup culture the user chose, kept in the host's options and so read back at the next start.</summary>
+		public bool SameStartupCultureAsOS
+		{
+			get { return HostOptions["SameStartupCultureAsOS"] as bool? ?? true; }
+			set { HostOptions["SameStartupCultureAsOS"] = value; }
+		}
+
+		public CultureInfo SpecificStartupCulture
+		{
+			get { return CultureInfo.GetCultureInfo(HostOptions["SpecificStartupCulture"] as string ?? string.Empty); }
+			set { HostOptions["SpecificStartupCulture"] = value.Name; }
+		}
+
+		/// <summary>The host's own settings: a key of the user options in the session's option storage.</summary>
+		internal IOptionKey HostOptions => ((IOptionStorage)GetSharedInstance(typeof(IOptionStorage), false)).GetRootKey(OptionRoot.User).CreateSubKey("Host");
 
 		/// <summary>The active profile and its name (the stand-in has one profile).</summary>
 		public Profile ActiveProfile { get; } = new Profile();

@@ -20,6 +20,9 @@ using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.PackageManagement;
 
+// The engine plug-in's copyright, which the About box shows.
+[assembly: AssemblyCopyright("Copyright © PELTELOR, ElreVia stand-in host.")]
+
 namespace PELTELOR.ElreVia.Host
 {
 	[TypeGuid("{5C1B2E7A-3D4F-4A86-9E21-7B0C8D9F1A01}")]
@@ -62,8 +65,12 @@ namespace PELTELOR.ElreVia.Host
 		public OEMCustomization OEMCustomization { get; } = new OEMCustomization();
 		public CommandLineManager CommandLineManager { get; }
 		public FileReferenceManager FileReferenceManager { get; } = new FileReferenceManager();
-		/// <summary>The online help culture the user chose (null: as the user interface); kept for the help service.</summary>
-		public CultureInfo OnlineHelpCulture { get; set; }
+		/// <summary>The online help culture the user chose (null: as the user interface), kept in the host's options.</summary>
+		public CultureInfo OnlineHelpCulture
+		{
+			get { return ComponentManager.Singleton.HostOptions["OnlineHelpCulture"] is string stName ? CultureInfo.GetCultureInfo(stName) : null; }
+			set { ComponentManager.Singleton.HostOptions["OnlineHelpCulture"] = value?.Name; }
+		}
 		/// <summary>The help topics the online help service showed, in order; "" is the homepage.</summary>
 		public List<string> ShownHelpTopics { get; } = new List<string>();
 		/// <summary>Options may be changed unless a start or a test sets this.</summary>
