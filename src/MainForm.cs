@@ -2395,7 +2395,7 @@ namespace PELTELOR.ElreVia.Frame
 
 					// FDT469:
 					// context sensitive online help is called here, only if F1 was pressed without modifiers
-					if( !bShift && !bControl && !bAlt && ContextSensitiveOnlineHelp() )
+					if( !IsKeyUp( lParam ) && !bShift && !bControl && !bAlt && ContextSensitiveOnlineHelp() )
 					{
 						return 1;
 					}

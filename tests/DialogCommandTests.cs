@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
@@ -527,7 +526,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		}
 
 		// J42: F1 (through the frame's keyboard hook) shows the help of the hovered menu command, else of the active
-		// dialog's page, else the homepage; the OEM value ContextSensitiveOnlineHelp2 = 2 lets F1 pass.
+		// dialog's page or, for a page without help, of the dialog, else the homepage; once a press, not again on its
+		// release. The OEM value ContextSensitiveOnlineHelp2 = 2 lets F1 pass.
 		[Fact]
 		public void F1ShowsTheHelpOfTheHoveredCommandOrTheFocusedPage()
 		{
@@ -540,24 +540,29 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				options.Select();
 				options.Owner.Refresh();
 				Application.DoEvents();
-				Assert.Equal(1, PressF1(frame));
+				PressF1(frame);
 				((ToolStripMenuItem)options.OwnerItem).HideDropDown();
 				Assert.Contains(shown.Last(), Topics(typeof(OptionsCommand)));
 
 				DialogDriver.WhileShown<OptionsDialog>(() => DialogDriver.ClickMenu(frame, "Tools", "Settings..."), dialog =>
 				{
 					using (DialogDriver.Activate(dialog))
-						Assert.Equal(1, PressF1(frame));
+					{
+						PressF1(dialog);
+						Assert.Contains(shown.Last(), Topics(typeof(I18NOptionControl)));
+						DialogDriver.Find<TreeTableView>(dialog, "_categoryList").Nodes[1].Selected = true;
+						PressF1(dialog);
+					}
 				});
-				Assert.Contains(shown.Last(), Topics(typeof(I18NOptionControl)));
+				Assert.Equal("elrevia.chm::/_cds_f_dlg_options.htm", shown.Last());
 
-				Assert.Equal(1, PressF1(frame));
+				PressF1(frame);
 				Assert.Equal("", shown.Last());
+				Assert.Equal(4, shown.Count);
 
-				int nShown = shown.Count;
 				host.Engine.OEMCustomization.SetValue("Frame", "ContextSensitiveOnlineHelp2", 2);
-				Assert.Equal(0, PressF1(frame));
-				Assert.Equal(nShown, shown.Count);
+				PressF1(frame);
+				Assert.Equal(4, shown.Count);
 			}
 		}
 
@@ -586,11 +591,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			return ((IMessageFilter)frame).PreFilterMessage(ref m);
 		}
 
-		/// <summary>F1 as the stand-in user32 hands it to the thread's keyboard hook that the frame registered.</summary>
-		static int PressF1(MainForm frame)
-		{
-			Delegate hook = (Delegate)typeof(MainForm).GetField("_hookProc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frame);
-			return (int)hook.DynamicInvoke(0, (IntPtr)Keys.F1, IntPtr.Zero);
-		}
+		/// <summary>F1 pressed and released in the form; the message loop hands the key messages to the thread's keyboard hook.</summary>
+		static void PressF1(Form form) { DialogDriver.PressKey(form, 0xFFBE /* XK_F1 */); }
 	}
 }

@@ -97,6 +97,38 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			return new ActiveWindow(display, root, property);
 		}
 
+		/// <summary>Presses and releases the key (an X keysym) in the form as the X server reports it; the message loop takes the key messages from its queue.</summary>
+		public static void PressKey(Form form, int keysym) { SendInput(form, 2 /* KeyPress */, display => XKeysymToKeycode(display, (IntPtr)keysym)); }
+
+		/// <summary>Clicks the left mouse button in the control as the X server reports it, and lets the message loop handle the click.</summary>
+		public static void Click(Control control) { SendInput(control, 4 /* ButtonPress */, display => 1); }
+
+		/// <summary>Sends the press and the release event (type and type + 1) at (5, 5) in the control's X window, then runs the message loop.</summary>
+		static void SendInput(Control control, int nType, Func<IntPtr, uint> detail)
+		{
+			IntPtr display = XOpenDisplay(IntPtr.Zero);
+			XInputEvent e = new XInputEvent { display = display, window = control.Handle, root = XDefaultRootWindow(display), x = 5, y = 5, detail = detail(display), same_screen = 1 };
+			for (e.type = nType; e.type <= nType + 1; e.type++)
+				XSendEvent(display, control.Handle, false, (IntPtr)(1 << (e.type - 2)) /* the event's input mask */, ref e);
+			XSync(display, false);
+			XCloseDisplay(display);
+			for (int i = 0; i < 5; i++)
+				Application.DoEvents();
+		}
+
+		/// <summary>X's XKeyEvent and XButtonEvent (detail: the keycode or the button), padded to the size of an XEvent.</summary>
+		[StructLayout(LayoutKind.Sequential, Size = 192)]
+		struct XInputEvent
+		{
+			public int type;
+			public IntPtr serial;
+			public int send_event;
+			public IntPtr display, window, root, subwindow, time;
+			public int x, y, x_root, y_root;
+			public uint state, detail;
+			public int same_screen;
+		}
+
 		sealed class ActiveWindow : IDisposable
 		{
 			readonly IntPtr _display, _root, _property;
@@ -117,6 +149,9 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		[DllImport("libX11.so.6")] static extern int XDeleteProperty(IntPtr display, IntPtr window, IntPtr property);
 		[DllImport("libX11.so.6")] static extern int XFlush(IntPtr display);
 		[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+		[DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+		[DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr display, IntPtr window, bool bPropagate, IntPtr eventMask, ref XInputEvent e);
+		[DllImport("libX11.so.6")] static extern int XSync(IntPtr display, bool bDiscard);
 
 		static string Plain(string stText) { return (stText ?? "").Replace("&", ""); }
 	}

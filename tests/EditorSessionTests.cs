@@ -386,17 +386,22 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				PressEnter(tree);
 				Assert.False(window.Collapsed);
 
-				// Auto-hidden and popped up: pinned while editing, collapsed again once the focus leaves the tree.
+				// Auto-hidden and popped up: pinned while editing, collapsed again once a click into the editor takes
+				// the focus from the tree.
 				frame.AutoHide();
 				Assert.True(window.Collapsed);
 				frame.ActiveView = text;
+				// The frame's 200 ms tick first gives a newly active view's control the focus.
+				System.Threading.Thread.Sleep(250);
+				Application.DoEvents();
 				tree.Nodes[0].BeginEdit(0);
 				Assert.False(window.Collapsed);
 				PressEnter(tree);
 				Assert.True(tree.Focused);
 				Assert.False(window.Collapsed);
-				text.Control.Focus();
+				DialogDriver.Click(main.Panes[0]);
 				NotificationTests.PumpUntil(frame, () => window.Collapsed);
+				Assert.Same(main, frame.ActiveView);
 			}
 		}
 

@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
@@ -41,6 +42,8 @@ namespace PELTELOR.ElreVia.Host
 			ComponentManager.Singleton.SetSharedInstance(this);
 			ComponentManager.Singleton.SetSharedInstance(MessageService);
 			ComponentManager.Singleton.SetSharedInstance(Projects.ObjectManager);
+			if (Current == null)
+				Application.AddMessageFilter(new KeyboardHookFilter());
 			Current = this;
 		}
 
@@ -93,6 +96,23 @@ namespace PELTELOR.ElreVia.Host
 		// The user's option files (OptionFileLocation.AppData) live in the user folder.
 		public string GetNativeUserOptionFilePath(string stProfile, string stUser) { return UserFolder; }
 		public string GetNativeOptionFilePath(OptionFileLocation location, string stProfile) { return location == OptionFileLocation.Settings ? SettingsFolder : UserFolder; }
+	}
+
+	/// <summary>
+	/// Windows' part of a thread's keyboard hook, installed once by the first engine: each key message that the thread
+	/// takes from its queue goes to the hook the thread installed (stubs/Native), and a nonzero answer eats it.
+	/// </summary>
+	sealed class KeyboardHookFilter : IMessageFilter
+	{
+		public bool PreFilterMessage(ref Message m)
+		{
+			// WM_KEYDOWN, WM_KEYUP, WM_SYSKEYDOWN, WM_SYSKEYUP; Mono sets lParam's bit 31 on key-up as Windows does.
+			return (m.Msg == 0x100 || m.Msg == 0x101 || m.Msg == 0x104 || m.Msg == 0x105)
+				&& CallKeyboardHook(AppDomain.GetCurrentThreadId(), m.WParam, m.LParam) != 0;
+		}
+
+		[DllImport("elrevia_native")]
+		static extern int CallKeyboardHook(int threadId, IntPtr wParam, IntPtr lParam);
 	}
 
 	/// <summary>Strings from the type's resources; icons and bitmaps from its assembly's manifest resources, blank when missing.</summary>
@@ -410,9 +430,10 @@ namespace PELTELOR.ElreVia.Host
 
 	/// <summary>
 	/// The host's online help service (the GUID the frame asks for). There are no help files or viewer here: a topic
-	/// shown is added to the engine's ShownHelpTopics (the homepage as ""). A context has help when it names a topic
-	/// (IHasAssociatedOnlineHelpTopic, or an [AssociatedOnlineHelpTopic] on its class); the deep search also asks the
-	/// parents of a control. The help culture is kept by the engine; no help culture is installed.
+	/// shown is written on the console and added to the engine's ShownHelpTopics (the homepage as ""). A context has
+	/// help when it names a topic (IHasAssociatedOnlineHelpTopic, or an [AssociatedOnlineHelpTopic] on its class); the
+	/// deep search also asks the parents of a control inside its form (a form answers for itself: a dialog asks for its
+	/// page's help). The help culture is kept by the engine; no help culture is installed.
 	/// </summary>
 	[TypeGuid("{EF0330CE-5108-4f66-BA7A-100F9D4AF87D}")]
 	public class OnlineHelpService : IOnlineHelpService2
@@ -428,7 +449,12 @@ namespace PELTELOR.ElreVia.Host
 				ShowTopic(stTopic);
 		}
 
-		public void ShowTopic(string stTopic) { Engine.Current.ShownHelpTopics.Add(stTopic); }
+		public void ShowTopic(string stTopic)
+		{
+			Console.WriteLine("Online help: " + (stTopic.Length == 0 ? "homepage" : stTopic));
+			Engine.Current.ShownHelpTopics.Add(stTopic);
+		}
+
 		public void ShowHomepage() { ShowTopic(string.Empty); }
 
 		public CultureInfo ActiveCulture
@@ -441,7 +467,7 @@ namespace PELTELOR.ElreVia.Host
 
 		static object Find(object context, bool bDeep)
 		{
-			for (object current = context; current != null; current = bDeep ? (current as Control)?.Parent : null)
+			for (object current = context; current != null && (current == context || !(current is Form)); current = bDeep ? (current as Control)?.Parent : null)
 			{
 				if (current is IHasAssociatedOnlineHelpTopic || !string.IsNullOrEmpty(Topic(current)))
 					return current;

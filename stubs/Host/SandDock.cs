@@ -471,6 +471,19 @@ namespace TD.SandDock
 		}
 
 		/// <summary>
+		/// Activates the dock control when it holds the focus, else once the focus has moved into it: a docking library
+		/// activates a window when it gets the focus, after the old one lost it, and a mouse-down (and, under Mono,
+		/// Enter) comes before that.
+		/// </summary>
+		internal void ActivateOnFocus(DockControl dc)
+		{
+			if (dc.IsHandleCreated && !dc.ContainsFocus)
+				dc.BeginInvoke(new MethodInvoker(() => { if (dc.ContainsFocus) SetActive(dc); }));
+			else
+				SetActive(dc);
+		}
+
+		/// <summary>
 		/// A mouse button pressed in a dock control's content activates it (the focus alone does not tell when it
 		/// comes back from another window).
 		/// </summary>
@@ -490,7 +503,7 @@ namespace TD.SandDock
 						if (dc != null)
 						{
 							if (_manager._controls.Contains(dc))
-								_manager.SetActive(dc);
+								_manager.ActivateOnFocus(dc);
 							break;
 						}
 					}
@@ -743,7 +756,7 @@ namespace TD.SandDock
 		protected override void OnEnter(EventArgs e)
 		{
 			base.OnEnter(e);
-			_manager.SetActive(this);
+			_manager.ActivateOnFocus(this);
 		}
 
 		protected override void Dispose(bool disposing)
