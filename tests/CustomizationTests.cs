@@ -385,11 +385,16 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				configuration.SaveViewStartupConfiguration(null, views);
 
 				// Auto-placing goes before the slot of the command's category (View) and answers true.
-				Assert.True(menu.AutoPlaceCommand(FULL_SCREEN));
-				IMenuItemBase[] view = menu.Items.OfType<PopupMenuItem>().Single(p => p.Text == "View").Items.Cast<IMenuItemBase>().ToArray();
+				IMenuConfiguration placed = configuration.LoadMenuConfiguration(null, stUser);
+				Assert.True(placed.AutoPlaceCommand(FULL_SCREEN));
+				IMenuItemBase[] view = placed.Items.OfType<PopupMenuItem>().Single(p => p.Text == "View").Items.Cast<IMenuItemBase>().ToArray();
 				Assert.Equal(FULL_SCREEN, ((CommandMenuItem)view[view.Length - 2]).CommandGuid);
 				Assert.IsType<SlotMenuItem>(view.Last());
-				Assert.False(menu.AutoPlaceCommand(Guid.NewGuid()));
+				Assert.False(placed.AutoPlaceCommand(Guid.NewGuid()));
+				IToolbarConfiguration placedToolbars = configuration.LoadToolbarConfiguration(null, stUser);
+				Assert.Null(placedToolbars.FindCommandToolbarItem(CLOSE_ALL));
+				Assert.True(placedToolbars.AutoPlaceCommand(CLOSE_ALL));
+				Assert.NotNull(placedToolbars.FindCommandToolbarItem(CLOSE_ALL));
 				Assert.Throws<ArgumentNullException>(() => configuration.SaveMenuConfiguration(null, stUser, null));
 				Assert.Throws<ArgumentException>(() => configuration.SaveShortcutConfiguration(null, stUser, new ForeignShortcuts()));
 			}

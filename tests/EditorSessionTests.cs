@@ -413,8 +413,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				PressEnter(tree);
 				Assert.False(window.Collapsed);
 
-				// Auto-hidden and popped up: pinned while editing, collapsed again once a click into the editor takes
-				// the focus from the tree.
+				// Auto-hidden and popped up: pinned while editing, collapsed again once a click into the editor ends
+				// the edit and takes the focus from the tree.
 				frame.AutoHide();
 				Assert.True(window.Collapsed);
 				frame.ActiveView = text;
@@ -423,12 +423,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Application.DoEvents();
 				tree.Nodes[0].BeginEdit(0);
 				Assert.False(window.Collapsed);
-				PressEnter(tree);
-				Assert.True(tree.Focused);
-				Assert.False(window.Collapsed);
+				tree.Controls.OfType<TextBox>().Single().Text = "Renamed";
 				DialogDriver.Click(main.Panes[0]);
 				NotificationTests.PumpUntil(host.Frame, () => window.Collapsed);
 				Assert.Same(main, frame.ActiveView);
+				Assert.Equal("Renamed", tree.Nodes[0].CellValues[0]);
 			}
 		}
 

@@ -422,6 +422,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			_vScroll.ValueChanged += delegate { EndEdit(true); Invalidate(); };
 			_editBox.KeyDown += OnEditBoxKeyDown;
 			_editBox.Leave += delegate { EndEdit(true, true); };
+			// The box is part of the tree: focus that leaves it for another control leaves the tree, after the edit ended.
+			_editBox.LostFocus += delegate { EndEdit(true, true); if (!ContainsFocus) OnLostFocus(EventArgs.Empty); };
 			Controls.Add(_vScroll);
 		}
 

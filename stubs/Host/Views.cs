@@ -588,6 +588,7 @@ namespace PELTELOR.ElreVia.Core.Views
 		IPopupMenuItem CreatePopupMenuItem(string stDefaultName);
 		ICommandMenuItem CreateCommandMenuItem(Guid commandGuid);
 		ISeparatorMenuItem CreateSeparatorMenuItem();
+		bool AutoPlaceCommand(Guid commandGuid);
 	}
 
 	public interface IMenuConfiguration2 : IMenuConfiguration
@@ -623,6 +624,7 @@ namespace PELTELOR.ElreVia.Core.Views
 		IToolbar CreateToolbar(string stDefaultName);
 		ICommandToolbarItem CreateCommandToolbarItem(Guid commandGuid);
 		ISeparatorToolbarItem CreateSeparatorToolbarItem();
+		bool AutoPlaceCommand(Guid commandGuid);
 	}
 
 	public interface IShortcutConfiguration { }
