@@ -110,9 +110,9 @@ namespace PELTELOR.ElreVia.Frame
                 user = userBuilder.ToString();
                 password = passwordBuilder.ToString();
 
-                // The credential is confirmed only when the save box ended up checked, and this
-                // happens before the return code is checked.
-                if (bSave)
+                // The credential is confirmed only when the save box ended up checked and the
+                // prompt returned without error.
+                if (bSave && eRetCode == CredUIReturnCodes.NO_ERROR)
                 {
                     CredUIConfirmCredentials(targetName, true);
                 }
