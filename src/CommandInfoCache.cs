@@ -118,7 +118,7 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				try
 				{
-					if (data == null) { return Empty; }
+					if (data == null) { return existingItem; }
 					byte[] bytes = Convert.FromBase64String(data);
 					using (var stream = new MemoryStream(bytes))
 					{
@@ -126,9 +126,9 @@ namespace PELTELOR.ElreVia.Frame
 						{
 							// The version number is read but not checked.
 							int version = reader.ReadInt32();
-							// Data with an unknown marker is ignored, and an empty entry is used
+							// Data with an unknown marker is ignored, and the existing entry is kept
 							// instead.
-							if(reader.ReadInt32() != MAGIC) { return Empty; }
+							if(reader.ReadInt32() != MAGIC) { return existingItem; }
 							string name = NullIfEmpty(reader.ReadString());
 							string description = NullIfEmpty(reader.ReadString());
 							// ignored for now: icon
@@ -138,7 +138,7 @@ namespace PELTELOR.ElreVia.Frame
 				}
 				catch
 				{
-					return Empty;
+					return existingItem;
 				}
 			}
 
