@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.Frame
 			writer.Initialize(stream, System.Text.Encoding.Unicode); // one well-defined encoding for all plugins
 			writer.Save(_customization);
 			stream.Close();
-			_oldCustomization = stream.GetBuffer();
+			_oldCustomization = stream.ToArray();
 
 			// construct the tri-view structure for the menu
 			RefillMenuStructure();
