@@ -40,6 +40,7 @@ namespace PELTELOR.ElreVia.Frame
       {
         _oldCursor = control.Cursor;
         _control = control;
+        _control.Cursor = Cursors.WaitCursor;
       }
     }
 
@@ -49,6 +50,7 @@ namespace PELTELOR.ElreVia.Frame
       {
         _oldCursor = form.Cursor;
         _form = form;
+        _form.Cursor = Cursors.WaitCursor;
       }
     }
 
