@@ -77,9 +77,8 @@ namespace PELTELOR.ElreVia.Frame
 					tbItem.Accept(this);
 				}
 
-				// After a full visit this field refers to the last visible toolbar built, not to
-				// the strip passed to the constructor.
-				_toolStrip = _currentToolBar;
+				// Each visible toolbar built is hosted in the strip passed to the constructor.
+				_toolStrip.Items.Add(new ToolStripControlHost(_currentToolBar));
 			}
 
 			// set owner, Index
