@@ -169,10 +169,14 @@ namespace PELTELOR.ElreVia.Frame
             {
                 this.ShowDialogIfNecessary();
                 // A total of zero means progress cannot be counted, so the bar switches to Marquee
-                // after saving the style in use. A nonzero total puts the saved style back.
+                // after saving the style in use, unless it is already Marquee. A nonzero total puts
+                // the saved style back.
                 if (nItemsTotal == 0)
                 {
-                    _originalStyle = Control.Style;
+                    if (Control.Style != ProgressBarStyle.Marquee)
+                    {
+                        _originalStyle = Control.Style;
+                    }
                     Control.Style = ProgressBarStyle.Marquee;
                 }
                 else
