@@ -1432,13 +1432,10 @@ namespace PELTELOR.ElreVia.Frame
 			e.Cancel = false;
 
 			// we may check for unsaved changes in the primary project?
-			if( APEnvironment.Engine.OEMCustomization.HasValue( "Frame", "CheckUnsavedChangesOnClose" ) )
+			if( APEnvironment.Engine.OEMCustomization.HasValue( "Frame", "CheckUnsavedChangesOnClose" ) &&
+				APEnvironment.Engine.OEMCustomization.GetBoolValue( "Frame", "CheckUnsavedChangesOnClose" ) == false )
 			{
-				if( APEnvironment.Engine.OEMCustomization.GetBoolValue( "Frame", "CheckUnsavedChangesOnClose" ) == false )
-				{
-					e.Cancel = true;
-					return;
-				}
+				// check for unsaved changes is turned off
 			}
 			else
 			{

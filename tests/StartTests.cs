@@ -314,12 +314,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				host.Engine.Projects.PrimaryProject = project;
 				project.Dirty = true;
 
-				host.Engine.OEMCustomization.SetValue("Frame", "CheckUnsavedChangesOnClose", false);
-				frame.Close();
-				Application.DoEvents();
-				Assert.True(frame.Visible);
-				host.Engine.OEMCustomization.RemoveValue("Frame", "CheckUnsavedChangesOnClose");
-
 				host.Engine.MessageService.Interactive = true;
 				frame.Close();
 				Application.DoEvents();
@@ -333,6 +327,18 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Application.DoEvents();
 				Assert.False(frame.Visible);
 				Assert.Null(host.Engine.Projects.PrimaryProject);
+
+				// With the check turned off, the window closes without asking and leaves the project open.
+				frame = host.Start();
+				project = host.Engine.Projects.OpenProject(Path.Combine(host.Root, "a.project"));
+				host.Engine.Projects.PrimaryProject = project;
+				project.Dirty = true;
+				host.Engine.OEMCustomization.SetValue("Frame", "CheckUnsavedChangesOnClose", false);
+				frame.Close();
+				Application.DoEvents();
+				Assert.False(frame.Visible);
+				Assert.Empty(host.Engine.MessageService.Log);
+				Assert.Same(project, host.Engine.Projects.PrimaryProject);
 			}
 		}
 
