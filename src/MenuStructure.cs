@@ -261,9 +261,8 @@ namespace PELTELOR.ElreVia.Frame
           categoryGuid = _command.Category;
         }
 
-        // Once placed, later matching slots still get a copy inserted, so a command can be placed
-        // more than once in one pass.
-        if (item.CategoryGuid == categoryGuid)
+        // Only the first matching slot receives the command; later matching slots are skipped.
+        if (!_bPlaced && item.CategoryGuid == categoryGuid)
         {
           Place(item);
           return;

@@ -384,9 +384,12 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				IViewStartupConfiguration views = configuration.LoadViewStartupConfiguration(null);
 				configuration.SaveViewStartupConfiguration(null, views);
 
-				// Auto-placing goes before the slot of the command's category (View) and answers true.
+				// Auto-placing goes before the first slot of the command's category (View) only and answers true.
 				IMenuConfiguration placed = configuration.LoadMenuConfiguration(null, stUser);
+				PopupMenuItem help = placed.Items.OfType<PopupMenuItem>().Single(p => p.Text == "Help");
+				help.Items.Add(new SlotMenuItem(host.Engine.CommandManager.GetCommand(FULL_SCREEN).Category));
 				Assert.True(placed.AutoPlaceCommand(FULL_SCREEN));
+				Assert.DoesNotContain(help.Items.Cast<MenuItem>(), item => item is CommandMenuItem command && command.CommandGuid == FULL_SCREEN);
 				IMenuItemBase[] view = placed.Items.OfType<PopupMenuItem>().Single(p => p.Text == "View").Items.Cast<IMenuItemBase>().ToArray();
 				Assert.Equal(FULL_SCREEN, ((CommandMenuItem)view[view.Length - 2]).CommandGuid);
 				Assert.IsType<SlotMenuItem>(view.Last());
