@@ -197,18 +197,26 @@ namespace PELTELOR.ElreVia.Frame
                     this.UnderlyingModel.RemoveRootNode(nodeIndex);
                 }
 
-                // The matching menu item is removed at the same index as the node, so tree and
-                // data stay parallel.
+                // The matching menu item is found by skipping items that have no node, so tree
+                // and data stay parallel.
                 if (parentNode != null)
                 {
                     if (parentNode is PopupMenuTreeTableNode)
                     {
-                        ((PopupMenuTreeTableNode)parentNode).Item.Items.RemoveAt(nodeIndex);
+                        int itemIndex = GetItemIndex(((PopupMenuTreeTableNode)parentNode).Item.Items, nodeIndex);
+                        if (itemIndex >= 0)
+                        {
+                            ((PopupMenuTreeTableNode)parentNode).Item.Items.RemoveAt(itemIndex);
+                        }
                     }
                 }
                 else
                 {
-                    this._menuStructure.Items.RemoveAt(nodeIndex);
+                    int itemIndex = GetItemIndex(this._menuStructure.Items, nodeIndex);
+                    if (itemIndex >= 0)
+                    {
+                        this._menuStructure.Items.RemoveAt(itemIndex);
+                    }
                 }
             }
         }
@@ -258,8 +266,8 @@ namespace PELTELOR.ElreVia.Frame
             // row past the trailing append row.
             int newNodeIndex = currentNodeIndex + delta;
 
-            // The tree node is moved first and the menu item list second, both using the same pair
-            // of indices. The parallel lists only stay aligned if the indices match in both.
+            // The tree node is moved first and the menu item list second; the item indices skip the
+            // items that have no node, so the parallel lists stay aligned.
             if (parentNode != null)
             {
                 if (parentNode is PopupMenuTreeTableNode)
@@ -286,24 +294,28 @@ namespace PELTELOR.ElreVia.Frame
             {
                 if (parentNode is PopupMenuTreeTableNode)
                 {
-                    MenuItem item = ((PopupMenuTreeTableNode)parentNode).Item.Items[currentNodeIndex];
-                    ((PopupMenuTreeTableNode)parentNode).Item.Items.RemoveAt(currentNodeIndex);
-                    ((PopupMenuTreeTableNode)parentNode).Item.Items.Insert(newNodeIndex, item);
+                    int itemIndex = GetItemIndex(((PopupMenuTreeTableNode)parentNode).Item.Items, currentNodeIndex);
+                    int newItemIndex = GetItemIndex(((PopupMenuTreeTableNode)parentNode).Item.Items, newNodeIndex);
+                    MenuItem item = ((PopupMenuTreeTableNode)parentNode).Item.Items[itemIndex];
+                    ((PopupMenuTreeTableNode)parentNode).Item.Items.RemoveAt(itemIndex);
+                    ((PopupMenuTreeTableNode)parentNode).Item.Items.Insert(newItemIndex, item);
                 }
             }
             else
             {
-                MenuItem item = this._menuStructure.Items[currentNodeIndex];
-                this._menuStructure.Items.RemoveAt(currentNodeIndex);
-                this._menuStructure.Items.Insert(newNodeIndex, item);
+                int itemIndex = GetItemIndex(this._menuStructure.Items, currentNodeIndex);
+                int newItemIndex = GetItemIndex(this._menuStructure.Items, newNodeIndex);
+                MenuItem item = this._menuStructure.Items[itemIndex];
+                this._menuStructure.Items.RemoveAt(itemIndex);
+                this._menuStructure.Items.Insert(newItemIndex, item);
             }
         }
 
         #endregion
 
         /// <summary>
-        /// This inserts the item before the anchor, in both the tree and the data list, at the
-        /// anchor's index. It returns null if the anchor is null or not found, or if its parent is
+        /// This inserts the item before the anchor, in the tree at the anchor's index and in the
+        /// data list after the item of the row above. It returns null if the anchor is null or not found, or if its parent is
         /// neither the root nor a popup menu.
         /// </summary>
         private ITreeTableNode AddItem(MenuItem item, ITreeTableNode anchorNode)
@@ -352,7 +364,7 @@ namespace PELTELOR.ElreVia.Frame
             {
                 if (parentNode is PopupMenuTreeTableNode)
                 {
-                    ((PopupMenuTreeTableNode)parentNode).Item.Items.Insert(index, item);
+                    ((PopupMenuTreeTableNode)parentNode).Item.Items.Insert(index > 0 ? GetItemIndex(((PopupMenuTreeTableNode)parentNode).Item.Items, index - 1) + 1 : 0, item);
                 }
                 else
                 {
@@ -361,7 +373,7 @@ namespace PELTELOR.ElreVia.Frame
             }
             else
             {
-                this._menuStructure.Items.Insert(index, item);
+                this._menuStructure.Items.Insert(index > 0 ? GetItemIndex(this._menuStructure.Items, index - 1) + 1 : 0, item);
             }
 
             return node;
@@ -403,6 +415,28 @@ namespace PELTELOR.ElreVia.Frame
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Maps a node index to the index of its menu item, skipping items that get no node.
+        /// Returns -1 if there is no such item.
+        /// </summary>
+        private static int GetItemIndex(System.Collections.IEnumerable items, int nodeIndex)
+        {
+            int itemIndex = 0;
+            foreach (MenuItem item in items)
+            {
+                if (item is PopupMenuItem || item is CommandMenuItem || item is SeparatorMenuItem)
+                {
+                    if (nodeIndex == 0)
+                    {
+                        return itemIndex;
+                    }
+                    --nodeIndex;
+                }
+                ++itemIndex;
+            }
+            return -1;
         }
 
         /// <summary>

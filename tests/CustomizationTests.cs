@@ -135,8 +135,9 @@ namespace PELTELOR.ElreVia.Frame.Tests
 						((Button)popupDialog.CancelButton).PerformClick();
 					});
 
-					// Deleting the first command of Tools removes that command and nothing else; the append row cannot be deleted.
+					// Deleting the first command of Tools, behind a slot, removes that command and nothing else; the append row cannot be deleted.
 					PopupMenuTreeTableNode tools = (PopupMenuTreeTableNode)AllNodes(tree.Model.Sentinel).First(node => node is PopupMenuTreeTableNode popup && popup.Item.Text == "Tools");
+					tools.Item.Items.Insert(0, new SlotMenuItem(Guid.Empty));
 					List<MenuItem> others = tools.Item.Items.Cast<MenuItem>().Where(item => !(item is CommandMenuItem c && c.CommandGuid == OPTIONS)).ToList();
 					Select(tree, node => node == tools.GetChild(0));
 					Click(dialog, "_menuDeleteButton");
