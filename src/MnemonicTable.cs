@@ -93,11 +93,13 @@ namespace PELTELOR.ElreVia.Frame
 
             // The uppercase letter is marked if it occurs. The lowercase form is tried only when
             // baseText has no uppercase occurrence. Example: 'A' on "Save all" gives "Save &all".
-            string newText = baseText.Replace(cH, "&" + cH);
+            int idx = baseText.IndexOf(cH, StringComparison.Ordinal);
+            string newText = idx >= 0 ? baseText.Insert(idx, "&") : baseText;
             if (newText == baseText) // we didn't do any replacement...
             {
                 string ccH = cH.ToLower();
-                newText = baseText.Replace(ccH, "&" + ccH);
+                idx = baseText.IndexOf(ccH, StringComparison.Ordinal);
+                newText = idx >= 0 ? baseText.Insert(idx, "&") : baseText;
             }
 
             if (newText != m.Text)
