@@ -30,8 +30,8 @@ namespace PELTELOR.ElreVia.Frame
 			
 			subKey[PANEL1_MINIMIZED] = view.MovableSplitterPosition == MovableSplitterPosition.Panel1Minimized;
 			subKey[PANEL2_MINIMIZED] = view.MovableSplitterPosition == MovableSplitterPosition.Panel2Minimized;
-			// The ratio is written only for views that expose it, yet restore requires it, so
-			// other views never get their saved position back.
+			// The ratio is written only for views that expose it, and restore treats it as
+			// optional, so other views still get their saved position back.
 			if(view is IViewHasMovableSplitter2)
 				subKey[RESTORED_SPLITTER_RATIO] = ((IViewHasMovableSplitter2) view).RestoredSplitterRatio;
 		}
@@ -51,10 +51,10 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				IOptionKey subKey = optionKey.OpenSubKey(persistenceGuid.ToString());
 				
-				// All three values must be present with the expected types, or nothing is restored
-				// and both proposals stay null. Views that never stored a ratio therefore fall
-				// back to the defaults for position as well.
-				if(subKey.HasValue(PANEL1_MINIMIZED, typeof(bool)) && subKey.HasValue(PANEL2_MINIMIZED, typeof(bool)) && subKey.HasValue(RESTORED_SPLITTER_RATIO, typeof(double)))
+				// Both flags must be present with the expected types, or nothing is restored
+				// and both proposals stay null. The ratio is optional, since views that never
+				// stored one still have their position restored.
+				if(subKey.HasValue(PANEL1_MINIMIZED, typeof(bool)) && subKey.HasValue(PANEL2_MINIMIZED, typeof(bool)))
 				{
 					bool restorePanel1Minimized = (bool) subKey[PANEL1_MINIMIZED];
 					bool restorePanel2Minimized = (bool) subKey[PANEL2_MINIMIZED];
@@ -68,7 +68,8 @@ namespace PELTELOR.ElreVia.Frame
 					else
 						initialPosition = MovableSplitterPosition.NotMinimized;
 					
-					initialSplitterRatio = (double) subKey[RESTORED_SPLITTER_RATIO];
+					if(subKey.HasValue(RESTORED_SPLITTER_RATIO, typeof(double)))
+						initialSplitterRatio = (double) subKey[RESTORED_SPLITTER_RATIO];
 				}
 			}
 			

@@ -257,12 +257,12 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Assert.Equal(MovableSplitterPosition.Panel1Minimized, view.MovableSplitterPosition);
 				Assert.Equal(0.25, view.RestoredSplitterRatio);
 
-				// A view without a ratio stores no ratio, so even its stored position is not restored.
+				// A view without a ratio stores no ratio, yet its stored position is restored.
 				Guid persistence = Guid.NewGuid();
 				storage.StoreSplitterParameters(new SplitView { MovableSplitterPosition = MovableSplitterPosition.Panel1Minimized }, key, persistence);
 				var plain = new SplitView();
 				storage.RestoreSplitterParameters(plain, key, persistence, MovableSplitterPosition.NotMinimized, 0.5f);
-				Assert.Equal(MovableSplitterPosition.NotMinimized, plain.MovableSplitterPosition);
+				Assert.Equal(MovableSplitterPosition.Panel1Minimized, plain.MovableSplitterPosition);
 			}
 		}
 
