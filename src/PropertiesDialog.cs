@@ -145,6 +145,7 @@ namespace PELTELOR.ElreVia.Frame
 			// remove all other Tabpages
 			for (int i = _tabControl.TabPages.Count-1; i >= 1; i--)
 				_tabControl.TabPages.RemoveAt(i);
+			_editors = new EditorCollection();
 			// These sizes are read after the extra tabs are removed. The common tab is the
 			// reference size that extension controls are compared against.
 			int nPropertyTabWidth = _commonTabPage.Width;
