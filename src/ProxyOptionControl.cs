@@ -57,6 +57,7 @@ namespace PELTELOR.ElreVia.Frame
             cbUseProxySettings.Checked = OptionsHelper.UseProxySettings;
             tbProxyServer.Text = OptionsHelper.ProxyUri;
             tbProxyUser.Text = OptionsHelper.ProxyUsername;
+            _stPassword = OptionsHelper.ProxyPassword;
             // This runs again because the server text set above also decides whether the
             // credentials button is enabled.
             SetControlsStatus();
@@ -80,8 +81,8 @@ namespace PELTELOR.ElreVia.Frame
             {
                 OptionsHelper.ProxyUri = tbProxyServer.Text;
                 OptionsHelper.ProxyUsername = tbProxyUser.Text;
-                // This stays empty unless the credentials dialog succeeded while this control
-                // existed.
+                // This is the stored password unless the credentials dialog succeeded while this
+                // control existed.
                 OptionsHelper.ProxyPassword = _stPassword;
                 OptionsHelper.UseProxySettings = cbUseProxySettings.Checked;
 

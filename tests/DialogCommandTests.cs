@@ -234,6 +234,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.Equal(new Uri("http://proxy.example:8080/"), ((WebProxy)WebRequest.DefaultWebProxy).Address);
 
 					WebRequest.DefaultWebProxy = previous;
+					OptionsHelper.ProxyPassword = "secret";
 					DialogDriver.WhileShown<OptionsDialog>(() => host.Engine.CommandManager.ExecuteCommand(OPTIONS_COMMAND, new[] { PROXY_EDITOR.ToString("B") }), dialog =>
 					{
 						Assert.True(DialogDriver.Find<CheckBox>(dialog, "cbUseProxySettings").Checked);
@@ -245,6 +246,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 						DialogDriver.PressEnter(dialog);
 					});
 					Assert.Equal("", OptionsHelper.ProxyUri);
+					Assert.Equal("secret", OptionsHelper.ProxyPassword);
 					Assert.Same(previous, WebRequest.DefaultWebProxy);
 				}
 				finally
