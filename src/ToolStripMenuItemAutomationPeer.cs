@@ -711,7 +711,7 @@ namespace PELTELOR.ElreVia.Frame
             {
                 // The container is converted to screen coordinates here. Toolbar and item
                 // rectangles are computed as offsets from this rectangle.
-                System.Drawing.Rectangle rect = _toolBarContainer.RectangleToScreen(_toolBarContainer.Bounds);           
+                System.Drawing.Rectangle rect = _toolBarContainer.RectangleToScreen(_toolBarContainer.ClientRectangle);           
                 return new System.Windows.Rect(rect.X, rect.Y, rect.Width, rect.Height);
             }
         }
@@ -799,6 +799,8 @@ namespace PELTELOR.ElreVia.Frame
             if (_nIndexInParent < containers.Count - 1)
             {
                 int nIndex = _nIndexInParent + 1;
+                if (containers[nIndex] is TD.SandBar.MenuBar)
+                    return new MenuBarProvider(containers[nIndex] as TD.SandBar.MenuBar, _fragmentParent, nIndex, _path);
                 return new ToolBarProvider(containers[nIndex], _fragmentParent, nIndex, _path);
             }
             return null;
@@ -811,6 +813,8 @@ namespace PELTELOR.ElreVia.Frame
             if (_nIndexInParent > 0)
             {
                 int nIndex = _nIndexInParent - 1;
+                if (containers[nIndex] is TD.SandBar.MenuBar)
+                    return new MenuBarProvider(containers[nIndex] as TD.SandBar.MenuBar, _fragmentParent, nIndex, _path);
                 return new ToolBarProvider(containers[nIndex], _fragmentParent, nIndex, _path);
             }
             return null;
