@@ -788,9 +788,9 @@ namespace PELTELOR.ElreVia.Frame
 			public void Visit(Toolbar item)
 			{
 				_currentToolbar = item;
-				foreach (ToolbarItem toolbarItem in item.Items)
+				for (int i = item.Items.Count - 1; i >= 0; i--)
 				{
-					toolbarItem.Accept(this);
+					item.Items[i].Accept(this);
 				}
 			}
 		
@@ -822,8 +822,8 @@ namespace PELTELOR.ElreVia.Frame
 				
 					ToolbarButton toolbarButton = new ToolbarButton(_commandGuid);
 					// Inserting in front of the placeholder moves it one index further; the
-					// foreach in Visit(Toolbar) runs over the same Items collection while this
-					// happens.
+					// loop in Visit(Toolbar) runs backwards, so the items still to be visited
+					// keep their indexes.
 					_currentToolbar.Items.Insert(index, toolbarButton);
 					
 					_bPlaced = true;

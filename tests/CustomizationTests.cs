@@ -399,6 +399,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Assert.Null(placedToolbars.FindCommandToolbarItem(CLOSE_ALL));
 				Assert.True(placedToolbars.AutoPlaceCommand(CLOSE_ALL));
 				Assert.NotNull(placedToolbars.FindCommandToolbarItem(CLOSE_ALL));
+				// A placeholder of the command's category gets the command in front of it.
+				Toolbar first = ((ToolbarStructure)placedToolbars).Toolbars[0];
+				first.Items.Add(new ToolbarSlot(host.Engine.CommandManager.GetCommand(FULL_SCREEN).Category));
+				Assert.True(placedToolbars.AutoPlaceCommand(FULL_SCREEN));
+				Assert.Equal(FULL_SCREEN, ((ToolbarButton)first.Items[first.Items.Count - 2]).CommandGuid);
 				Assert.Throws<ArgumentNullException>(() => configuration.SaveMenuConfiguration(null, stUser, null));
 				Assert.Throws<ArgumentException>(() => configuration.SaveShortcutConfiguration(null, stUser, new ForeignShortcuts()));
 			}
