@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PELTELOR.ElreVia.Frame.Tests
 {
-	/// <summary>Customize (J04) with its four pages (J73-J76), loading the customization at start (J37) and IFrameConfiguration (J69).</summary>
+	/// <summary>Customize with its four pages, loading the customization at start and IFrameConfiguration.</summary>
 	public class CustomizationTests
 	{
 		static readonly Guid FULL_SCREEN = new Guid("{D156C692-3203-40a4-958B-FE14BD80EDAD}");

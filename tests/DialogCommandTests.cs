@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		static readonly Guid PROXY_EDITOR = new Guid("{B2F7C867-EBD6-4D2F-BECC-6D90D71FF99D}");
 		static readonly Guid OPTIONS_COMMAND = new Guid("{3E80809E-1BBE-4f49-8667-74991E16FE82}");
 
-		// J01: Help › Info… shows the About box with the profile, the bitness and the engine's copyright; the OEM value
+		// Help › Info… shows the About box with the profile, the bitness and the engine's copyright; the OEM value
 		// AboutDialog replaces it.
 		[Fact]
 		public void AboutShowsTheProfileOrTheOemDialog()
@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J02: the About box's version button lists the loaded plug-ins and exports them to a file; Cancel writes nothing.
+		// The About box's version button lists the loaded plug-ins and exports them to a file; Cancel writes nothing.
 		[Fact]
 		public void VersionInformationListsThePlugInsAndExportsThem()
 		{
@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J03: the About box's licence button lists the licence texts the plug-ins name; a missing resource shows the error instead.
+		// The About box's licence button lists the licence texts the plug-ins name; a missing resource shows the error instead.
 		[Fact]
 		public void LicenseInformationShowsTheTextsThePlugInsName()
 		{
@@ -121,7 +121,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J05: Tools › Settings… lists the discovered option editors; a GUID argument preselects a page, an unknown one the
+		// Tools › Settings… lists the discovered option editors; a GUID argument preselects a page, an unknown one the
 		// first; a page that refuses to save keeps the dialog open on it; Cancel restores the options of the opening.
 		[Fact]
 		public void OptionsListsThePagesAndKeepsARefusingPageOpen()
@@ -164,7 +164,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J28: the language page stores the startup culture with the component manager and the help culture with the
+		// The language page stores the startup culture with the component manager and the help culture with the
 		// help service; after a restart the page shows both.
 		[Fact]
 		public void LanguagePageStoresTheUiAndHelpCultures()
@@ -208,7 +208,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J29: the proxy page stores the proxy and makes it the default web proxy; the credentials prompt (credui)
+		// The proxy page stores the proxy and makes it the default web proxy; the credentials prompt (credui)
 		// is cancelled here and changes nothing; with an empty address the button disables itself and no proxy is set.
 		[Fact]
 		public void ProxyPageStoresTheProxyAndSetsTheDefaultWebProxy()
@@ -256,7 +256,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J30: at start the proxy options become the default web proxy, with credentials when both are stored; with an
+		// At start the proxy options become the default web proxy, with credentials when both are stored; with an
 		// empty address nothing changes.
 		[Fact]
 		public void StartAppliesTheProxyOptions()
@@ -288,7 +288,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J08: Tools › Directories shows the dialog with both lists empty; OK closes it.
+		// Tools › Directories shows the dialog with both lists empty; OK closes it.
 		[Fact]
 		public void DirectoriesShowsItsEmptyLists()
 		{
@@ -305,7 +305,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J09: Help › Show all commands lists the command line's switches and options of the engine.
+		// Help › Show all commands lists the command line's switches and options of the engine.
 		[Fact]
 		public void CommandLineOverviewListsTheEnginesSwitchesAndOptions()
 		{
@@ -325,7 +325,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J10: View › Full Screen covers the primary screen and checks the entry; again restores the window.
+		// View › Full Screen covers the primary screen and checks the entry; again restores the window.
 		[Fact]
 		public void FullScreenTogglesFromTheViewMenu()
 		{
@@ -347,7 +347,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J16: with an editor in front, "Select in the browser" selects its object in the navigator and activates it,
+		// With an editor in front, "Select in the browser" selects its object in the navigator and activates it,
 		// "Select parent" the object's parent; with the navigator in front both are hidden and do nothing.
 		[Fact]
 		public void SelectInNavigatorSelectsTheEditorsObjectOrItsParent()
@@ -382,7 +382,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J17: with the split editor active, Window › Tool Window 1 hides its first pane and shows it again, Tool Window 2
+		// With the split editor active, Window › Tool Window 1 hides its first pane and shows it again, Tool Window 2
 		// its second; with a view without a splitter active both entries are hidden and running them does nothing.
 		[Fact]
 		public void TogglePaneHidesAndShowsThePanesOfTheActiveEditor()
@@ -413,7 +413,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J18: Help › www.ELREVIA.com hands the address to the desktop's opener; with an argument nothing is opened.
+		// Help › www.ELREVIA.com hands the address to the desktop's opener; with an argument nothing is opened.
 		[Fact]
 		public void WebCommandHandsTheAddressToTheDesktopOpener()
 		{
@@ -444,7 +444,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J27: the command manager lists the frame's six categories with their texts; each holds its commands.
+		// The command manager lists the frame's six categories with their texts; each holds its commands.
 		[Fact]
 		public void CommandCategoriesAreRegisteredWithTheirCommands()
 		{
@@ -460,7 +460,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J33: the DPI adapter scales an option page once by the owner's auto-scale dimensions, and a given size alike.
+		// The DPI adapter scales an option page once by the owner's auto-scale dimensions, and a given size alike.
 		[Fact]
 		public void DpiAdapterScalesAContainerOnce()
 		{
@@ -484,7 +484,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J40: F11 runs Full Screen through the keyboard customization; a shortcut of two usable commands warns through
+		// F11 runs Full Screen through the keyboard customization; a shortcut of two usable commands warns through
 		// the frame's message service and runs neither; Del in a focused text box goes to the text box, not to the
 		// command it is assigned to; Esc in a tool view returns to the editor in front.
 		[Fact]
@@ -530,7 +530,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J42: F1 (through the frame's keyboard hook) shows the help of the hovered menu command, else of the active
+		// F1 (through the frame's keyboard hook) shows the help of the hovered menu command, else of the active
 		// dialog's page or, for a page without help, of the dialog, else the homepage; once a press, not again on its
 		// release. The OEM value ContextSensitiveOnlineHelp2 = 2 lets F1 pass.
 		[Fact]

@@ -15,8 +15,8 @@ using Xunit;
 namespace PELTELOR.ElreVia.Frame.Tests
 {
 	/// <summary>
-	/// A project's editors reopened (J53), the breadcrumb bar (J51), info panels (J66), the frame's events (J63) and an
-	/// auto-hidden window kept open while a tree-table cell is edited (J57).
+	/// A project's editors reopened, the breadcrumb bar, info panels, the frame's events and an
+	/// auto-hidden window kept open while a tree-table cell is edited.
 	/// </summary>
 	public class EditorSessionTests
 	{
@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			return (T)target.GetType().GetField(stField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 		}
 
-		#region J53 editors of a project reopened
+		#region editors of a project reopened
 
 		/// <summary>Runs the frame's 200 ms timer until it has recorded the selection of the front editor.</summary>
 		static void PumpUntilSelectionTracked(MainForm frame, IEditorView editor, long nPosition)
@@ -129,7 +129,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		#endregion
 
-		#region J51 breadcrumb bar
+		#region breadcrumb bar
 
 		static string[] Crumbs(BreadcrumbControl bar)
 		{
@@ -253,7 +253,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		#endregion
 
-		#region J66 info panels
+		#region info panels
 
 		[Fact]
 		public void AnInfoPanelShowsAboveTheEditorInTheColourOfItsSeverity()
@@ -313,7 +313,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		#endregion
 
-		#region J63 events
+		#region events
 
 		[Fact]
 		public void SubscribersHearOfViewsOpenedClosedActivatedTheLayoutResetAndTheWindowClosing()
@@ -360,7 +360,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		#endregion
 
-		#region J57 auto-hidden window kept open while a cell is edited
+		#region auto-hidden window kept open while a cell is edited
 
 		class NameNode : ITreeTableNode
 		{

@@ -8,7 +8,7 @@ using static PELTELOR.ElreVia.Frame.Tests.CustomizationTests;
 
 namespace PELTELOR.ElreVia.Frame.Tests
 {
-	/// <summary>Tools › Export options (J06) over the stand-in's option storage.</summary>
+	/// <summary>Tools › Export options over the stand-in's option storage.</summary>
 	public class ImportExportOptionsTests
 	{
 		const string FRAME_OPTIONS = "{F9E83065-701C-4cb4-90D4-DDC4C1FB8EB6}";

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace PELTELOR.ElreVia.Frame.Tests
 {
-	/// <summary>Perspectives (J67), the view-startup configuration (J68) and the splitter storage (J71).</summary>
+	/// <summary>Perspectives, the view-startup configuration and the splitter storage.</summary>
 	public class LayoutConfigTests
 	{
 		static IView[] TextViews(IFrame18 frame) { return frame.GetViews().Where(v => v is TextView).ToArray(); }

@@ -7,10 +7,10 @@ using Xunit;
 
 namespace PELTELOR.ElreVia.Frame.Tests
 {
-	/// <summary>The frame's message service (IFrame2.MessageService) and its three message boxes (J77–J79).</summary>
+	/// <summary>The frame's message service (IFrame2.MessageService) and its three message boxes.</summary>
 	public class MessageBoxTests
 	{
-		// J77: a prompt with a checked list; every item starts checked and the answer comes with the checked states.
+		// A prompt with a checked list; every item starts checked and the answer comes with the checked states.
 		[Fact]
 		public void CheckedListPromptReturnsTheAnswerAndTheCheckedItems()
 		{
@@ -35,7 +35,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J77: no items, and choices with three answers, are refused.
+		// No items, and choices with three answers, are refused.
 		[Fact]
 		public void CheckedListPromptRefusesNoItemsAndThreeAnswerChoices()
 		{
@@ -49,7 +49,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J78: errors, warnings and prompts show a MessageBoxWithDetails; Enter gives the default answer.
+		// Errors, warnings and prompts show a MessageBoxWithDetails; Enter gives the default answer.
 		[Fact]
 		public void PromptsAndErrorsShowTheBoxWithDetails()
 		{
@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J78: the Details button calls the caller's handler with the box; a default button the layout lacks sets none.
+		// The Details button calls the caller's handler with the box; a default button the layout lacks sets none.
 		[Fact]
 		public void DetailsButtonCallsTheHandlerAndAMissingDefaultButtonSetsNone()
 		{
@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J79: one of three options, the second preselected; OK gives its index, Cancel -1.
+		// One of three options, the second preselected; OK gives its index, Cancel -1.
 		[Fact]
 		public void MultipleChoicePromptReturnsTheChosenIndex()
 		{
@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J79: fewer than two or more than six options and missing texts are refused; an initial index out of range selects the first.
+		// Fewer than two or more than six options and missing texts are refused; an initial index out of range selects the first.
 		[Fact]
 		public void MultipleChoicePromptChecksItsOptions()
 		{

@@ -13,12 +13,11 @@ using Xunit;
 
 namespace PELTELOR.ElreVia.Frame.Tests
 {
-	/// <summary>The start (issue 3): jobs J36-J39, J47-J50, J52, J55, J56 through the frame as FrameHost starts it.</summary>
+	/// <summary>The start, through the frame as FrameHost starts it.</summary>
 	public class StartTests
 	{
 		static readonly Guid FULLSCREEN = new Guid("{d156c692-3203-40a4-958b-fe14bd80edad}");
 
-		// J36
 		[Fact]
 		public void FirstStartOpensTheWindowAndReportsTheUIReady()
 		{
@@ -33,7 +32,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J36: bounds stored off every screen are moved onto one.
+		// Bounds stored off every screen are moved onto one.
 		[Fact]
 		public void OffScreenBoundsAreMovedOntoAScreen()
 		{
@@ -48,7 +47,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J37
 		[Fact]
 		public void FirstStartWritesTheUsersCustomizationWhichTheNextStartLoadsUnlessReset()
 		{
@@ -82,7 +80,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J37: a broken or missing user file falls back to the stored copy, then to the shipped defaults; a
+		// A broken or missing user file falls back to the stored copy, then to the shipped defaults; a
 		// command-line file that cannot be read is an error, and the Customize dialog opens.
 		[Fact]
 		public void BrokenOrMissingCustomizationFallsBackToTheDefaults()
@@ -112,7 +110,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J38
 		[Fact]
 		public void MenuItemsRunTheirCommands()
 		{
@@ -134,7 +131,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J38: the menu structure round-trips through the archive; an entry for an unknown command is left out.
+		// The menu structure round-trips through the archive; an entry for an unknown command is left out.
 		[Fact]
 		public void MenuStructureRoundTripsAndUnknownCommandsAreLeftOut()
 		{
@@ -159,7 +156,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J39; Application.Idle keeps the buttons' states current.
+		// Application.Idle keeps the buttons' states current.
 		[Fact]
 		public void ToolbarButtonsRunTheirCommandsAndNameTheirShortcuts()
 		{
@@ -180,7 +177,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J47
 		[Fact]
 		public void CaptionShowsTheProgramAndTheProject()
 		{
@@ -202,7 +198,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J48, J49
 		[Fact]
 		public void ReadOnlyIndicatorOffersTheFixesThatApply()
 		{
@@ -243,7 +238,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J50
 		[Fact]
 		public void StatusBarShowsTheStandardPanelAndALengthyOperation()
 		{
@@ -281,7 +275,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J52: closing saves bounds and layout, the next start restores them; a broken stored view table is dropped.
+		// Closing saves bounds and layout, the next start restores them; a broken stored view table is dropped.
 		[Fact]
 		public void ClosingSavesTheLayoutAndTheNextStartRestoresIt()
 		{
@@ -302,7 +296,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J55
 		[Fact]
 		public void ClosingAsksAboutADirtyProject()
 		{
@@ -342,7 +335,6 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J56
 		[Fact]
 		public void AnExternallyChangedFileIsReloadedOnlyWhenTheUserAgrees()
 		{

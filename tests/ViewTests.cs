@@ -45,7 +45,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 
 		#region Jobs
 
-		// J59: OpenView docks the view at its default side, or returns the one open for the same factory and instance data; an unknown factory gives null.
+		// OpenView docks the view at its default side, or returns the one open for the same factory and instance data; an unknown factory gives null.
 		[Fact]
 		public void OpenViewReturnsTheViewAlreadyOpenForTheSameFactoryAndInstanceData()
 		{
@@ -61,7 +61,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J60: OpenEditorView opens a document tab per object, announced once; the second call brings the open editor to the front.
+		// OpenEditorView opens a document tab per object, announced once; the second call brings the open editor to the front.
 		[Fact]
 		public void OpenEditorViewOpensOneTabPerObject()
 		{
@@ -89,7 +89,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J61: CloseView is deferred: the view is gone from the queries at once, closed on the next tick, and its editor saved and closed.
+		// CloseView is deferred: the view is gone from the queries at once, closed on the next tick, and its editor saved and closed.
 		[Fact]
 		public void CloseViewTakesTheViewOutAtOnceAndClosesItOnTheNextTickSavingTheEditor()
 		{
@@ -114,7 +114,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J62: ActiveView, EditorViewInFront, visibility of the tabs of a group, GetViews and GetViewInfo.
+		// ActiveView, EditorViewInFront, visibility of the tabs of a group, GetViews and GetViewInfo.
 		[Fact]
 		public void ActivatingAToolViewKeepsTheEditorInFront()
 		{
@@ -138,7 +138,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J11: Window › Float floats the active docked tool window.
+		// Window › Float floats the active docked tool window.
 		[Fact]
 		public void FloatCommandFloatsTheActiveToolWindow()
 		{
@@ -154,7 +154,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J12: Window › Dock docks a floating tool window at the side it came from.
+		// Window › Dock docks a floating tool window at the side it came from.
 		[Fact]
 		public void DockCommandDocksAFloatingToolWindowBackAtItsSide()
 		{
@@ -171,7 +171,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J13: Window › Auto-Hide collapses the active tool window to the side bar and back.
+		// Window › Auto-Hide collapses the active tool window to the side bar and back.
 		[Fact]
 		public void AutoHideCommandCollapsesAndExpandsTheActiveToolWindow()
 		{
@@ -190,7 +190,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J14: Window › N activates the Nth editor; an entry beyond the open editors is hidden and does nothing.
+		// Window › N activates the Nth editor; an entry beyond the open editors is hidden and does nothing.
 		[Fact]
 		public void WindowCommandNActivatesTheNthEditor()
 		{
@@ -209,7 +209,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J15: Window › Reset Window Layout asks, then docks the tool windows at their default sides.
+		// Window › Reset Window Layout asks, then docks the tool windows at their default sides.
 		[Fact]
 		public void ResetWindowLayoutDocksToolWindowsAtTheirDefaultSide()
 		{
@@ -226,7 +226,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J19: Close (offered in an editor's tab menu only) closes the front editor.
+		// Close (offered in an editor's tab menu only) closes the front editor.
 		[Fact]
 		public void CloseEditorCommandClosesTheFrontEditorFromItsTabMenu()
 		{
@@ -243,7 +243,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J20: Window › Close All closes every editor and leaves the tool views.
+		// Window › Close All closes every editor and leaves the tool views.
 		[Fact]
 		public void CloseAllEditorsClosesEveryEditorButNotToolViews()
 		{
@@ -259,7 +259,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J21: Close All But This keeps the front editor; with one editor left it is disabled.
+		// Close All But This keeps the front editor; with one editor left it is disabled.
 		[Fact]
 		public void CloseAllButThisKeepsTheFrontEditor()
 		{
@@ -275,7 +275,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J22: Close All Inactive Document Windows closes the editors below other applications than the project's active one.
+		// Close All Inactive Document Windows closes the editors below other applications than the project's active one.
 		[Fact]
 		public void CloseEditorsOfInactiveApplicationsKeepsThoseOfTheActiveOne()
 		{
@@ -297,7 +297,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J23: Next and Previous Document Window cycle through the editors, wrapping around.
+		// Next and Previous Document Window cycle through the editors, wrapping around.
 		[Fact]
 		public void NextAndPreviousEditorCycleThroughTheEditors()
 		{
@@ -314,7 +314,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J24: Next and Previous Pane move the focus through the panes of the active editor.
+		// Next and Previous Pane move the focus through the panes of the active editor.
 		[Fact]
 		public void NextAndPreviousPaneMoveTheFocusInTheActiveEditor()
 		{
@@ -332,7 +332,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J25: New Horizontal Tab Group moves the front document into a group beside it; it needs two tabs in the group.
+		// New Horizontal Tab Group moves the front document into a group beside it; it needs two tabs in the group.
 		[Fact]
 		public void NewTabGroupSplitsTheDocumentsWhenTheGroupHasTwoTabs()
 		{
@@ -350,7 +350,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J26: Window › Windows... lists the editors and closes the selected ones.
+		// Window › Windows... lists the editors and closes the selected ones.
 		[Fact]
 		public void WindowsDialogClosesTheSelectedEditors()
 		{
@@ -371,7 +371,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J34: the default editor factory of an object type is stored and survives a restart; an unreadable entry is left out.
+		// The default editor factory of an object type is stored and survives a restart; an unreadable entry is left out.
 		[Fact]
 		public void TheDefaultEditorFactoryOfAnObjectTypeSurvivesARestart()
 		{
@@ -398,7 +398,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J35: opening an object that two editors accept asks with the Edit-with dialog, whose choice can become the default.
+		// Opening an object that two editors accept asks with the Edit-with dialog, whose choice can become the default.
 		[Fact]
 		public void EditWithDialogListsTheEditorsOfTheObjectType()
 		{
@@ -424,7 +424,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J41: the Ctrl+Tab switcher lists the views in the order of use; Tab steps to the previous editor, Right to the views.
+		// The Ctrl+Tab switcher lists the views in the order of use; Tab steps to the previous editor, Right to the views.
 		[Fact]
 		public void ActiveViewSwitcherSelectsThePreviousViewOnTab()
 		{
@@ -450,7 +450,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J43: DisplayContextMenu shows the context menu at the control for another plug-in.
+		// DisplayContextMenu shows the context menu at the control for another plug-in.
 		[Fact]
 		public void DisplayContextMenuShowsTheMenuAtTheControl()
 		{
@@ -467,7 +467,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J44: a right click on a document tab shows the Window commands; a chosen one runs.
+		// A right click on a document tab shows the Window commands; a chosen one runs.
 		[Fact]
 		public void RightClickOnATabShowsTheWindowCommands()
 		{
@@ -486,7 +486,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J45: the document strip's list button lists the editors by name, the front one checked; a chosen one is activated.
+		// The document strip's list button lists the editors by name, the front one checked; a chosen one is activated.
 		[Fact]
 		public void ActiveFilesListListsTheEditorsByNameAndActivatesTheChosenOne()
 		{
@@ -504,7 +504,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J46: a press and release on the X of a document tab closes that document.
+		// A press and release on the X of a document tab closes that document.
 		[Fact]
 		public void ClickOnTheXOfADocumentTabClosesIt()
 		{
@@ -523,7 +523,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J64: the rectangle of a floating view, inner (the view's control) and outer (its window); a docked view has none.
+		// The rectangle of a floating view, inner (the view's control) and outer (its window); a docked view has none.
 		[Fact]
 		public void FloatingRectangleOfAFloatingView()
 		{
@@ -545,7 +545,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J65: FlashView marks the view's tab on and off for a while.
+		// FlashView marks the view's tab on and off for a while.
 		[Fact]
 		public void FlashViewMarksTheTabForAWhile()
 		{
@@ -561,7 +561,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J70: the icon of an object is its editor's; an object without an editor or object factory has none.
+		// The icon of an object is its editor's; an object without an editor or object factory has none.
 		[Fact]
 		public void ObjectIconsComeFromTheEditorFactoryOrTheObjectFactory()
 		{
@@ -577,7 +577,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J54: activating another view stores the front editor's changes in its object.
+		// Activating another view stores the front editor's changes in its object.
 		[Fact]
 		public void SaveEditorWhenAnotherViewIsActivated()
 		{
@@ -598,7 +598,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J07: View › Properties renames the object; the editor's tab follows.
+		// View › Properties renames the object; the editor's tab follows.
 		[Fact]
 		public void PropertiesRenameTheObjectAndTheEditorCaptionFollows()
 		{
@@ -621,7 +621,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			}
 		}
 
-		// J72: the open-view reason a caller sets tags the views opened next; ConsiderOccasionalViews stays off.
+		// The open-view reason a caller sets tags the views opened next; ConsiderOccasionalViews stays off.
 		[Fact]
 		public void TheOpenViewReasonSetByACallerTagsTheNextOpenedViews()
 		{
@@ -828,7 +828,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		#endregion
 	}
 
-	/// <summary>A kind of text object that a second editor (another plug-in's) also edits (J35).</summary>
+	/// <summary>A kind of text object that a second editor (another plug-in's) also edits.</summary>
 	public class TwiceEditableObject : TextObject { }
 
 	[TypeGuid("{7A0D35E2-3C5B-4F0E-9A61-2B8C4D6E7F01}")]
