@@ -1548,7 +1548,7 @@ namespace PELTELOR.ElreVia.Frame
 			FullScreen = false; // otherwise bounds may have been messed up when leaving, and will not be saved then
 			_viewMgr.SaveViews();
 
-			if( Common.LegacyToolBarHandling ) // handled via IToolbarConfiguration #60164
+			if( Common.LegacyToolBarHandling ) // handled via IToolbarConfiguration
 			{
 				OptionsHelper.BarManager = _toolbarHandler.SaveState();
 			}
@@ -1576,9 +1576,9 @@ namespace PELTELOR.ElreVia.Frame
 			Bounds = OptionsHelper.Bounds;
 			UIHelper.AssureFormIsVisibleOnScreen( this );
 
-			WindowState = (OptionsHelper.State == FormWindowState.Minimized) ? FormWindowState.Normal : OptionsHelper.State; //bug 80385
+			WindowState = (OptionsHelper.State == FormWindowState.Minimized) ? FormWindowState.Normal : OptionsHelper.State;
 
-			if( Bounds.IsEmpty ) // #81008
+			if( Bounds.IsEmpty )
 			{
 				WindowState = FormWindowState.Maximized;
 			}

@@ -110,7 +110,6 @@ namespace PELTELOR.ElreVia.Frame
 			// closed and state of peferences wasn't smooth the
 			// CommandStatusObserver might post a zillion of update
 			// commands, which would cause a major performance issue. 
-			// See case 24502 for details.
 			const long z = 2500000; // 250 ms
 			// One tick is 100 ns, so 2,500,000 ticks is 250 ms. Calls arriving sooner after the
 			// previous update are dropped rather than queued. Because the timestamp starts at
@@ -209,7 +208,7 @@ namespace PELTELOR.ElreVia.Frame
 				// passes.
 				if (!bVisible && bContextMenu && additionalCommandGuids != null)
 				{
-					// Case 26302: 'Rename' and 'Delete' commands are enabled and visible, but 
+					// 'Rename' and 'Delete' commands are enabled and visible, but 
 					// aren't part of object context menue because of missing focus.
 					// Because commands can be marked as additional commands by GUID only, there is a 
 					// potential risk that these commands are also part of context menus

@@ -109,7 +109,6 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch
 			{
-				// BUG3-78224 
 			}
 
 			_secondToolStrip.Visible = !Common.LegacyToolBarHandling;
@@ -240,7 +239,6 @@ namespace PELTELOR.ElreVia.Frame
 			}
 			catch // toolbar functionality should not crash
 			{
-				// BUG3-78224
 			}
 
 			//update all seperators for advanced handling
@@ -340,7 +338,6 @@ namespace PELTELOR.ElreVia.Frame
 					}
 
 					// if tool bar button (ToolStripItem) it gets the tooltip text of the command directly
-					//BUG4-64872 - reduced unneccessary downcast
 					string toolTipText = Common.SafeGetToolTipText(tbb.CommandGuid, command, _customization.Keyboard);
 					if (item.ToolTipText != toolTipText)
 						item.ToolTipText = toolTipText;
@@ -881,7 +878,7 @@ namespace PELTELOR.ElreVia.Frame
 			// last refresh (up to 1/4 s old).
 			if (command != null && Common.SafeEnabled(tbb.CommandGuid, command))
 			{
-				// BUG4-20158: the new implementation using the ICommandManager2
+				// the new implementation using the ICommandManager2
 				ICommandManager2 cmdMgr = APEnvironment.Engine.CommandManager as ICommandManager2;
 				if (cmdMgr != null)
 				{
@@ -914,7 +911,7 @@ namespace PELTELOR.ElreVia.Frame
 					string[] batchArguments = null;
 
 					IStandardCommand standardCommand = command as IStandardCommand;
-					if (standardCommand != null) // BUG4-14817
+					if (standardCommand != null)
 					{
 						batchArguments = standardCommand.CreateBatchArguments();
 					}
