@@ -13,7 +13,7 @@ namespace PELTELOR.ElreVia.Frame
 	[AssociatedOnlineHelpTopic("core.Onlinehelp.help.chm::/About....htm")]
 	public class AcknowledgementsDialog : Form
 	{
-		private int _nHugo;
+		private int _nScrollOffset;
 		private Button _okButton;
 		private Timer _timer;
 		private PictureBox _pictureBox;
@@ -201,7 +201,7 @@ namespace PELTELOR.ElreVia.Frame
 			// The scroll offset starts at the form's height, so the content begins just below the
 			// bottom edge. This must follow InitializeComponent, because the form's size is only
 			// applied from resources there.
-			this._nHugo = base.Height;
+			this._nScrollOffset = base.Height;
 		}
 		protected override void Dispose(bool disposing)
 		{
@@ -230,13 +230,13 @@ namespace PELTELOR.ElreVia.Frame
 			int x = (leftEdge + left) / 2;
 			// The drawing position is read before the wrap check below, so a reset only shows up
 			// on the next paint.
-			int y = this._nHugo;
+			int y = this._nScrollOffset;
 			// The whole block (bitmap plus every line) has scrolled above the top, so the scroll
 			// restarts from the bottom. For example, 150 items at 16 px plus a 100 px bitmap give
 			// 2500, so the reset happens once the offset drops below -2500.
-			if (this._nHugo < -totalHeight)
+			if (this._nScrollOffset < -totalHeight)
 			{
-				this._nHugo = base.Height;
+				this._nScrollOffset = base.Height;
 			}
 			e.Graphics.DrawImageUnscaled(this._bitmap, x - this._bitmap.Width / 2, y);
 			y += this._bitmap.Height;
@@ -297,7 +297,7 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		private void OnTimerTick(object sender, EventArgs e)
 		{
-			this._nHugo--;
+			this._nScrollOffset--;
 			base.Invalidate();
 		}
 	}
