@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.Frame
 	{
 		public bool Load(bool resetToDefaults)
 		{
-			string canNotLoad = (((IEngine)APEnvironment.Engine).ResourceManager.GetString(typeof(Strings), CannotLoadStringResource));
+			string canNotLoad = (APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), CannotLoadStringResource));
 			string commandLineOption = GetOptionValue(CommandLineOptionName);
 			// A command-line file takes priority, and when it fails the shipped defaults are not
 			// tried.
@@ -114,7 +114,7 @@ namespace PELTELOR.ElreVia.Frame
 
 		static string GetOptionValue(string optionName)
 		{
-			return ((IEngine9)APEnvironment.Engine).CommandLineManager.GetOption(optionName);
+			return APEnvironment.Engine.CommandLineManager.GetOption(optionName);
 		}
 	}
 }

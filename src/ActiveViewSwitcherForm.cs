@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.Frame
             if (views == null)
                 return;
 
-            MainForm frame = (MainForm)((IEngine)APEnvironment.Engine).Frame;
+            MainForm frame = (MainForm)APEnvironment.Engine.Frame;
 
             foreach (IView view in views)
             {
@@ -571,7 +571,7 @@ namespace PELTELOR.ElreVia.Frame
                 else
                 {
                     // Show the "no icon" icon.
-                    _selectedViewIconPictureBox.Image = Bitmap.FromHicon(((IEngine)APEnvironment.Engine).ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.Empty.ico").Handle);
+                    _selectedViewIconPictureBox.Image = Bitmap.FromHicon(APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.Empty.ico").Handle);
                     _selectedViewDescriptionLabel.Text = String.Empty;
                     _selectedObjectTypeLabel.Text = String.Empty;
                 }

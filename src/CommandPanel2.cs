@@ -119,9 +119,9 @@ namespace PELTELOR.ElreVia.Frame
         internal CommandPanelCommandCategoriesTreeTableModel()
         {
             LList<CommandPanelCommandCategoryTreeTableNode> nodes = new LList<CommandPanelCommandCategoryTreeTableNode>();
-            if (((IEngine)APEnvironment.Engine).CommandManager.Categories != null)
+            if (APEnvironment.Engine.CommandManager.Categories != null)
             {
-                foreach (ICommandCategory category in ((IEngine)APEnvironment.Engine).CommandManager.Categories)
+                foreach (ICommandCategory category in APEnvironment.Engine.CommandManager.Categories)
                 {
                     // A category that throws while its node is built is left out, rather than
                     // aborting the whole list.

@@ -43,7 +43,7 @@ namespace PELTELOR.ElreVia.Frame
 			// A null category leaves the model empty rather than throwing.
 			if (categoryNode != null)
 			{
-				foreach (ICommand command in ((IEngine)APEnvironment.Engine).CommandManager.GetCommands(categoryNode.CommandCategoryGuid))
+				foreach (ICommand command in APEnvironment.Engine.CommandManager.GetCommands(categoryNode.CommandCategoryGuid))
 				{
 					// Any exception while inspecting one command only drops that command; the
 					// remaining commands are still listed.
@@ -108,10 +108,10 @@ namespace PELTELOR.ElreVia.Frame
 			string name;
 			// Prefers the newest command manager interface available, falling back to the
 			// command's own name when neither extended interface is implemented.
-			if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager5)
-				name = ((ICommandManager5)((IEngine)APEnvironment.Engine).CommandManager).GetCommandContextlessName(_commandGuid);
-			else if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager3)
-				name = ((ICommandManager3)((IEngine)APEnvironment.Engine).CommandManager).GetCommandName(_commandGuid);
+			if (APEnvironment.Engine.CommandManager is ICommandManager5)
+				name = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(_commandGuid);
+			else if (APEnvironment.Engine.CommandManager is ICommandManager3)
+				name = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandName(_commandGuid);
 			else
 				name = _command.Name;
 			return MenuStructure.Unampersandify(name);
@@ -120,13 +120,13 @@ namespace PELTELOR.ElreVia.Frame
 		internal System.Drawing.Image GetImage()
 		{
 			System.Drawing.Icon resourceManager;
-			if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager3)
-				resourceManager = ((ICommandManager3)((IEngine)APEnvironment.Engine).CommandManager).GetCommandSmallIcon(_commandGuid);
+			if (APEnvironment.Engine.CommandManager is ICommandManager3)
+				resourceManager = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(_commandGuid);
 			else
 				resourceManager = _command.SmallIcon;
 			// Commands without an icon get a shared placeholder so every row shows an image.
 			if (resourceManager == null)
-				resourceManager = ((IEngine)APEnvironment.Engine).ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico");
+				resourceManager = APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico");
 			return System.Drawing.Bitmap.FromHicon(resourceManager.Handle);
 		}
 

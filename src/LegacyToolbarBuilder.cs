@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.Frame
 
 		public void Visit(ToolbarButton item)
 		{
-			ICommand cmd = ((IEngine)APEnvironment.Engine).CommandManager.GetCommand(item.CommandGuid);
+			ICommand cmd = APEnvironment.Engine.CommandManager.GetCommand(item.CommandGuid);
 
 			// List and text commands are tested first, because the last branch accepts any
 			// command.
@@ -123,9 +123,9 @@ namespace PELTELOR.ElreVia.Frame
 				DropDownListStyle dropDownListStyle;
 				// A command manager that supports ICommandManager3 decides the style per command
 				// GUID, overriding the command's own setting.
-				if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager3)
+				if (APEnvironment.Engine.CommandManager is ICommandManager3)
 				{
-					dropDownListStyle = ((ICommandManager3)((IEngine)APEnvironment.Engine).CommandManager).GetTextCommandDropDownListStyle(item.CommandGuid);
+					dropDownListStyle = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetTextCommandDropDownListStyle(item.CommandGuid);
 				}
 				else
 				{
@@ -185,13 +185,13 @@ namespace PELTELOR.ElreVia.Frame
 		private void RestoreFocus()
 		{
 			// Falls back to the first open view. If there are no views, focus stays where it is.
-			if (((IEngine)APEnvironment.Engine).Frame.EditorViewInFront != null)
+			if (APEnvironment.Engine.Frame.EditorViewInFront != null)
 			{
-				((IEngine)APEnvironment.Engine).Frame.ActiveView = ((IEngine)APEnvironment.Engine).Frame.EditorViewInFront;
+				APEnvironment.Engine.Frame.ActiveView = APEnvironment.Engine.Frame.EditorViewInFront;
 			}
-			else if (((IEngine)APEnvironment.Engine).Frame.GetViews().Length > 0)
+			else if (APEnvironment.Engine.Frame.GetViews().Length > 0)
 			{
-				((IEngine)APEnvironment.Engine).Frame.ActiveView = ((IEngine)APEnvironment.Engine).Frame.GetViews()[0];
+				APEnvironment.Engine.Frame.ActiveView = APEnvironment.Engine.Frame.GetViews()[0];
 			}
 		}
 

@@ -1797,7 +1797,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			get
 			{
-				return (APEnvironment.Engine as IEngine3).OEMCustomization.ProductName;
+				return APEnvironment.Engine.OEMCustomization.ProductName;
 			}
 		}
 

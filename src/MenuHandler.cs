@@ -52,7 +52,7 @@ namespace PELTELOR.ElreVia.Frame
 		private void OnMenuBarMouseDown(object sender, MouseEventArgs e)
 		{
 			// switch to view before the MDI creates a new child
-			((IEngine)APEnvironment.Engine).Frame.ActiveView = _activeViewDuringLastUpdate;
+			APEnvironment.Engine.Frame.ActiveView = _activeViewDuringLastUpdate;
 		}
 		#endregion
 
@@ -96,8 +96,8 @@ namespace PELTELOR.ElreVia.Frame
 		public void UpdateVisibility()
 		{
 			// Update the menu visibility depending on the OEM customization file:
-			if (((IEngine3)APEnvironment.Engine).OEMCustomization.HasValue("Frame", "HideMenu"))
-				_menuBar.Visible = !((IEngine3)APEnvironment.Engine).OEMCustomization.GetBoolValue("Frame", "HideMenu");
+			if (APEnvironment.Engine.OEMCustomization.HasValue("Frame", "HideMenu"))
+				_menuBar.Visible = !APEnvironment.Engine.OEMCustomization.GetBoolValue("Frame", "HideMenu");
 
 			// prevent menu from being updated while a lengthy operation
 			// is active:
@@ -110,16 +110,16 @@ namespace PELTELOR.ElreVia.Frame
 			// closed and state of peferences wasn't smooth the
 			// CommandStatusObserver might post a zillion of update
 			// commands, which would cause a major performance issue. 
-			const long z = 2500000; // 250 ms
+			const long nMinTicksBetweenUpdates = 2500000; // 250 ms
 			// One tick is 100 ns, so 2,500,000 ticks is 250 ms. Calls arriving sooner after the
 			// previous update are dropped rather than queued. Because the timestamp starts at
 			// construction time, calls in the first 250 ms after construction are dropped too.
-			if (DateTime.Now.Ticks - _nLastUpdateTicks < z)
+			if (DateTime.Now.Ticks - _nLastUpdateTicks < nMinTicksBetweenUpdates)
 				return;
 
 			// Remembered so that a mouse-down on the menu bar can restore this view before the
 			// command runs.
-			_activeViewDuringLastUpdate = ((IEngine)APEnvironment.Engine).Frame.ActiveView;
+			_activeViewDuringLastUpdate = APEnvironment.Engine.Frame.ActiveView;
 			//
 			UpdateVisibility(_menuBar.Items, false, null);			
 
@@ -139,8 +139,8 @@ namespace PELTELOR.ElreVia.Frame
 		private readonly ToolStripMenuItem _readOnlyLocalizationIndicator;
 		private readonly ToolStripMenuItem _notificationIndicator;
 
-        private static readonly Bitmap BITMAP_FLAG = ((IEngine)APEnvironment.Engine).ResourceManager.GetBitmap(typeof(MenuHandler), "PELTELOR.ElreVia.Frame.Resources.Flag_16x.png");
-        private static readonly Bitmap BITMAP_FLAG_RED = ((IEngine)APEnvironment.Engine).ResourceManager.GetBitmap(typeof(MenuHandler), "PELTELOR.ElreVia.Frame.Resources.Flag_Red_16x.png");
+        private static readonly Bitmap BITMAP_FLAG = APEnvironment.Engine.ResourceManager.GetBitmap(typeof(MenuHandler), "PELTELOR.ElreVia.Frame.Resources.Flag_16x.png");
+        private static readonly Bitmap BITMAP_FLAG_RED = APEnvironment.Engine.ResourceManager.GetBitmap(typeof(MenuHandler), "PELTELOR.ElreVia.Frame.Resources.Flag_Red_16x.png");
 
 		private readonly BreadcrumbControl _breadcrumbControl;
 
@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.Frame
 			// case 1: item is taken from menu customization file
 			if (item.Tag is CommandMenuItem cmi)
 			{
-				var cmd = ((IEngine)APEnvironment.Engine).CommandManager.GetCommand(cmi.CommandGuid);
+				var cmd = APEnvironment.Engine.CommandManager.GetCommand(cmi.CommandGuid);
 				if (cmd == null) // should never happen!
 				{
 					item.Visible = false;
@@ -241,7 +241,7 @@ namespace PELTELOR.ElreVia.Frame
 			    if (APEnvironment.LocalizationManagerOrNull?.LocalizedContent == null || APEnvironment.LocalizationManagerOrNull == null)
 			    {
 			        //default - no change
-                    item.Visible = ((IEngine)APEnvironment.Engine).Projects.PrimaryProject is IProject6 project6 && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.None;
+                    item.Visible = APEnvironment.Engine.Projects.PrimaryProject is IProject6 project6 && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.None;
 			        item.Enabled = true;
 			    }
 			    else
@@ -267,7 +267,7 @@ namespace PELTELOR.ElreVia.Frame
                 // write-protected; the text includes the culture's display name in lower case.
                 var bLocalizationVisible = (APEnvironment.LocalizationManagerOrNull != null
                     && APEnvironment.LocalizationManagerOrNull.IsLocalizationActive
-                    && ((IEngine)APEnvironment.Engine).Projects.PrimaryProject is IProject6 project6
+                    && APEnvironment.Engine.Projects.PrimaryProject is IProject6 project6
                     && project6.GetWriteProtectionMode() != ProjectWriteProtectionMode.None);
 
                 if (bLocalizationVisible)
@@ -399,13 +399,13 @@ namespace PELTELOR.ElreVia.Frame
 
 			CommandMenuItem cmi = item.Tag as CommandMenuItem;
 			// When the manager implements ICommandManager3, it supplies the description.
-			ICommandManager3 _ICmgr3 = ((IEngine)APEnvironment.Engine).CommandManager as ICommandManager3;
+			ICommandManager3 _ICmgr3 = APEnvironment.Engine.CommandManager as ICommandManager3;
 			if(_ICmgr3 != null)
 				return _ICmgr3.GetCommandDescription(cmi.CommandGuid);
 			else 
 			{								   
 				// A null description source yields string.Empty.
-				ICommand cmd = cmi == null ? null : (((IEngine)APEnvironment.Engine).CommandManager.GetCommand(cmi.CommandGuid));
+				ICommand cmd = cmi == null ? null : (APEnvironment.Engine.CommandManager.GetCommand(cmi.CommandGuid));
 				if (cmd == null)
 					return string.Empty;
 				return cmd.Description;
@@ -458,13 +458,13 @@ namespace PELTELOR.ElreVia.Frame
 					InternalContextMenuStrip contextMenu = objMenuItem.GetContextMenuStrip() as InternalContextMenuStrip;
 					if(contextMenu != null && contextMenu.WithinSandDockControl)
 					{
-						if(((IEngine)APEnvironment.Engine).Frame is MainForm mainForm)
+						if(APEnvironment.Engine.Frame is MainForm mainForm)
 							mainForm.InShowControlContextMenu = true;
 					}
 
 					// Prevent the command from being executed from within an modal dialog
 					// box (such as that of an lengthy operation)...
-					if(((IEngine)APEnvironment.Engine).Frame is MainForm mainForm2 && mainForm2.LengthyOperationIsActive)
+					if(APEnvironment.Engine.Frame is MainForm mainForm2 && mainForm2.LengthyOperationIsActive)
 						return;
 
 					CommandMenuItem cmi = objMenuItem.Tag as CommandMenuItem;
@@ -499,7 +499,7 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				// Runs on every path, including the early return, so the flag set above never
 				// outlives this handler.
-				if(((IEngine)APEnvironment.Engine).Frame is MainForm mainForm)
+				if(APEnvironment.Engine.Frame is MainForm mainForm)
 					mainForm.InShowControlContextMenu = false;
 			}
 		}
@@ -518,9 +518,9 @@ namespace PELTELOR.ElreVia.Frame
 					CommandMenuItem cmi = objMenuItem.Tag as CommandMenuItem;
 					if (cmi != null)
 					{
-						_selectedCommand = ((IEngine)APEnvironment.Engine).CommandManager.GetCommand(cmi.CommandGuid);
+						_selectedCommand = APEnvironment.Engine.CommandManager.GetCommand(cmi.CommandGuid);
 						_selectedCustomizedCommand = null;
-						if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager9 commandManager9)
+						if (APEnvironment.Engine.CommandManager is ICommandManager9 commandManager9)
 							_selectedCustomizedCommand = commandManager9.GetCustomizedCommand(cmi.CommandGuid);
 					}
 					else
@@ -531,9 +531,9 @@ namespace PELTELOR.ElreVia.Frame
 							cmi = sc.Parent.Tag as CommandMenuItem;
 							if (cmi != null)
 							{
-								_selectedCommand = ((IEngine)APEnvironment.Engine).CommandManager.GetCommand(cmi.CommandGuid);
+								_selectedCommand = APEnvironment.Engine.CommandManager.GetCommand(cmi.CommandGuid);
 								_selectedCustomizedCommand = null;
-								if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager9 commandManager9)
+								if (APEnvironment.Engine.CommandManager is ICommandManager9 commandManager9)
 									_selectedCustomizedCommand = commandManager9.GetCustomizedCommand(cmi.CommandGuid);
 							}
 						}
@@ -579,7 +579,7 @@ namespace PELTELOR.ElreVia.Frame
 			Debug.Assert(cmi != null);
 
 			// find command and disable wysiwyg/context sensitiv flag again 
-			ICommand cmd = ((IEngine)APEnvironment.Engine).CommandManager.GetCommand(cmi.CommandGuid); 
+			ICommand cmd = APEnvironment.Engine.CommandManager.GetCommand(cmi.CommandGuid); 
 			if (cmd != null && Common.SafeEnabled(cmi.CommandGuid, cmd))
 			{
 				bool bVisible = Common.SafeIsVisible(cmi.CommandGuid, cmd, bInvokedByContextMenu);
@@ -598,7 +598,7 @@ namespace PELTELOR.ElreVia.Frame
 
 				if (bVisible)
 				{	
-					ICommandManager2 iCommandManager2 = ((IEngine)APEnvironment.Engine).CommandManager as ICommandManager2;
+					ICommandManager2 iCommandManager2 = APEnvironment.Engine.CommandManager as ICommandManager2;
 					if (iCommandManager2 != null)
 					{
 						if (cmd is IStandardCommand)
@@ -691,7 +691,7 @@ namespace PELTELOR.ElreVia.Frame
 			
 			// refresh caption, checked state, enablement and visibility of command
 			CommandMenuItem cmi = item.Tag as CommandMenuItem;
-			ICommand cmd = cmi == null ? null : ((IEngine)APEnvironment.Engine).CommandManager.GetCommand(cmi.CommandGuid);
+			ICommand cmd = cmi == null ? null : APEnvironment.Engine.CommandManager.GetCommand(cmi.CommandGuid);
 			string strUnmnemonic;
 			if(cmd != null)
 			{
@@ -715,7 +715,7 @@ namespace PELTELOR.ElreVia.Frame
 					item.DropDownItems.Clear();
 					string[] subitem;
 
-					if (((IEngine)APEnvironment.Engine).CommandManager is ICommandManager3 commandManager3)
+					if (APEnvironment.Engine.CommandManager is ICommandManager3 commandManager3)
 					{
 						subitem = commandManager3.GetListCommandSubcommands(cmi.CommandGuid);
 					}
@@ -727,7 +727,7 @@ namespace PELTELOR.ElreVia.Frame
 					Icon[] icons;
 					if (cmd is IListCommand3 myListCommand3)
 					{
-						if (((IEngine) APEnvironment.Engine).CommandManager is ICommandManager8
+						if (APEnvironment.Engine.CommandManager is ICommandManager8
 							commandManager8)
 						{
 							icons = commandManager8.GetListCommandSubcommandIcons(cmi.CommandGuid);

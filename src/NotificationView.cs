@@ -24,7 +24,7 @@ namespace PELTELOR.ElreVia.Frame
         /// <summary>
         /// Built once and shared by every instance from the 16px flag resource.
         /// </summary>
-        private static readonly Icon ICON = Icon.FromHandle(((IEngine)APEnvironment.Engine).ResourceManager.GetBitmap(typeof(NotificationView), "PELTELOR.ElreVia.Frame.Resources.Flag_16x.png").GetHicon());
+        private static readonly Icon ICON = Icon.FromHandle(APEnvironment.Engine.ResourceManager.GetBitmap(typeof(NotificationView), "PELTELOR.ElreVia.Frame.Resources.Flag_16x.png").GetHicon());
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ListBox _listBox;

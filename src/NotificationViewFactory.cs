@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.Frame
         /// Loads the same resource as the view's icon, so the factory can supply it without
         /// creating a view.
         /// </summary>
-        private static readonly Icon ICON = Icon.FromHandle(((IEngine)APEnvironment.Engine).ResourceManager.GetBitmap(typeof(NotificationView), "PELTELOR.ElreVia.Frame.Resources.Flag_16x.png").GetHicon());
+        private static readonly Icon ICON = Icon.FromHandle(APEnvironment.Engine.ResourceManager.GetBitmap(typeof(NotificationView), "PELTELOR.ElreVia.Frame.Resources.Flag_16x.png").GetHicon());
 
         #region IViewFactory Members
 

@@ -150,8 +150,8 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			// An OEM setting can turn off persistence; changes then stay in memory only and are
 			// lost at exit.
-			if (((IEngine3)APEnvironment.Engine).OEMCustomization.HasValue("Frame", "OmitPerspectivesInOptions") &&
-				((IEngine3)APEnvironment.Engine).OEMCustomization.GetBoolValue("Frame", "OmitPerspectivesInOptions"))
+			if (APEnvironment.Engine.OEMCustomization.HasValue("Frame", "OmitPerspectivesInOptions") &&
+				APEnvironment.Engine.OEMCustomization.GetBoolValue("Frame", "OmitPerspectivesInOptions"))
 				return;
 
 			LList<byte[]> list = new LList<byte[]>();

@@ -86,7 +86,7 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		private static string GetProjectKeyName()
 		{
-			IProject project = ((IEngine)APEnvironment.Engine).Projects.PrimaryProject;
+			IProject project = APEnvironment.Engine.Projects.PrimaryProject;
 			if (project == null || string.IsNullOrEmpty(project.Path))
 				return null;
 			return project.Path;

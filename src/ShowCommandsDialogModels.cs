@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.Frame
         {
             // Adds one root row per switch, in the order the manager lists them. No switches
             // leaves the table empty. The cast throws if the engine does not implement IEngine9.
-            foreach (ICommandLineSwitchDescription switchDesc in ((IEngine9)APEnvironment.Engine).CommandLineManager.Switches)
+            foreach (ICommandLineSwitchDescription switchDesc in APEnvironment.Engine.CommandLineManager.Switches)
             {
                 UnderlyingModel.AddRootNode
                 (
@@ -93,7 +93,7 @@ namespace PELTELOR.ElreVia.Frame
                false);
             // As with switches, each option becomes one root row, and no options leave the table
             // empty.
-            foreach (ICommandLineOptionDescription optDesc in ((IEngine9)APEnvironment.Engine).CommandLineManager.Options)
+            foreach (ICommandLineOptionDescription optDesc in APEnvironment.Engine.CommandLineManager.Options)
             {
                 UnderlyingModel.AddRootNode
                 (

@@ -164,7 +164,7 @@ namespace PELTELOR.ElreVia.Frame
 							// The editor is reloaded and registered with the editor manager before
 							// the view is shown or put into the history.
 							editorView.Editor.Reload();
-							(APEnvironment.Engine as IEngine).EditorManager.AddEditor(editorView.Editor);
+							APEnvironment.Engine.EditorManager.AddEditor(editorView.Editor);
 
 							IControlledExternalEditorView eec = editorView as IControlledExternalEditorView;
 							if (eec != null)
@@ -280,14 +280,14 @@ namespace PELTELOR.ElreVia.Frame
 									eecVisibilityChange.EnableVisibilityChangeNotification();
 
 								modalEditorView.Editor.Reload();
-								(APEnvironment.Engine as IEngine).EditorManager.AddEditor(modalEditorView.Editor);
+								APEnvironment.Engine.EditorManager.AddEditor(modalEditorView.Editor);
 
 								// The modal editor blocks here. Its changes are committed only on
 								// OK, and the editor is closed whatever the dialog result.
 								DialogResult result = modalEditorView.Form.ShowDialog(_mainForm);
 
-								(APEnvironment.Engine as IEngine).EditorManager.SaveEditor(modalEditorView.Editor, result == DialogResult.OK);
-								(APEnvironment.Engine as IEngine).EditorManager.CloseEditor(modalEditorView.Editor);
+								APEnvironment.Engine.EditorManager.SaveEditor(modalEditorView.Editor, result == DialogResult.OK);
+								APEnvironment.Engine.EditorManager.CloseEditor(modalEditorView.Editor);
 							}
 						}
 					}
@@ -837,7 +837,7 @@ namespace PELTELOR.ElreVia.Frame
 					return Guid.Empty;
 
 				case 1:
-					(APEnvironment.Engine as IEngine).Frame.ViewFactoryManager.SetDefaultEditorViewFactory(objectType, embeddedObjectTypes, editorViewFactories[0]);
+					APEnvironment.Engine.Frame.ViewFactoryManager.SetDefaultEditorViewFactory(objectType, embeddedObjectTypes, editorViewFactories[0]);
 					return editorViewFactories[0];
 
 				default:
@@ -850,13 +850,13 @@ namespace PELTELOR.ElreVia.Frame
 					{
 						if (editWithDialog.SelectedFactory == Guid.Empty)
 						{
-							string strNoSuitableView = (APEnvironment.Engine as IEngine).ResourceManager.GetString(typeof(Strings), "NoSuitableView");
+							string strNoSuitableView = APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "NoSuitableView");
 							APEnvironment.MessageService.Error(strNoSuitableView, "NoSuitableView");
 							return Guid.Empty;
 						}
 
 						if (editWithDialog.UseAsDefaultFactory && editWithDialog.SelectedFactory != Guid.Empty)
-							(APEnvironment.Engine as IEngine).Frame.ViewFactoryManager.SetDefaultEditorViewFactory(objectType, embeddedObjectTypes, editWithDialog.SelectedFactory);
+							APEnvironment.Engine.Frame.ViewFactoryManager.SetDefaultEditorViewFactory(objectType, embeddedObjectTypes, editWithDialog.SelectedFactory);
 						return editWithDialog.SelectedFactory;
 					}
 
@@ -1436,7 +1436,7 @@ namespace PELTELOR.ElreVia.Frame
 
 				TabbedEditorViewConfiguration tabbedEditorViewConfiguration = ProjectOptionsHelper.TabbedEditorViewConfiguration;
 
-				IProject primaryProject = (APEnvironment.Engine as IEngine).Projects.PrimaryProject;
+				IProject primaryProject = APEnvironment.Engine.Projects.PrimaryProject;
 				if (primaryProject != null && ProjectOptionsHelper.PersistentSelectionInfo != null)
 				{
 					try
@@ -1551,7 +1551,7 @@ namespace PELTELOR.ElreVia.Frame
 			ProjectOptionsHelper.TabbedEditorViewConfiguration = tabbedEditorViewCfg;
 
 			// write file with persistent selection info
-			IProject primaryProject = (APEnvironment.Engine as IEngine).Projects.PrimaryProject;
+			IProject primaryProject = APEnvironment.Engine.Projects.PrimaryProject;
 			if (primaryProject != null)
 				ProjectOptionsHelper.PersistentSelectionInfo = _persistentSelectionInfo.Save(primaryProject.Handle);
 		}
@@ -1995,7 +1995,7 @@ namespace PELTELOR.ElreVia.Frame
 						try
 						{
 							_bInSaveEditorDueToDockControlActivated = true;
-							(APEnvironment.Engine as IEngine).EditorManager.SaveEditor(activeEditorView.Editor, true);
+							APEnvironment.Engine.EditorManager.SaveEditor(activeEditorView.Editor, true);
 						}
 						catch (InvalidProjectHandleException) { }
 						finally
@@ -2074,8 +2074,8 @@ namespace PELTELOR.ElreVia.Frame
 					// already be gone.
 					try
 					{
-						(APEnvironment.Engine as IEngine).EditorManager.SaveEditor(editorView.Editor, true);
-						(APEnvironment.Engine as IEngine).EditorManager.CloseEditor(editorView.Editor);
+						APEnvironment.Engine.EditorManager.SaveEditor(editorView.Editor, true);
+						APEnvironment.Engine.EditorManager.CloseEditor(editorView.Editor);
 					}
 					catch (InvalidProjectHandleException) { }
 					catch (InvalidObjectGuidException) { }
@@ -2179,7 +2179,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			_bDuringDocking = true;
 
-			string strHelp = (APEnvironment.Engine as IEngine).ResourceManager.GetString(typeof(Strings), "DockingHelpText");
+			string strHelp = APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "DockingHelpText");
 			_mainForm.StatusFieldMgr.UpdateStandardPanel(strHelp);
 		}
 

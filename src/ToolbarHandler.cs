@@ -193,11 +193,11 @@ namespace PELTELOR.ElreVia.Frame
 		public void Update()
 		{
 			bool overWriteToolbarVisibility = false;
-			if (((IEngine3)APEnvironment.Engine).OEMCustomization.HasValue("Frame", "HideToolbars"))
+			if (APEnvironment.Engine.OEMCustomization.HasValue("Frame", "HideToolbars"))
 			{
 				overWriteToolbarVisibility = true;
-				_firstToolStrip.Visible = !((IEngine3)APEnvironment.Engine).OEMCustomization.GetBoolValue("Frame", "HideToolbars");
-				_secondToolStrip.Visible = !((IEngine3)APEnvironment.Engine).OEMCustomization.GetBoolValue("Frame", "HideToolbars");
+				_firstToolStrip.Visible = !APEnvironment.Engine.OEMCustomization.GetBoolValue("Frame", "HideToolbars");
+				_secondToolStrip.Visible = !APEnvironment.Engine.OEMCustomization.GetBoolValue("Frame", "HideToolbars");
 			}
 
 			// Nesting counter from EnterLengthyOperation/LeaveLengthyOperation; any level above
