@@ -223,11 +223,11 @@ namespace PELTELOR.ElreVia.Frame
 			// them.
 			int totalHeight = this._marqueeItems.Count * lineHeight + this._bitmap.Height;
 			int leftEdge = 0;
-			int left = this._pictureBox.Left;
+			int rightEdge = this._pictureBox.Left;
 			// Text and bitmap are centred in the strip left of the picture box. For example, a box
 			// at left 300 gives x = 150. The centre alignment of the string format makes x the
 			// middle of each line.
-			int x = (leftEdge + left) / 2;
+			int x = (leftEdge + rightEdge) / 2;
 			// The drawing position is read before the wrap check below, so a reset only shows up
 			// on the next paint.
 			int y = this._nScrollOffset;
@@ -254,8 +254,8 @@ namespace PELTELOR.ElreVia.Frame
 			for (int i = 0; i < 64; i++)
 			{
 				Pen pen = new Pen(Color.FromArgb(255 - 4 * i, 255, 255, 255));
-				e.Graphics.DrawLine(pen, leftEdge, i, left, i);
-				e.Graphics.DrawLine(pen, leftEdge, base.ClientSize.Height - i, left, base.ClientSize.Height - i);
+				e.Graphics.DrawLine(pen, leftEdge, i, rightEdge, i);
+				e.Graphics.DrawLine(pen, leftEdge, base.ClientSize.Height - i, rightEdge, base.ClientSize.Height - i);
 			}
 		}
 		private void InitializeComponent()

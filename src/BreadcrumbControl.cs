@@ -430,12 +430,12 @@ namespace PELTELOR.ElreVia.Frame
 				if (c == crumbInHitTest || c.ContextMenuOpen)
 				{
 					Rectangle itemBounds = Rectangle.Empty;
-					MyUnion(ref itemBounds, c.IconBounds);
-					MyUnion(ref itemBounds, c.TextBounds);
+					UnionIgnoringEmpty(ref itemBounds, c.IconBounds);
+					UnionIgnoringEmpty(ref itemBounds, c.TextBounds);
 					Rectangle arrowBounds = c.ArrowBounds;
 					Rectangle bounds = Rectangle.Empty;
-					MyUnion(ref bounds, itemBounds);
-					MyUnion(ref bounds, arrowBounds);
+					UnionIgnoringEmpty(ref bounds, itemBounds);
+					UnionIgnoringEmpty(ref bounds, arrowBounds);
 					using (Brush brush = new SolidBrush(Color.FromArgb(198, 211, 239)))
 					using (Pen pen = new Pen(Color.FromArgb(49, 105, 198)))
 					{
@@ -507,7 +507,7 @@ namespace PELTELOR.ElreVia.Frame
 		/// An empty rectangle counts as nothing here. Rectangle.Union alone would stretch the
 		/// result to include it.
 		/// </summary>
-		private static void MyUnion(ref Rectangle rect, Rectangle rect2)
+		private static void UnionIgnoringEmpty(ref Rectangle rect, Rectangle rect2)
 		{
 			if (rect.IsEmpty)
 				rect = rect2;

@@ -17,11 +17,11 @@ namespace PELTELOR.ElreVia.Frame
         public CategoryListModel()
         {
             UnderlyingModel.AddColumn(string.Empty, System.Windows.Forms.HorizontalAlignment.Left, IconLabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, false);
-            List<IOptionEditor> _optionEditors = new List<IOptionEditor>();
-            _optionEditors.AddRange(APEnvironment.OptionStorage.GetEditors(OptionRoot.User));
-            _optionEditors.AddRange(APEnvironment.OptionStorage.GetEditors(OptionRoot.Machine));
-            _optionEditors.Sort(new OptionEditorComparer());
-            foreach (IOptionEditor optionEditor in _optionEditors)
+            List<IOptionEditor> optionEditors = new List<IOptionEditor>();
+            optionEditors.AddRange(APEnvironment.OptionStorage.GetEditors(OptionRoot.User));
+            optionEditors.AddRange(APEnvironment.OptionStorage.GetEditors(OptionRoot.Machine));
+            optionEditors.Sort(new OptionEditorComparer());
+            foreach (IOptionEditor optionEditor in optionEditors)
             {
                 try {
                     IOptionEditor2 optionEditor2 = optionEditor as IOptionEditor2;

@@ -62,8 +62,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			// The current entry is built first, so live command info takes priority over the
 			// loaded data.
-			Item newItem = Item.FromSerialized(data, GetItem(commandGuid));
-			_items[commandGuid] = newItem;
+			_items[commandGuid] = Item.FromSerialized(data, GetItem(commandGuid));
 		}
 
 		/// <remarks>Immutable, store as such in dictionary.</remarks>

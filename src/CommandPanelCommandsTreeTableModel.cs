@@ -119,15 +119,15 @@ namespace PELTELOR.ElreVia.Frame
 
 		internal System.Drawing.Image GetImage()
 		{
-			System.Drawing.Icon resourceManager;
+			System.Drawing.Icon smallIcon;
 			if (APEnvironment.Engine.CommandManager is ICommandManager3)
-				resourceManager = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(_commandGuid);
+				smallIcon = ((ICommandManager3)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(_commandGuid);
 			else
-				resourceManager = _command.SmallIcon;
+				smallIcon = _command.SmallIcon;
 			// Commands without an icon get a shared placeholder so every row shows an image.
-			if (resourceManager == null)
-				resourceManager = APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico");
-			return System.Drawing.Bitmap.FromHicon(resourceManager.Handle);
+			if (smallIcon == null)
+				smallIcon = APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Frame.Resources.NoIcon.ico");
+			return System.Drawing.Bitmap.FromHicon(smallIcon.Handle);
 		}
 
 		/// <summary>Returns the command guid of the represented command</summary>

@@ -537,8 +537,7 @@ namespace PELTELOR.ElreVia.Frame
 				folder = Path.Combine(folder, ElreVia);
 			}
 
-			folder = Path.Combine(folder, fileName);
-			return folder;
+			return Path.Combine(folder, fileName);
 		}
 
 		private static string GetApplicationDataFolder(string stUser)
@@ -607,8 +606,8 @@ namespace PELTELOR.ElreVia.Frame
 				{
 					string caption, description;
 					Icon lineIcon, navigatorIcon;
-					viewAppearance(view, out description, out caption, out lineIcon, out navigatorIcon);
-					return caption;
+					viewAppearance(view, out caption, out description, out lineIcon, out navigatorIcon);
+					return description;
 				}
 			}
 			string viewDescription = view.Description;
@@ -653,8 +652,8 @@ namespace PELTELOR.ElreVia.Frame
 				{
 					string stCaption, stDescription;
 					Icon lineIcon, navigatorIcon;
-					viewAppearance(view, out stCaption, out stDescription, out navigatorIcon, out lineIcon);
-					return lineIcon;
+					viewAppearance(view, out stCaption, out stDescription, out lineIcon, out navigatorIcon);
+					return navigatorIcon;
 				}
 			}
 			return view.LargeIcon;

@@ -18,8 +18,7 @@ namespace PELTELOR.ElreVia.Frame
 			const int WM_LBUTTONUP = 514;
 			if (m.Msg == WM_LBUTTONUP)
 			{
-				IntPtr hWnd = m.HWnd;
-				Control ctrl = Control.FromChildHandle(hWnd);
+				Control ctrl = Control.FromChildHandle(m.HWnd);
 				if (ctrl == this)
 				{
 					if (Common.IsFloatingView(ToolbarHandler.ActiveViewDuringLastUpdate))

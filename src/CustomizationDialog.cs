@@ -298,9 +298,9 @@ namespace PELTELOR.ElreVia.Frame
 			// toolbars tabpage
 
 			_newToolbarButton.Enabled = true;
-			Toolbar sel2 = this.SelectedToolbar;
-			_editToolbarButton.Enabled = sel2 != null;
-			_deleteToolbarButton.Enabled = sel2 != null;
+			Toolbar selectedToolbar = this.SelectedToolbar;
+			_editToolbarButton.Enabled = selectedToolbar != null;
+			_deleteToolbarButton.Enabled = selectedToolbar != null;
 		}
 
 		private MenuItem SelectedMenuItem
@@ -781,7 +781,7 @@ namespace PELTELOR.ElreVia.Frame
 						if (APEnvironment.Engine.CommandManager is ICommandManager5)
 						{
 							ICommandManager5 commandManager5 = (ICommandManager5)APEnvironment.Engine.CommandManager;
-							categoryGuid = ((ICommandManager3)commandManager5).GetCommandCategory(commandGuid);
+							categoryGuid = commandManager5.GetCommandCategory(commandGuid);
 							name = commandManager5.GetCommandContextlessName(commandGuid);
 						}
 						else if (APEnvironment.Engine.CommandManager is ICommandManager3)

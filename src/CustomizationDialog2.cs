@@ -556,8 +556,7 @@ namespace PELTELOR.ElreVia.Frame
 			IDictionary<CultureInfo, string> localizedTexts = new LDictionary<CultureInfo, string>();
 			foreach (CultureInfo culture in node.Item.GetLocalizationCultures())
 			{
-				string text = node.Item.GetLocalizedText(culture, false);
-				localizedTexts[culture] = text;
+				localizedTexts[culture] = node.Item.GetLocalizedText(culture, false);
 			}
 
 			//show dialog

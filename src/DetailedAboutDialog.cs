@@ -330,22 +330,22 @@ namespace PELTELOR.ElreVia.Frame
                         title += " (ext)";
                     }
 
-                    List<int> column = new List<int>
+                    List<int> widths = new List<int>
                     {
                         80,
                         100
                     };
 
                     // add parameters for each column
-                    List<string> info2 = new List<string>
+                    List<string> texts = new List<string>
                     {
                         title,
                         version.ToString()
                     };
                     // Lines without an add-on have only two columns.
                     if (!string.IsNullOrEmpty(addonTitle))
-                        info2.Add(addonTitle);
-                    writer.WriteLine(TabbedOutput(info2.ToArray(), column.ToArray()));
+                        texts.Add(addonTitle);
+                    writer.WriteLine(TabbedOutput(texts.ToArray(), widths.ToArray()));
                 }
                 catch (Exception) { }
             }
@@ -567,15 +567,15 @@ namespace PELTELOR.ElreVia.Frame
                 // The name ends at the next comma. A CN that is the last attribute, with no comma
                 // after it, yields an empty string rather than the rest of the subject. For
                 // example, "CN=Foo, O=Bar" gives "Foo", and "O=Bar, CN=Foo" gives "".
-                int num = subject.IndexOf(',', index);
-                if (num <= -1)
+                int commaIndex = subject.IndexOf(',', index);
+                if (commaIndex <= -1)
                 {
                     return string.Empty;
                 }
 
-                if (subject.Length >= num)
+                if (subject.Length >= commaIndex)
                 {
-                    return subject.Substring(index, num - index);
+                    return subject.Substring(index, commaIndex - index);
                 }
             }
 
@@ -841,9 +841,9 @@ namespace PELTELOR.ElreVia.Frame
             if (f != null)
                 return f.CurrentAutoScaleDimensions;
 
-            PELTELOR.ElreVia.Core.Views.IWinFormWrapper2 pageBase = APEnvironment.FrameForm as PELTELOR.ElreVia.Core.Views.IWinFormWrapper2;
-            if (pageBase != null)
-                return pageBase.CurrentAutoScaleDimensions;
+            PELTELOR.ElreVia.Core.Views.IWinFormWrapper2 frameForm = APEnvironment.FrameForm as PELTELOR.ElreVia.Core.Views.IWinFormWrapper2;
+            if (frameForm != null)
+                return frameForm.CurrentAutoScaleDimensions;
 
             return null;
         }
