@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.Frame
 			UpdateOkButton();
 		}
 
-		private void _lvOptions_ItemChecked(object sender, ItemCheckedEventArgs e)
+		private void OnOptionsItemChecked(object sender, ItemCheckedEventArgs e)
 		{
 			UpdateOkButton();
 		}

@@ -783,7 +783,7 @@ namespace PELTELOR.ElreVia.Frame
 		public bool PreFilterMessage( ref Message m )
 		{
 			// Ignore 'ForceMenu', if a modal dialog is opened
-			// This allows us to safely disable menu items when such a dialog is open (bug FDT518)
+			// This allows us to safely disable menu items when such a dialog is open
 			Form frmActive = Form.ActiveForm;
 			if( m.Msg == WM_CONTEXTMENU && frmActive != null && !frmActive.Modal )
 			{
@@ -858,7 +858,7 @@ namespace PELTELOR.ElreVia.Frame
 				}
 
 				// ESCAPE: leave secondary views (e.g. Browser view) and return to active code editor view
-				if( m.WParam.ToInt64() == 27 ) // ESC
+				if( m.WParam.ToInt64() == VK_ESCAPE )
 				{
 					if( ActiveView is IEditorView == false && EditorViewInFront != null )
 					{
@@ -872,7 +872,7 @@ namespace PELTELOR.ElreVia.Frame
 				{
 					// support view switching like VS 2008
 
-					long lParam = m.WParam.ToInt64();
+					long keyData = m.WParam.ToInt64();
 
 					bool bControl, bShift, bAlt;
 
@@ -881,7 +881,7 @@ namespace PELTELOR.ElreVia.Frame
 					// CTRL-TAB and active view history switcher dialog
 					if( bControl )
 					{
-						if( lParam == 9 ) // CTRL-TAB or CTRL-SHIFT-TAB
+						if( keyData == 9 ) // CTRL-TAB or CTRL-SHIFT-TAB
 						{
 							if( _activeViewSwitcherForm == null )
 							{
@@ -903,7 +903,7 @@ namespace PELTELOR.ElreVia.Frame
 							}
 							return true;
 						}
-						else if( lParam == 37 ) // left arrow
+						else if( keyData == 37 ) // left arrow
 						{
 							if( _activeViewSwitcherForm != null )
 							{
@@ -911,7 +911,7 @@ namespace PELTELOR.ElreVia.Frame
 								return true;
 							}
 						}
-						else if( lParam == 38 ) // up arrow
+						else if( keyData == 38 ) // up arrow
 						{
 							if( _activeViewSwitcherForm != null )
 							{
@@ -919,7 +919,7 @@ namespace PELTELOR.ElreVia.Frame
 								return true;
 							}
 						}
-						else if( lParam == 39 ) // right arrow
+						else if( keyData == 39 ) // right arrow
 						{
 							if( _activeViewSwitcherForm != null )
 							{
@@ -927,7 +927,7 @@ namespace PELTELOR.ElreVia.Frame
 								return true;
 							}
 						}
-						else if( lParam == 40 ) // down arrow
+						else if( keyData == 40 ) // down arrow
 						{
 							if( _activeViewSwitcherForm != null )
 							{
@@ -940,18 +940,18 @@ namespace PELTELOR.ElreVia.Frame
 					// shortcut processing
 					if( bShift )
 					{
-						lParam = lParam | 0x10000;
+						keyData = keyData | 0x10000;
 					}
 					if( bControl )
 					{
-						lParam = lParam | 0x20000;
+						keyData = keyData | 0x20000;
 					}
 					if( bAlt )
 					{
-						lParam = lParam | 0x40000;
+						keyData = keyData | 0x40000;
 					}
 
-					Shortcut scut = (Shortcut) lParam;
+					Shortcut scut = (Shortcut) keyData;
 
 					if( focus.SpecialControl )
 					{
@@ -1167,13 +1167,13 @@ namespace PELTELOR.ElreVia.Frame
 				}
 			}
 
-			// FDT500: prevent key messages to arrive at any active view while a context menu is visible
+			// prevent key messages to arrive at any active view while a context menu is visible
 			if( m.Msg == WM_KEYDOWN && _bContextMenuVisible && Form.ActiveForm == this )
 			{
 				return true;
 			}
 
-			// customized single/double click commands (FDT487)
+			// customized single/double click commands
 			// WM_LBUTTONDOWN
 			if( m.Msg == WM_LBUTTONDOWN )
 			{
@@ -1245,8 +1245,6 @@ namespace PELTELOR.ElreVia.Frame
 
 		private bool ContextSensitiveOnlineHelp()
 		{
-			// changes on this see FDT539
-
 			try
 			{
 				// show wait cursor if intended
@@ -1325,7 +1323,6 @@ namespace PELTELOR.ElreVia.Frame
 						}
 					}
 
-					// FDT369
 					if( pass == 0 && APEnvironment.Engine.MessageService is IMessageServiceWithOnlineHelp )
 					{
 						string topic = ((IMessageServiceWithOnlineHelp)APEnvironment.Engine.MessageService).CurrentOnlineHelpTopic;
@@ -1693,20 +1690,17 @@ namespace PELTELOR.ElreVia.Frame
 
 		private bool LoadMenuStructure( bool bResetToDefaults )
 		{
-			MenuCustomizationLoader mcl = new MenuCustomizationLoader( _customization );
-			return mcl.Load( bResetToDefaults );
+			return new MenuCustomizationLoader( _customization ).Load( bResetToDefaults );
 		}
 
 		private bool LoadKeyboard( bool bResetToDefaults )
 		{
-			KeyboardCustomizationLoader kbl = new KeyboardCustomizationLoader( _customization );
-			return kbl.Load( bResetToDefaults );
+			return new KeyboardCustomizationLoader( _customization ).Load( bResetToDefaults );
 		}
 
 		private bool LoadToolbarStructure( bool bResetToDefaults )
 		{
-			ToolbarCustomizationLoader tbl = new ToolbarCustomizationLoader( _customization );
-			return tbl.Load( bResetToDefaults );
+			return new ToolbarCustomizationLoader( _customization ).Load( bResetToDefaults );
 		}
 		private void AdaptCaption()
 		{
@@ -2005,7 +1999,7 @@ namespace PELTELOR.ElreVia.Frame
 
 		#endregion
 
-#region IFrameConfiguration (FDT529)
+#region IFrameConfiguration
 
 		#region additional events
 
@@ -2390,7 +2384,6 @@ namespace PELTELOR.ElreVia.Frame
 						}
 					}
 
-					// FDT469:
 					// context sensitive online help is called here, only if F1 was pressed without modifiers
 					if( !IsKeyUp( lParam ) && !bShift && !bControl && !bAlt && ContextSensitiveOnlineHelp() )
 					{
@@ -2399,7 +2392,7 @@ namespace PELTELOR.ElreVia.Frame
 				}
 				else if( wParam == (IntPtr) VK_ESCAPE )
 				{
-					// FDT5813, FDT22480: Filter certain callbacks (e.g. during docking)
+					// Filter certain callbacks (e.g. during docking)
 					if( _viewMgr.DuringDocking )
 					{
 						return 1;
@@ -2564,7 +2557,7 @@ namespace PELTELOR.ElreVia.Frame
 			// save menu configuration
 			using( Stream stream = AuthFile.Create( stPath ) )
 			{
-				IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter(); // FDT5776: use xml customization file -> extensibility
+				IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter(); // use xml customization file -> extensibility
 				Debug.Assert( writer != null );
 				writer.Initialize( stream, Encoding.Unicode );
 				writer.Save( savableObject );
@@ -2647,7 +2640,7 @@ namespace PELTELOR.ElreVia.Frame
 			// save toolbar configuration
 			using( Stream stream = AuthFile.Create( stPath ) )
 			{
-				IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter(); // FDT5776: use xml customization file -> extensibility
+				IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter(); // use xml customization file -> extensibility
 				Debug.Assert( writer != null );
 				writer.Initialize( stream, Encoding.Unicode );
 				writer.Save( savableObject );
@@ -2730,7 +2723,7 @@ namespace PELTELOR.ElreVia.Frame
 			// save configuration
 			using( Stream stream = AuthFile.Create( stPath ) )
 			{
-				IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter(); // FDT5776: use xml customization file -> extensibility
+				IArchiveWriter writer = APEnvironment.CreateXmlArchiveWriter(); // use xml customization file -> extensibility
 				Debug.Assert( writer != null );
 				writer.Initialize( stream, Encoding.Unicode );
 				writer.Save( savableObject );

@@ -83,9 +83,9 @@ namespace PELTELOR.ElreVia.Frame
 			// The old entries are removed first so the builder's output is not appended after
 			// them.
 			_menuBar.Items.Clear();
-			MenuBuilder _MB = new MenuBuilder(_menuBar.Items,
+			MenuBuilder menuBuilder = new MenuBuilder(_menuBar.Items,
 				_activateHandler, _selectHandler, _beforePopupHandler, _customization.Keyboard, _readOnlyIndicator, _readOnlyIndicatorSpacer, _readOnlyLocalizationIndicator, _notificationIndicator);
-			_customization.MenuStructure.Accept(_MB);
+			_customization.MenuStructure.Accept(menuBuilder);
 
 			UpdateBreadcrumbControl();
 		}
@@ -399,9 +399,9 @@ namespace PELTELOR.ElreVia.Frame
 
 			CommandMenuItem cmi = item.Tag as CommandMenuItem;
 			// When the manager implements ICommandManager3, it supplies the description.
-			ICommandManager3 _ICmgr3 = APEnvironment.Engine.CommandManager as ICommandManager3;
-			if(_ICmgr3 != null)
-				return _ICmgr3.GetCommandDescription(cmi.CommandGuid);
+			ICommandManager3 commandManager3 = APEnvironment.Engine.CommandManager as ICommandManager3;
+			if(commandManager3 != null)
+				return commandManager3.GetCommandDescription(cmi.CommandGuid);
 			else 
 			{								   
 				// A null description source yields string.Empty.
@@ -423,12 +423,12 @@ namespace PELTELOR.ElreVia.Frame
 			// The menu is built from the same menu structure as the main menu, then filtered with
 			// context-menu visibility rules.
 			ContextMenuStrip ctxMenu = new InternalContextMenuStrip() { };
-			ContextMenuBuilder _MB = new ContextMenuBuilder(ctxMenu.Items,
+			ContextMenuBuilder contextMenuBuilder = new ContextMenuBuilder(ctxMenu.Items,
                 _activateHandler, _selectHandler, defaultCommandGuid, additionalCommandGuids, filterCallback, 
                 _customization.MenuStructure.CommandIconConfiguration);
 			((InternalContextMenuStrip)ctxMenu).AdditionalCommandGuids = additionalCommandGuids;
 
-			_customization.MenuStructure.Accept(_MB);
+			_customization.MenuStructure.Accept(contextMenuBuilder);
 			UpdateVisibility(ctxMenu.Items, true, additionalCommandGuids);
 
 			return ctxMenu;
@@ -584,7 +584,7 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				bool bVisible = Common.SafeIsVisible(cmi.CommandGuid, cmd, bInvokedByContextMenu);
 
-                //SDI-2422: allow also to execute items which are context sensitive if context is no longer available
+                //allow also to execute items which are context sensitive if context is no longer available
                 if (!bVisible && bInvokedByContextMenu && isAdditionalCommand)
                 {
                     if (Common.SafeIsVisible(cmi.CommandGuid, cmd, false))

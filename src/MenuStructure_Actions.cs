@@ -162,8 +162,6 @@ namespace PELTELOR.ElreVia.Frame
       // PlaceholderMenuItem
       if (position is SlotMenuItem)
       {
-        SlotMenuItem oldItem = (SlotMenuItem)position;
-
         // Remove the old SlotMenuItem.
         // And add the new one.
         owner.RemoveAt(nIndex);

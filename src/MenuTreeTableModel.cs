@@ -233,12 +233,11 @@ namespace PELTELOR.ElreVia.Frame
 
         internal void MoveDown(ITreeTableNode[] nodes)
         {
-            ITreeTableNode[] selrows = nodes;
             // This reverses the caller's array in place, so after MoveDown returns the array is in
             // the opposite order. The reversal moves the lowest selected row first, so a block of
             // adjacent rows shifts down together instead of rows swapping with each other.
-            Array.Reverse(selrows);
-            foreach (ITreeTableNode node in selrows)
+            Array.Reverse(nodes);
+            foreach (ITreeTableNode node in nodes)
             {
                 this.Move(node, 1);
             }
@@ -606,7 +605,7 @@ namespace PELTELOR.ElreVia.Frame
             if (APEnvironment.Engine.CommandManager is ICommandManager5)
             {
                 this._name = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(commandGuid);
-                icon = ((ICommandManager3)(ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(commandGuid);
+                icon = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(commandGuid);
             }
             else if (APEnvironment.Engine.CommandManager is ICommandManager3)
             {
@@ -615,9 +614,9 @@ namespace PELTELOR.ElreVia.Frame
             }
             else
             {
-                ICommand igp = APEnvironment.Engine.CommandManager.GetCommand(commandGuid);
-                this._name = igp.Name;
-                icon = igp.SmallIcon;
+                ICommand command = APEnvironment.Engine.CommandManager.GetCommand(commandGuid);
+                this._name = command.Name;
+                icon = command.SmallIcon;
             }
 
             // Commands without a small icon get the shared NoIcon image.
@@ -941,8 +940,7 @@ namespace PELTELOR.ElreVia.Frame
             {
                 return false;
             }
-            ITreeTableNode tmpNode = node.View.GetModelNode(node);
-            return tmpNode is MissingCommandTreeTableNode;
+            return node.View.GetModelNode(node) is MissingCommandTreeTableNode;
         }
 
         /// <summary>
@@ -960,10 +958,10 @@ namespace PELTELOR.ElreVia.Frame
 
             TreeTableView view = node.View;
 
-            ITreeTableNode node2 = (view != null) ? view.GetModelNode(node) : null;
+            ITreeTableNode modelNode = (view != null) ? view.GetModelNode(node) : null;
 
-            if ((node2 is ToolbarTreeTableNode) ||
-                ((node2 is EmptyForAppendTreeTableNode) && ((EmptyForAppendTreeTableNode)node2).Toolbar))
+            if ((modelNode is ToolbarTreeTableNode) ||
+                ((modelNode is EmptyForAppendTreeTableNode) && ((EmptyForAppendTreeTableNode)modelNode).Toolbar))
             {
                 // special gripper with dots for toolbar caption row
                 Color c1 = Color.White;
@@ -1001,7 +999,7 @@ namespace PELTELOR.ElreVia.Frame
                 bounds.Width -= 2 + SystemInformation.SmallIconSize.Width + 4;
 
                 StringFormat sf = this.GetStringFormat(view, nColumnIndex);
-                // This relies on view being non-null, which holds whenever node2 matched one of
+                // This relies on view being non-null, which holds whenever modelNode matched one of
                 // the toolbar types above.
                 g.DrawString(s, view.Font, Brushes.Black, bounds, sf);
             }
@@ -1045,7 +1043,7 @@ namespace PELTELOR.ElreVia.Frame
                 }
             }
 
-            if (node2 is SeparatorTreeTableNode)
+            if (modelNode is SeparatorTreeTableNode)
             {
                 g.DrawLine(
                     Pens.DarkGray,

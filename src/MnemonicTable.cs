@@ -89,16 +89,16 @@ namespace PELTELOR.ElreVia.Frame
             if (ch == '\0')
                 return;
 
-            string cH = new string(ch, 1);
+            string upperLetter = new string(ch, 1);
 
             // The uppercase letter is marked if it occurs. The lowercase form is tried only when
             // baseText has no uppercase occurrence. Example: 'A' on "Save all" gives "Save &all".
-            int idx = baseText.IndexOf(cH, StringComparison.Ordinal);
+            int idx = baseText.IndexOf(upperLetter, StringComparison.Ordinal);
             string newText = idx >= 0 ? baseText.Insert(idx, "&") : baseText;
             if (newText == baseText) // we didn't do any replacement...
             {
-                string ccH = cH.ToLower();
-                idx = baseText.IndexOf(ccH, StringComparison.Ordinal);
+                string lowerLetter = upperLetter.ToLower();
+                idx = baseText.IndexOf(lowerLetter, StringComparison.Ordinal);
                 newText = idx >= 0 ? baseText.Insert(idx, "&") : baseText;
             }
 
