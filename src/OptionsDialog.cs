@@ -115,9 +115,9 @@ namespace PELTELOR.ElreVia.Frame
                 if (item.Control == null)
                 {
                     item.Control = item.OptionEditor.CreateControl();
-                    var operationStatusChangingHandler = item.OptionEditor as IOperationStatusProvider;
-                    if (operationStatusChangingHandler != null)
-                        operationStatusChangingHandler.RegisterCallback(OperationStatusCallback);
+                    var operationStatusProvider = item.OptionEditor as IOperationStatusProvider;
+                    if (operationStatusProvider != null)
+                        operationStatusProvider.RegisterCallback(OperationStatusCallback);
                 }
 
                 if (item.Control != null)

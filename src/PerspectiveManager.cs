@@ -291,8 +291,7 @@ namespace PELTELOR.ElreVia.Frame
 			if (activeView != null)
 				_viewMgr.ActiveView = activeView;
 
-			PerspectiveActivatedEventArgs ePerspectiveActivated = new PerspectiveActivatedEventArgs(perspective);
-			OnPerspectiveActivated(ePerspectiveActivated);
+			OnPerspectiveActivated(new PerspectiveActivatedEventArgs(perspective));
 		}
 
 		internal List<IViewInfo> GetViewInfos()

@@ -110,13 +110,13 @@ namespace PELTELOR.ElreVia.Frame
 			if (APEnvironment.Engine.Frame == null)
 				throw new BatchInteractiveException(this.BatchCommand);
 
-			Guid oobjectGuid = Guid.Empty;
-			int iprojectHandle = -1;
+			Guid objectGuid = Guid.Empty;
+			int nProjectHandle = -1;
 			if (arguments.Length >= 2)
 			{
 				// All three checks must pass, for example "3" and a GUID of an object in project
 				// 3; any failure reports the object as not existing.
-				if (!Int32.TryParse(arguments[0], out iprojectHandle) || !Guid.TryParse(arguments[1], out oobjectGuid) || !APEnvironment.ObjectMgr.ExistsObject(iprojectHandle, oobjectGuid))
+				if (!Int32.TryParse(arguments[0], out nProjectHandle) || !Guid.TryParse(arguments[1], out objectGuid) || !APEnvironment.ObjectMgr.ExistsObject(nProjectHandle, objectGuid))
 					throw new BatchExecutionException(this.BatchCommand, "Object not existing");
 			}
 			
@@ -127,14 +127,14 @@ namespace PELTELOR.ElreVia.Frame
 			// selected, nothing is shown.
 			if (arguments.Length == 0 && null != node)
 			{
-				iprojectHandle = node.ProjectHandle;
-				oobjectGuid = node.ObjectGuid;
+				nProjectHandle = node.ProjectHandle;
+				objectGuid = node.ObjectGuid;
 			}
 
 			// -1 and an empty GUID mean no target was resolved, so no dialog opens.
-			if (-1 < iprojectHandle && Guid.Empty != oobjectGuid)
+			if (-1 < nProjectHandle && Guid.Empty != objectGuid)
 			{
-				propertiesDialog.Editor.SetObject(iprojectHandle, oobjectGuid);
+				propertiesDialog.Editor.SetObject(nProjectHandle, objectGuid);
 				propertiesDialog.Editor.Reload();
 				if (arguments.Length == 3 && !String.IsNullOrEmpty(arguments[2]))
 				{
@@ -207,8 +207,7 @@ namespace PELTELOR.ElreVia.Frame
 					// Only an unambiguous single selection counts; multiple selections yield null.
 					if (selectedSVNodes == null || selectedSVNodes.Length != 1)
 						return null;
-					ISVNode node = selectedSVNodes[0];
-					return node;
+					return selectedSVNodes[0];
 				}
 				return null;
 			}

@@ -176,9 +176,9 @@ namespace PELTELOR.ElreVia.Frame
                             IPropertiesEditorView2 view2 = propertiesView as IPropertiesEditorView2;
                             // Views of the newer interface also receive the OK and Apply buttons.
                             if (view2 != null)
-                                view2.Initialize((IEditor)this, _okButton, _applyButton);
+                                view2.Initialize(this, _okButton, _applyButton);
                             else
-                                propertiesView.Initialize((IEditor)this);
+                                propertiesView.Initialize(this);
                             tabPage.Controls.Add(propertiesView.Control);
                             // Worked example: if the common tab is 400 wide and an extension
                             // control is 450 wide, then 450 + 2*16 - 400 = 82, so the dialog grows

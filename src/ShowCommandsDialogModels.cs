@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.Frame
             {
                 UnderlyingModel.AddRootNode
                 (
-                    new SwitchTeeTableNode(switchDesc.CmdName, 
+                    new SwitchTreeTableNode(switchDesc.CmdName, 
                         switchDesc.CmdDescription, 
                         switchDesc.Mandatory, 
                         switchDesc.Unique, 

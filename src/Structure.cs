@@ -92,13 +92,11 @@ namespace PELTELOR.ElreVia.Frame
 	
 					string commandName;
 					Icon commandIcon;
-					// The version 5 branch needs the manager to implement ICommandManager3 as
-					// well. If it does not, the cast throws and the catch drops the item.
 					if (APEnvironment.Engine.CommandManager is ICommandManager5)
 					{
 						// Use contextless instead of plain name for display!
 						commandName = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandContextlessName(item.CommandGuid);
-						commandIcon = ((ICommandManager3)(ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(item.CommandGuid);
+						commandIcon = ((ICommandManager5)APEnvironment.Engine.CommandManager).GetCommandSmallIcon(item.CommandGuid);
 					}
 					else if (APEnvironment.Engine.CommandManager is ICommandManager3)
 					{

@@ -74,7 +74,7 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				// Hiding the tabbed view turns off tabbed documents. Any failure to read the OEM
 				// setting keeps the defaults.
-				if (((IEngine3)(APEnvironment.Engine)).OEMCustomization.HasValue("Frame", "HideTabbedView") && ((IEngine3)(APEnvironment.Engine)).OEMCustomization.GetBoolValue("Frame", "HideTabbedView") == true)
+				if (APEnvironment.Engine.OEMCustomization.HasValue("Frame", "HideTabbedView") && APEnvironment.Engine.OEMCustomization.GetBoolValue("Frame", "HideTabbedView") == true)
 				{
 					_sandDockManager.EnableTabbedDocuments = false;
 					_sandDockManager.DocumentOverflow = DocumentOverflowMode.None;
@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.Frame
 			// apply settings for OEM
 			try
 			{
-				if (((IEngine3)(APEnvironment.Engine)).OEMCustomization.HasValue("Frame", "HideTabbedView") && ((IEngine3)(APEnvironment.Engine)).OEMCustomization.GetBoolValue("Frame", "HideTabbedView") == true)
+				if (APEnvironment.Engine.OEMCustomization.HasValue("Frame", "HideTabbedView") && APEnvironment.Engine.OEMCustomization.GetBoolValue("Frame", "HideTabbedView") == true)
 				{
 					dc.ShowOptions = false;
 					dc.AllowClose = false;
@@ -119,10 +119,10 @@ namespace PELTELOR.ElreVia.Frame
 			IEditorViewFactory editorViewFactory = _mainForm.ViewFactoryManager.GetEditorViewFactory(factoryGuid);
 			if (editorViewFactory != null)
 			{
-				IModelessEditorViewFactory modelelssEditorViewFactory = editorViewFactory as IModelessEditorViewFactory;
-				if (modelelssEditorViewFactory != null)
+				IModelessEditorViewFactory modelessEditorViewFactory = editorViewFactory as IModelessEditorViewFactory;
+				if (modelessEditorViewFactory != null)
 				{
-					IEditorView editorView = modelelssEditorViewFactory.Create();
+					IEditorView editorView = modelessEditorViewFactory.Create();
 					if (editorView != null)
 					{
 						// The editor is bound to the object before ViewOpening, so handlers can
@@ -157,9 +157,9 @@ namespace PELTELOR.ElreVia.Frame
 									throw new ApplicationException(Strings.ErrorMaxNumberOpenedEditorViewsReached);
 							}
 
-							INotifyOnVisibilityChanged eecVisibilityChange = editorView as INotifyOnVisibilityChanged;
-							if (eecVisibilityChange != null)
-								eecVisibilityChange.EnableVisibilityChangeNotification();
+							INotifyOnVisibilityChanged visibilityNotifier = editorView as INotifyOnVisibilityChanged;
+							if (visibilityNotifier != null)
+								visibilityNotifier.EnableVisibilityChangeNotification();
 
 							// The editor is reloaded and registered with the editor manager before
 							// the view is shown or put into the history.
@@ -275,9 +275,9 @@ namespace PELTELOR.ElreVia.Frame
 
 							if (!e.Cancel)
 							{
-								INotifyOnVisibilityChanged eecVisibilityChange = modalEditorView as INotifyOnVisibilityChanged;
-								if (eecVisibilityChange != null)
-									eecVisibilityChange.EnableVisibilityChangeNotification();
+								INotifyOnVisibilityChanged visibilityNotifier = modalEditorView as INotifyOnVisibilityChanged;
+								if (visibilityNotifier != null)
+									visibilityNotifier.EnableVisibilityChangeNotification();
 
 								modalEditorView.Editor.Reload();
 								APEnvironment.Engine.EditorManager.AddEditor(modalEditorView.Editor);
@@ -332,7 +332,7 @@ namespace PELTELOR.ElreVia.Frame
 				result.Add(dcd.View as IEditorView);
 
 			foreach (IControlledExternalEditorView eec in _externalEditorViews)
-				result.Add(eec as IEditorView);
+				result.Add(eec);
 
 			return result.ToArray();
 		}
@@ -357,7 +357,7 @@ namespace PELTELOR.ElreVia.Frame
 
 			foreach (IControlledExternalEditorView eec in _externalEditorViews)
 			{
-				if ((eec as IEditorView).Editor.ProjectHandle == nProjectHandle && (eec as IEditorView).Editor.ObjectGuid == objectGuid)
+				if (eec.Editor.ProjectHandle == nProjectHandle && eec.Editor.ObjectGuid == objectGuid)
 					result.Add(eec);
 			}
 
@@ -404,9 +404,9 @@ namespace PELTELOR.ElreVia.Frame
 						ViewOpening(this, e);
 					if (!e.Cancel)
 					{
-						INotifyOnVisibilityChanged eecVisibilityChange = view as INotifyOnVisibilityChanged;
-						if (eecVisibilityChange != null)
-							eecVisibilityChange.EnableVisibilityChangeNotification();
+						INotifyOnVisibilityChanged visibilityNotifier = view as INotifyOnVisibilityChanged;
+						if (visibilityNotifier != null)
+							visibilityNotifier.EnableVisibilityChangeNotification();
 
 						// Each new tool window gets a fresh Guid. It is stored both on the dock
 						// control and in the table, so the layout can be saved and restored.
@@ -458,7 +458,7 @@ namespace PELTELOR.ElreVia.Frame
 				for (int i = 0; i < _externalEditorViews.Count; i++)
 				{
 					IControlledExternalEditorView ee = _externalEditorViews[i];
-					if (((object)ee).Equals((object)view))
+					if (ee.Equals(view))
 					{
 						if (ViewClosing != null)
 						{
@@ -507,7 +507,7 @@ namespace PELTELOR.ElreVia.Frame
 				for (int i = 0; i < _externalEditorViews.Count; i++)
 				{
 					IControlledExternalEditorView ee = _externalEditorViews[i];
-					if (((object)ee).Equals((object)view))
+					if (ee.Equals(view))
 					{
 						IViewSupportsBeforeClose viewSupportsBeforeClose = ee as IViewSupportsBeforeClose;
 						if (viewSupportsBeforeClose != null)
@@ -1343,16 +1343,16 @@ namespace PELTELOR.ElreVia.Frame
 				{
 					Rectangle dcRect = new Rectangle(dc.FloatingLocation, dc.FloatingSize);
 					{
-						bool bResetPosition = false;
+						bool bOnScreen = false;
 						foreach (Screen screen in Screen.AllScreens)
 						{
 							if (dcRect.IntersectsWith(screen.Bounds))
 							{
-								bResetPosition = true;
+								bOnScreen = true;
 								break;
 							}
 						}
-						if (!bResetPosition)
+						if (!bOnScreen)
 						{
 							try
 							{
@@ -1461,7 +1461,7 @@ namespace PELTELOR.ElreVia.Frame
 					int maxnumberEditorViews = -1;
 					try
 					{
-						if (((IEngine3)(APEnvironment.Engine)).OEMCustomization.HasValue("Frame", "MaxNumberOfOpenedEditorViews"))
+						if (APEnvironment.Engine.OEMCustomization.HasValue("Frame", "MaxNumberOfOpenedEditorViews"))
 						{
 							maxnumberEditorViews = APEnvironment.Engine.OEMCustomization.GetIntValue("Frame", "MaxNumberOfOpenedEditorViews");
 						}
@@ -1757,7 +1757,7 @@ namespace PELTELOR.ElreVia.Frame
 			containingDockControl = null;
 			foreach (IControlledExternalEditorView eec in _externalEditorViews)
 			{
-				if (((object)eec).Equals((object)editorView))
+				if (eec.Equals(editorView))
 					return eec;
 			}
 			return null;
@@ -2141,9 +2141,9 @@ namespace PELTELOR.ElreVia.Frame
 				IView view = viewFactory.Create();
 				if (view != null)
 				{
-					INotifyOnVisibilityChanged eecVisibilityChange = view as INotifyOnVisibilityChanged;
-					if (eecVisibilityChange != null)
-						eecVisibilityChange.EnableVisibilityChangeNotification();
+					INotifyOnVisibilityChanged visibilityNotifier = view as INotifyOnVisibilityChanged;
+					if (visibilityNotifier != null)
+						visibilityNotifier.EnableVisibilityChangeNotification();
 
 					// Create dock control
 					Size size = view.Control.Size;
@@ -2389,12 +2389,12 @@ namespace PELTELOR.ElreVia.Frame
 
 					// The inner rectangle is offset by the border and caption, and its size is
 					// taken from the control itself rather than the frame.
-					Rectangle girth = new Rectangle(dc.FloatingLocation, dc.FloatingSize);
-					girth.X += nBorderSize;
-					girth.Width = view.Control.Width;
-					girth.Y += nCaptionHeight + nBorderSize;
-					girth.Height = view.Control.Height;
-					return girth;
+					Rectangle innerRect = new Rectangle(dc.FloatingLocation, dc.FloatingSize);
+					innerRect.X += nBorderSize;
+					innerRect.Width = view.Control.Width;
+					innerRect.Y += nCaptionHeight + nBorderSize;
+					innerRect.Height = view.Control.Height;
+					return innerRect;
 				}
 				else
 					return new Rectangle(dc.FloatingLocation, dc.FloatingSize);
@@ -2438,10 +2438,10 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		private static void CalculateFloatingWindowMetrics(DockControl dc, IView view, out int borderSize, out int captionHeight)
 		{
-			Size size1 = dc.FloatingSize;
-			Size size2 = view.Control.Size;
-			borderSize = (size1.Width - size2.Width) / 2;
-			captionHeight = size1.Height - size2.Height - 2 * borderSize;
+			Size floatingSize = dc.FloatingSize;
+			Size controlSize = view.Control.Size;
+			borderSize = (floatingSize.Width - controlSize.Width) / 2;
+			captionHeight = floatingSize.Height - controlSize.Height - 2 * borderSize;
 		}
 		#endregion
 

@@ -242,7 +242,7 @@ namespace PELTELOR.ElreVia.Frame
                 // ContextMenuBarItemProvider. Every other item gets the plain menu item provider.
                 if (mi != null && mi.Popup != null && mi.Tag == null)
                 {
-                    return new ContextMenuBarItemProvider(item as TD.SandBar.MenuBarItem, this, nIndex + 1, path);
+                    return new ContextMenuBarItemProvider(mi, this, nIndex + 1, path);
                 }
                 return new MenuBarItemProvider(item, this, nIndex + 1, path);
             }
@@ -550,16 +550,16 @@ namespace PELTELOR.ElreVia.Frame
                 }
                 if (_menuItem is TD.SandBar.MenuButtonItem)
                 {
-                    TD.SandBar.MenuButtonItem menuBarItem = (this._menuItem as TD.SandBar.MenuButtonItem);
-                    dict.Add("Checked", menuBarItem.Checked.ToString());
-                    string toolTip = menuBarItem.ToolTipText;
+                    TD.SandBar.MenuButtonItem menuButtonItem = (this._menuItem as TD.SandBar.MenuButtonItem);
+                    dict.Add("Checked", menuButtonItem.Checked.ToString());
+                    string toolTip = menuButtonItem.ToolTipText;
                     if (!string.IsNullOrEmpty(toolTip))
                     {
                         dict.Add("ToolTip", toolTip);
                     }
                     // Only button items carry a shortcut. Menu bar items report Checked and
                     // ToolTip but no Shortcut.
-                    dict.Add("Shortcut", menuBarItem.Shortcut.ToString());
+                    dict.Add("Shortcut", menuButtonItem.Shortcut.ToString());
                 }
                 else if (_menuItem is TD.SandBar.MenuBarItem)
                 {
@@ -698,7 +698,7 @@ namespace PELTELOR.ElreVia.Frame
             // this element's own index, so a container at index 1 under the main form yields {3,
             // 1}. The path makes the id unique within the tree, and the same id is rebuilt every
             // time the element is reached by a different navigation route.
-            List<int> runtimeId = new List<int>(_path.Count + 1) { 3 };
+            List<int> runtimeId = new List<int>(_path.Count + 1) { AutomationInteropProvider.AppendRuntimeId };
             runtimeId.AddRange(this._path);
             runtimeId.Add(this._nIndexInParent);
             return runtimeId.ToArray();
@@ -795,13 +795,13 @@ namespace PELTELOR.ElreVia.Frame
         {
             // Sibling toolbars are the other controls of the same parent, so this assumes the
             // control is still parented. A detached control has a null Parent.
-            System.Windows.Forms.Control.ControlCollection containers = _control.Parent.Controls;
-            if (_nIndexInParent < containers.Count - 1)
+            System.Windows.Forms.Control.ControlCollection siblings = _control.Parent.Controls;
+            if (_nIndexInParent < siblings.Count - 1)
             {
                 int nIndex = _nIndexInParent + 1;
-                if (containers[nIndex] is TD.SandBar.MenuBar)
-                    return new MenuBarProvider(containers[nIndex] as TD.SandBar.MenuBar, _fragmentParent, nIndex, _path);
-                return new ToolBarProvider(containers[nIndex], _fragmentParent, nIndex, _path);
+                if (siblings[nIndex] is TD.SandBar.MenuBar)
+                    return new MenuBarProvider(siblings[nIndex] as TD.SandBar.MenuBar, _fragmentParent, nIndex, _path);
+                return new ToolBarProvider(siblings[nIndex], _fragmentParent, nIndex, _path);
             }
             return null;
         }
@@ -809,13 +809,13 @@ namespace PELTELOR.ElreVia.Frame
 
         protected override IRawElementProviderFragment GetPreviousSibling()
         {
-            System.Windows.Forms.Control.ControlCollection containers = _control.Parent.Controls;
+            System.Windows.Forms.Control.ControlCollection siblings = _control.Parent.Controls;
             if (_nIndexInParent > 0)
             {
                 int nIndex = _nIndexInParent - 1;
-                if (containers[nIndex] is TD.SandBar.MenuBar)
-                    return new MenuBarProvider(containers[nIndex] as TD.SandBar.MenuBar, _fragmentParent, nIndex, _path);
-                return new ToolBarProvider(containers[nIndex], _fragmentParent, nIndex, _path);
+                if (siblings[nIndex] is TD.SandBar.MenuBar)
+                    return new MenuBarProvider(siblings[nIndex] as TD.SandBar.MenuBar, _fragmentParent, nIndex, _path);
+                return new ToolBarProvider(siblings[nIndex], _fragmentParent, nIndex, _path);
             }
             return null;
         }
@@ -826,7 +826,7 @@ namespace PELTELOR.ElreVia.Frame
             // Same runtime id scheme as the container: 3, then the ancestor indices, then this
             // toolbar's index. Toolbar 2 in container 0 gives {3, 0, 2}, which cannot collide with
             // the container id {3, 0} because the lengths differ.
-            List<int> runtimeId = new List<int>(_path.Count + 1) { 3 };
+            List<int> runtimeId = new List<int>(_path.Count + 1) { AutomationInteropProvider.AppendRuntimeId };
             runtimeId.AddRange(this._path);
             runtimeId.Add(this._nIndexInParent);
             return runtimeId.ToArray();		

@@ -534,8 +534,8 @@ namespace PELTELOR.ElreVia.Frame
 				}
 
 				string stText = null;
-				ToolStripComboBox comboboxItems = item as ToolStripComboBox;
-				if (comboboxItems != null)
+				ToolStripComboBox comboBox = item as ToolStripComboBox;
+				if (comboBox != null)
 				{
 					// item is used by a textcommand and therefor is of the type ToolStripComboBox
 					// so that the parameter for the text command can be determined
@@ -545,7 +545,7 @@ namespace PELTELOR.ElreVia.Frame
 					// set text field in combobox manually
 
 					// if it is a combobox sync items
-					UpdateComboBox(item as ToolStripComboBox, true);
+					UpdateComboBox(comboBox, true);
 					stText = item.Text;
 				}
 				// On standard buttons it is executed - if its a button
@@ -582,7 +582,7 @@ namespace PELTELOR.ElreVia.Frame
 				// texts. OnAfterPopupTextCommand lowers it again and clamps it at 0 if the events
 				// get out of step.
 				_textCommandCurrentlyDroppedDown++;
-				c.Width = CheckComboboxWidth(c.Tag as ToolStripComboBox);
+				c.Width = CheckComboboxWidth(cb);
 			}
 		}
 
@@ -629,7 +629,7 @@ namespace PELTELOR.ElreVia.Frame
 			// if it is necessary combobox are synced here
 			comboBox.Items.Clear();
 			foreach (string item in items)
-				comboBox.Items.Add((object)item);
+				comboBox.Items.Add(item);
 		}
 
 		/// <summary>
@@ -853,11 +853,10 @@ namespace PELTELOR.ElreVia.Frame
 			_selectedCommand = null;
 			_selectedCustomizedCommand = null;
 
-			ToolStripComboBox ms = sender as ToolStripComboBox;
-			if (ms == null)
+			ToolStripComboBox comboBox = sender as ToolStripComboBox;
+			if (comboBox == null)
 				return;
-			var pt = ms.GetCurrentParent();
-			pt?.Focus();
+			comboBox.GetCurrentParent()?.Focus();
 			_lastFocusedTSC = null;
 		}
 
@@ -907,7 +906,7 @@ namespace PELTELOR.ElreVia.Frame
 				}
 				else
 				{
-					// BUG4-3696: Collect batch arguments
+					// Collect batch arguments
 					string[] batchArguments = null;
 
 					IStandardCommand standardCommand = command as IStandardCommand;

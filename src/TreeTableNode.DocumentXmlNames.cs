@@ -7,7 +7,7 @@ namespace PELTELOR.ElreVia.Frame
 	/// <summary>
 	/// Read-only leaf row for a switch: it has no parent, no children and no default value column.
 	/// </summary>
-	internal class SwitchTeeTableNode : ITreeTableNode
+	internal class SwitchTreeTableNode : ITreeTableNode
 	{
 		private string _name;
 		private string _description;
@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.Frame
 		private bool _unique;
 		private string _aliasFor;
 		
-		public SwitchTeeTableNode(string name, string description, bool mandatory, bool unique, string aliasFor)
+		public SwitchTreeTableNode(string name, string description, bool mandatory, bool unique, string aliasFor)
 		{
 			_name = name; 
 			_description = description;

@@ -59,17 +59,17 @@ namespace PELTELOR.ElreVia.Frame
                     {
                         // A manager that implements ICommandManager3 is notified by GUID in place
                         // of the command. Otherwise the command itself is called.
-                        ICommandManager3 cWs = APEnvironment.Engine.CommandManager as ICommandManager3;
-                        if (cWs != null)
-                            cWs.CommandAddedToUI(item.CommandGuid);
+                        ICommandManager3 commandManager3 = APEnvironment.Engine.CommandManager as ICommandManager3;
+                        if (commandManager3 != null)
+                            commandManager3.CommandAddedToUI(item.CommandGuid);
                         else
                             cmd.AddedToUI();
                     }
                     else
                     {
-                        ICommandManager3 cWs = APEnvironment.Engine.CommandManager as ICommandManager3;
-                        if (cWs != null)
-                            cWs.CommandRemovedFromUI(item.CommandGuid);
+                        ICommandManager3 commandManager3 = APEnvironment.Engine.CommandManager as ICommandManager3;
+                        if (commandManager3 != null)
+                            commandManager3.CommandRemovedFromUI(item.CommandGuid);
                         else
                             cmd.RemovedFromUI();
                     }

@@ -76,11 +76,9 @@ namespace PELTELOR.ElreVia.Frame
 				// check, whether order or view objects in list changed
 				for (int i = 0; i < newWindowList.Count; i++)
 				{
-					// The names are swapped here: viewOld holds the new list's entry and viewNew
-					// the old one, which is harmless because only equality is tested.
-					IView viewOld = newWindowList[i];
-					IView viewNew = _windowList[i];
-					if (!object.Equals(viewOld, viewNew))
+					IView viewNew = newWindowList[i];
+					IView viewOld = _windowList[i];
+					if (!object.Equals(viewNew, viewOld))
 					{
 						bMustRefill = true; // order changed
 						break;
