@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 						Assert.False(((Button)popupDialog.AcceptButton).Enabled);
 						text.Text = "x";
 						Assert.True(((Button)popupDialog.AcceptButton).Enabled);
-						((Button)popupDialog.CancelButton).PerformClick();
+						popupDialog.CancelButton.PerformClick();
 					});
 
 					// Deleting the first command of Tools, behind a slot, removes that command and nothing else; the append row cannot be deleted.
@@ -146,7 +146,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.False(Find<Button>(dialog, "_menuDeleteButton").Enabled);
 
 					// Cancel puts the deleted command back.
-					((Button)dialog.CancelButton).PerformClick();
+					dialog.CancelButton.PerformClick();
 				});
 				Assert.NotNull(FindMenuItem(frame, Strings.OptionsCommandName));
 			}
@@ -208,7 +208,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.Equal(Strings.Show, toggle.Text);
 					Assert.EndsWith("[" + Strings.Hidden + "]", (string)((IconLabelTreeTableViewCellData)first.GetValue(0)).Label);
 					Assert.False(Find<Button>(dialog, "_toolbarAddCommandButton").Enabled);
-					((Button)dialog.CancelButton).PerformClick();
+					dialog.CancelButton.PerformClick();
 				});
 			}
 		}
@@ -271,7 +271,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.Equal(new object[] { new CommandComboBoxItem(FULL_SCREEN) }, usedBy.Items.Cast<object>());
 					Click(dialog, "_keyboardAssignButton");
 					Assert.Equal(new[] { FULL_SCREEN, PROPERTIES }, frame.Customization.Keyboard.GetCommands(Shortcut.F11));
-					((Button)dialog.CancelButton).PerformClick();
+					dialog.CancelButton.PerformClick();
 				});
 				Assert.Equal(new[] { FULL_SCREEN }, frame.Customization.Keyboard.GetCommands(Shortcut.F11));
 			}
@@ -319,7 +319,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					MenuStructure before = frame.Customization.MenuStructure;
 					FileDialogs.Open(() => Click(dialog, "_menuLoadButton"), stBroken);
 					Assert.Same(before, frame.Customization.MenuStructure);
-					((Button)dialog.CancelButton).PerformClick();
+					dialog.CancelButton.PerformClick();
 				});
 				Assert.Single(host.Engine.MessageService.Log, line => line.StartsWith("Error: "));
 			}
@@ -522,7 +522,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				{
 					ComboBox fileName = Descendants(form).OfType<ComboBox>().Single(box => box.DropDownStyle == ComboBoxStyle.DropDown);
 					fileName.Text = stPath;
-					((Button)form.AcceptButton).PerformClick();
+					form.AcceptButton.PerformClick();
 				}, form => form.GetType().Name == "DialogForm");
 			}
 

@@ -77,7 +77,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		/// <summary>Presses Enter in the form: its accept button clicks.</summary>
 		public static void PressEnter(Form form)
 		{
-			((Button)form.AcceptButton).PerformClick();
+			form.AcceptButton.PerformClick();
 			Application.DoEvents();
 		}
 

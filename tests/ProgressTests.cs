@@ -42,10 +42,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Form window = null;
 				int nResult = NewWindow().StartProgressAndShowDialog(frame, callback =>
 				{
-					window = Application.OpenForms.Cast<Form>().OfType<LengthyOperationWindow>().SingleOrDefault();
+					window = Application.OpenForms.OfType<LengthyOperationWindow>().SingleOrDefault();
 					Assert.Null(window);	// shown on the first progress only
 					callback.NextTask("Compiling", 10, "files");
-					window = Application.OpenForms.Cast<Form>().OfType<LengthyOperationWindow>().Single();
+					window = Application.OpenForms.OfType<LengthyOperationWindow>().Single();
 					callback.TaskProgress("a.st", 3);
 					callback.TaskProgress("b.st");
 					ProgressBar bar = Find<ProgressBar>(window);
@@ -77,7 +77,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				string stResult = NewWindow().StartProgressAndShowDialog(frame, callback =>
 				{
 					callback.NextTask("Downloading", 5, null);
-					Form window = Application.OpenForms.Cast<Form>().OfType<LengthyOperationWindow>().Single();
+					Form window = Application.OpenForms.OfType<LengthyOperationWindow>().Single();
 					Assert.Equal(new Size(300, 128), window.Size);	// a zero height keeps the default
 					Find<ProgressControl>(window).Controls.OfType<Button>().Single().PerformClick();
 					Assert.True(callback.Aborting);
@@ -92,7 +92,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					throw new InvalidOperationException();
 				}, r => r));
 				Assert.True(frame.Enabled);
-				Assert.Empty(Application.OpenForms.Cast<Form>().OfType<LengthyOperationWindow>());
+				Assert.Empty(Application.OpenForms.OfType<LengthyOperationWindow>());
 
 				// An owner that was disabled stays disabled.
 				frame.Enabled = false;

@@ -43,7 +43,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		static readonly Guid WINDOWS = new Guid("{9561D563-8BF4-42f5-BCEA-82DBAB9F85FA}");
 		static readonly Guid PROPERTIES = new Guid("{748E63E2-68E6-4364-B7DC-8C09A4891A15}");
 
-		#region Jobs
+		#region The view API, the Window commands, tabs and dialogs
 
 		// OpenView docks the view at its default side, or returns the one open for the same factory and instance data; an unknown factory gives null.
 		[Fact]

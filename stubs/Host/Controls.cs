@@ -528,7 +528,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 		private int RowHeight { get { return Math.Max(Font.Height, SystemInformation.SmallIconSize.Height) + 4; } }
 		private int HeaderHeight { get { return HeaderStyle == ColumnHeaderStyle.None ? 0 : Font.Height + 8; } }
-		private int Top { get { return _vScroll.Visible ? _vScroll.Value : 0; } }
+		private int TopRow { get { return _vScroll.Visible ? _vScroll.Value : 0; } }
 		private int VisibleRows { get { return Math.Max(1, RowsArea.Height / RowHeight); } }
 
 		private Rectangle RowsArea
@@ -651,10 +651,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				x += ContentIndent(node);
 				nWidth = Math.Max(0, nWidth - ContentIndent(node));
 			}
-			return new Rectangle(x, HeaderHeight + (node.Row - Top) * RowHeight, nWidth, RowHeight);
+			return new Rectangle(x, HeaderHeight + (node.Row - TopRow) * RowHeight, nWidth, RowHeight);
 		}
 
-		private void SetTop(int nRow)
+		private void SetTopRow(int nRow)
 		{
 			if (_vScroll.Visible)
 				_vScroll.Value = Math.Max(0, Math.Min(nRow, _rows.Count - VisibleRows));
@@ -703,10 +703,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				x += _widths[c];
 			}
 			bool bShowSelection = ContainsFocus || !HideSelection;
-			for (int nRow = Top; nRow < _rows.Count; nRow++)
+			for (int nRow = TopRow; nRow < _rows.Count; nRow++)
 			{
 				TreeTableViewNode node = _rows[nRow];
-				Rectangle row = new Rectangle(area.Left, area.Top + (nRow - Top) * RowHeight, area.Width, RowHeight);
+				Rectangle row = new Rectangle(area.Left, area.Top + (nRow - TopRow) * RowHeight, area.Width, RowHeight);
 				if (row.Top >= area.Bottom)
 					break;
 				if (node.SelectedState && bShowSelection)
@@ -835,10 +835,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 					_bDirty = true;
 				}
 			EnsureRows();
-			if (node.Row >= 0 && node.Row < Top)
-				SetTop(node.Row);
-			else if (node.Row >= Top + VisibleRows)
-				SetTop(node.Row - VisibleRows + 1);
+			if (node.Row >= 0 && node.Row < TopRow)
+				SetTopRow(node.Row);
+			else if (node.Row >= TopRow + VisibleRows)
+				SetTopRow(node.Row - VisibleRows + 1);
 		}
 
 		#endregion
@@ -852,7 +852,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			bGlyph = false;
 			if (!RowsArea.Contains(p))
 				return null;
-			int nRow = Top + (p.Y - HeaderHeight) / RowHeight;
+			int nRow = TopRow + (p.Y - HeaderHeight) / RowHeight;
 			if (nRow >= _rows.Count)
 				return null;
 			TreeTableViewNode node = _rows[nRow];
@@ -927,7 +927,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			base.OnMouseWheel(e);
-			SetTop(Top - e.Delta / 40);
+			SetTopRow(TopRow - e.Delta / 40);
 		}
 
 		protected override bool IsInputKey(Keys keyData)

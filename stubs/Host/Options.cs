@@ -140,7 +140,7 @@ namespace PELTELOR.ElreVia.Core.Options
 			{
 				List<IExportableOption> options = new List<IExportableOption>();
 				foreach (OptionRoot root in Enum.GetValues(typeof(OptionRoot)))
-					options.AddRange(GetRoot(root).SubKeyNames.Select(name => (IExportableOption)new ExportableOption(name, root)));
+					options.AddRange(GetRoot(root).SubKeyNames.Select(name => new ExportableOption(name, root)));
 				return options;
 			}
 		}
