@@ -314,8 +314,8 @@ namespace PELTELOR.ElreVia.Frame
 
         /// <summary>
         /// This inserts the item before the anchor, in the tree at the anchor's index and in the
-        /// data list after the item of the row above. It returns null if the anchor is null or not found, or if its parent is
-        /// neither the root nor a popup menu.
+        /// data list after the item of the row above. It returns null if the anchor is null or not
+        /// found, or if its parent is neither the root nor a popup menu.
         /// </summary>
         private ITreeTableNode AddItem(MenuItem item, ITreeTableNode anchorNode)
         {
