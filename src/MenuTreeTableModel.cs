@@ -81,9 +81,8 @@ namespace PELTELOR.ElreVia.Frame
             foreach (Guid commandGuid in commandGuids)
             {
                 CommandMenuItem item = new CommandMenuItem(commandGuid);
-                // The data item and the tree node are inserted at the same index. This keeps the
-                // menu items and the child nodes aligned position by position.
-                parentNode.Item.Items.Insert(index, item);
+                // The data item goes in after the item of the row above, as slot items have no row.
+                parentNode.Item.Items.Insert(index > 0 ? GetItemIndex(parentNode.Item.Items, index - 1) + 1 : 0, item);
 
                 ITreeTableNode node = CreateTreeTableNode(parentNode, item);
                 parentNode.InsertChild(index, node);

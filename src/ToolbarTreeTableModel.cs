@@ -91,9 +91,9 @@ namespace PELTELOR.ElreVia.Frame
 			foreach (Guid guid in commandGuids)
 			{
 				ToolbarButton item = new ToolbarButton(guid);
-				// Each command goes in at the anchor's position and the index advances, so the
-				// commands keep their given order and all land before the anchor.
-				parentNode.Toolbar.Items.Insert(nIndex, item);
+				// Each command goes in after the item of the row above the anchor and the index
+				// advances, so the commands keep their given order and all land before the anchor.
+				parentNode.Toolbar.Items.Insert(nIndex > 0 ? GetItemIndex(parentNode.Toolbar.Items, nIndex - 1) + 1 : 0, item);
 				
 				ITreeTableNode node = CreateTreeTableNode(parentNode, item);
 				parentNode.InsertChild(nIndex, node);
@@ -116,7 +116,7 @@ namespace PELTELOR.ElreVia.Frame
 				yield break;
 
 			ToolbarSeparator item = new ToolbarSeparator();
-			parentNode.Toolbar.Items.Insert(nIndex, item);
+			parentNode.Toolbar.Items.Insert(nIndex > 0 ? GetItemIndex(parentNode.Toolbar.Items, nIndex - 1) + 1 : 0, item);
 				
 			ITreeTableNode node = CreateTreeTableNode(parentNode, item);
 			parentNode.InsertChild(nIndex, node);
@@ -139,8 +139,8 @@ namespace PELTELOR.ElreVia.Frame
 				if (node is EmptyForAppendTreeTableNode)
 					continue;
 				ITreeTableNode parentNode = node.Parent;
-				// The index is read before removal; the same index then removes the matching item
-				// from the structure.
+				// The index is read before removal; it then removes the matching item from the
+				// structure, mapped past slots in a toolbar.
 				int nIndex = GetNodeIndex(node);
 				if (nIndex < 0)
 					continue;
@@ -158,7 +158,7 @@ namespace PELTELOR.ElreVia.Frame
 				if (parentNode != null)
 				{
 					if (parentNode is ToolbarTreeTableNode)
-						((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(nIndex);
+						((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(GetItemIndex(((ToolbarTreeTableNode)parentNode).Toolbar.Items, nIndex));
 				}
 				else
 					_toolbarStructure.Toolbars.RemoveAt(nIndex);
@@ -176,6 +176,26 @@ namespace PELTELOR.ElreVia.Frame
 			if (parent != null)
 				return parent.GetIndex(node);
 			return UnderlyingModel.Sentinel.GetIndex(node);
+		}
+
+		/// <summary>
+		/// Maps a child node index to the index of its toolbar item, skipping items that get no
+		/// node. Returns -1 if there is no such item.
+		/// </summary>
+		private static int GetItemIndex(ToolbarItemCollection items, int nIndex)
+		{
+			int nItemIndex = 0;
+			foreach (ToolbarItem item in items)
+			{
+				if (item is ToolbarButton || item is ToolbarSeparator)
+				{
+					if (nIndex == 0)
+						return nItemIndex;
+					--nIndex;
+				}
+				++nItemIndex;
+			}
+			return -1;
 		}
 
 		#endregion
@@ -234,11 +254,12 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				if (parentNode is ToolbarTreeTableNode)
 				{
-					// The item is read at the old index, which matches the node's old position
-					// because tree and items move in step.
-					ToolbarItem item = ((ToolbarTreeTableNode)parentNode).Toolbar.Items[nIndex];
-					((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(nIndex);
-					((ToolbarTreeTableNode)parentNode).Toolbar.Items.Insert(nMovedToIndex, item);
+					// Both row indices are mapped to item indices, because slots have no row.
+					int nItemIndex = GetItemIndex(((ToolbarTreeTableNode)parentNode).Toolbar.Items, nIndex);
+					int nMovedToItemIndex = GetItemIndex(((ToolbarTreeTableNode)parentNode).Toolbar.Items, nMovedToIndex);
+					ToolbarItem item = ((ToolbarTreeTableNode)parentNode).Toolbar.Items[nItemIndex];
+					((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(nItemIndex);
+					((ToolbarTreeTableNode)parentNode).Toolbar.Items.Insert(nMovedToItemIndex, item);
 				}
 			}
 			else
