@@ -656,6 +656,9 @@ namespace PELTELOR.ElreVia.Frame
 						// c.MenuStructure and bound to the tree.
 						_menuTreeTableModel = new MenuTreeTableModel(c.MenuStructure);
 						_menuTreeTableView.Model = _menuTreeTableModel;
+						// The menu data holds the command icons, so they are re-read as well.
+						_commandIconConfiguration = c.MenuStructure.CommandIconConfiguration;
+						UpdateCommandIconsControlStates();
 					}
 				}
 			}
