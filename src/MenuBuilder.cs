@@ -117,9 +117,9 @@ namespace PELTELOR.ElreVia.Frame
         {
             ToolStripItemCollection items = _menuCommands.Peek();
             CustomToolStripMenuItem menu = new CustomToolStripMenuItem(item.GetLocalizedText());
-            // DropDownOpened fires every time the popup opens, so the handler runs before each
+            // DropDownOpening fires every time the popup opens, so the handler runs before each
             // display and not just once.
-            menu.DropDownOpened += _beforePopupHandler;
+            menu.DropDownOpening += _beforePopupHandler;
             menu.Tag = item;
             items.Add(menu);
 

@@ -112,8 +112,7 @@ namespace PELTELOR.ElreVia.Frame
 			// commands, which would cause a major performance issue. 
 			const long nMinTicksBetweenUpdates = 2500000; // 250 ms
 			// One tick is 100 ns, so 2,500,000 ticks is 250 ms. Calls arriving sooner after the
-			// previous update are dropped rather than queued. Because the timestamp starts at
-			// construction time, calls in the first 250 ms after construction are dropped too.
+			// previous update are dropped rather than queued.
 			if (DateTime.Now.Ticks - _nLastUpdateTicks < nMinTicksBetweenUpdates)
 				return;
 
@@ -146,7 +145,7 @@ namespace PELTELOR.ElreVia.Frame
 
 		private readonly Customization _customization;
 		
-		private long _nLastUpdateTicks = DateTime.Now.Ticks;
+		private long _nLastUpdateTicks;
 		
 		private readonly MnemonicTable _mnemonicTable = new MnemonicTable();
 
