@@ -564,13 +564,12 @@ namespace PELTELOR.ElreVia.Frame
 
                 // Skips the three characters of "CN=" so the substring starts at the name itself.
                 index += 3;
-                // The name ends at the next comma. A CN that is the last attribute, with no comma
-                // after it, yields an empty string rather than the rest of the subject. For
-                // example, "CN=Foo, O=Bar" gives "Foo", and "O=Bar, CN=Foo" gives "".
+                // The name ends at the next comma, or at the end of the subject when the CN is the
+                // last attribute. For example, "CN=Foo, O=Bar" and "O=Bar, CN=Foo" both give "Foo".
                 int commaIndex = subject.IndexOf(',', index);
                 if (commaIndex <= -1)
                 {
-                    return string.Empty;
+                    commaIndex = subject.Length;
                 }
 
                 if (subject.Length >= commaIndex)

@@ -130,11 +130,11 @@ namespace PELTELOR.ElreVia.Frame
 
                 switch (style)
                 {
-                    case CmdMgr.DropDownListStyle.Sorted:
+                    case CmdMgr.DropDownListStyle.DropDownList:
                         itemCB.DropDownStyle = ComboBoxStyle.DropDownList;
                         break;
                     case CmdMgr.DropDownListStyle.Unsorted:
-                    // Unsorted and any unknown style both give an editable drop-down.
+                    // Sorted, Unsorted and any unknown style give an editable drop-down.
                     default:
                         itemCB.DropDownStyle = ComboBoxStyle.DropDown;
                         break;
