@@ -142,6 +142,14 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Select(tree, node => node == tools.GetChild(0));
 					Click(dialog, "_menuDeleteButton");
 					Assert.Equal(others, tools.Item.Items.Cast<MenuItem>());
+					// A command added there goes in after the item of the row above.
+					Select(tree, node => node == tools.GetChild(1));
+					DialogDriver.WhileShown<AddCommandDialog>(() => Click(dialog, "_menuAddCommandButton"), addDialog =>
+					{
+						ChooseCommand(Find<CommandPanel2>(addDialog, "_commandPanel"), FULL_SCREEN);
+						addDialog.AcceptButton.PerformClick();
+					});
+					Assert.Equal(FULL_SCREEN, ((CommandMenuItem)tools.Item.Items[2]).CommandGuid);
 					Select(tree, node => node == tools.GetChild(tools.ChildCount - 1));
 					Assert.False(Find<Button>(dialog, "_menuDeleteButton").Enabled);
 
@@ -178,6 +186,18 @@ namespace PELTELOR.ElreVia.Frame.Tests
 						ChooseCommand(Find<CommandPanel2>(addDialog, "_commandPanel"), CLOSE_ALL);
 						addDialog.AcceptButton.PerformClick();
 					});
+
+					// Behind a slot, which has no row, a command goes in where its row shows it and Delete takes it out again.
+					mine.Toolbar.Items.Insert(0, new ToolbarSlot(Guid.Empty));
+					Select(tree, node => node == mine.GetChild(1));
+					DialogDriver.WhileShown<AddCommandDialog>(() => Click(dialog, "_toolbarAddCommandButton"), addDialog =>
+					{
+						ChooseCommand(Find<CommandPanel2>(addDialog, "_commandPanel"), FULL_SCREEN);
+						addDialog.AcceptButton.PerformClick();
+					});
+					Assert.Equal(FULL_SCREEN, ((ToolbarButton)mine.Toolbar.Items[2]).CommandGuid);
+					Click(dialog, "_toolbarDeleteButton");
+					Assert.Equal(new[] { CLOSE_ALL }, mine.Toolbar.Items.OfType<ToolbarButton>().Select(button => button.CommandGuid));
 					dialog.AcceptButton.PerformClick();
 				});
 
@@ -293,6 +313,10 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					FileDialogs.Open(() => Click(dialog, "_cmdIconSmallIconAssignButton"), stIcon);
 					Assert.True(Find<Button>(dialog, "_cmdIconSmallIconRemoveButton").Enabled);
 					Assert.NotNull(Find<Label>(dialog, "_cmdIconSmallIconLabel").Image);
+					// Reset drops the icon, and one assigned after it is kept.
+					Click(dialog, "_cmdIconResetButton");
+					Assert.False(Find<Button>(dialog, "_cmdIconSmallIconRemoveButton").Enabled);
+					FileDialogs.Open(() => Click(dialog, "_cmdIconSmallIconAssignButton"), stIcon);
 					dialog.AcceptButton.PerformClick();
 				});
 

@@ -27,6 +27,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			// The user's customization files go to the application-data folder.
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "AppData"));
 			Environment.SetEnvironmentVariable("HOME", Root);
+			// Where its last folder is gone, Mono's file dialog opens the desktop folder and stops on a message box if that is missing too.
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 			Engine = new Engine(SettingsFolder, UserFolder, Args);
 			Engine.MessageService.Interactive = false;
 			ComponentManager.Singleton.RegisterAssembly("PELTELOR.ElreVia.Frame");
