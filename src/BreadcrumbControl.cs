@@ -84,9 +84,8 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
-		/// A change of bounds only records the front editor. A resize rebuilds the crumbs through
-		/// OnSizeChanged, but a pure move does not. With unchanged bounds, a new front editor
-		/// clears the crumbs here.
+		/// A resize rebuilds the crumbs through OnSizeChanged, but a pure move does not. A new
+		/// front editor clears the crumbs here, with or without a change of bounds.
 		/// </summary>
 		internal void Update(Rectangle newBounds)
 		{
@@ -94,8 +93,8 @@ namespace PELTELOR.ElreVia.Frame
 			if (Bounds != newBounds)
 			{
 				Bounds = newBounds;
+				update = !object.Equals(_editorViewInFront, _mainForm.EditorViewInFront);
 				_editorViewInFront = _mainForm.EditorViewInFront;
-				update = false;
 			}
 			else if (!object.Equals(_editorViewInFront, _mainForm.EditorViewInFront))
 			{

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
@@ -1071,6 +1072,50 @@ namespace PELTELOR.ElreVia.Frame
 			UpdateCommandIconsControlStates();
 		}
 
+		private void OnCmdIconResetButtonClick(object sender, EventArgs e)
+		{
+			_commandIconConfiguration.DeserializeFromString(null);
+			UpdateCommandIconsControlStates();
+		}
+
+		private void OnCmdIconLoadButtonClick(object sender, EventArgs e)
+		{
+			if (_loadCmdIconConfigFileDialog.ShowDialog(this) == DialogResult.OK)
+			{
+				try
+				{
+					using (StreamReader reader = new StreamReader(AuthFile.OpenRead(_loadCmdIconConfigFileDialog.FileName)))
+					{
+						_commandIconConfiguration.DeserializeFromString(reader.ReadToEnd());
+					}
+				}
+				catch (Exception exc)
+				{
+					APEnvironment.Engine.MessageService.Error(exc.Message);
+				}
+				UpdateCommandIconsControlStates();
+			}
+		}
+
+		private void OnCmdIconSaveButtonClick(object sender, EventArgs e)
+		{
+			try
+			{
+				if (_saveCmdIconConfigFileDialog.ShowDialog(this) == DialogResult.OK)
+				{
+					// The icons are written as the menu file holds them.
+					using (StreamWriter writer = new StreamWriter(AuthFile.Create(_saveCmdIconConfigFileDialog.FileName), Encoding.Unicode))
+					{
+						writer.Write(_commandIconConfiguration.SerializeToString());
+					}
+				}
+			}
+			catch (Exception exc)
+			{
+				APEnvironment.Engine.MessageService.Error(exc.Message);
+			}
+		}
+
 		private void UpdateCommandIconsControlStates()
 		{
 			var cmdGuid = _cmdIconCommandPanel2.SelectedCommandGuids.FirstOrDefault();
@@ -1627,21 +1672,21 @@ namespace PELTELOR.ElreVia.Frame
 			resources.ApplyResources(this._cmdIconResetButton, "_cmdIconResetButton");
 			this._cmdIconResetButton.Name = "_cmdIconResetButton";
 			this._cmdIconResetButton.UseVisualStyleBackColor = true;
-			this._cmdIconResetButton.Click += new System.EventHandler(this.OnMenuResetButtonClick);
+			this._cmdIconResetButton.Click += new System.EventHandler(this.OnCmdIconResetButtonClick);
 			// 
 			// _cmdIconLoadButton
 			// 
 			resources.ApplyResources(this._cmdIconLoadButton, "_cmdIconLoadButton");
 			this._cmdIconLoadButton.Name = "_cmdIconLoadButton";
 			this._cmdIconLoadButton.UseVisualStyleBackColor = true;
-			this._cmdIconLoadButton.Click += new System.EventHandler(this.OnMenuLoadButtonClick);
+			this._cmdIconLoadButton.Click += new System.EventHandler(this.OnCmdIconLoadButtonClick);
 			// 
 			// _cmdIconSaveButton
 			// 
 			resources.ApplyResources(this._cmdIconSaveButton, "_cmdIconSaveButton");
 			this._cmdIconSaveButton.Name = "_cmdIconSaveButton";
 			this._cmdIconSaveButton.UseVisualStyleBackColor = true;
-			this._cmdIconSaveButton.Click += new System.EventHandler(this.OnMenuSaveButtonClick);
+			this._cmdIconSaveButton.Click += new System.EventHandler(this.OnCmdIconSaveButtonClick);
 			// 
 			// _cmdIconSmallIconAssignButton
 			// 

@@ -86,8 +86,8 @@ namespace PELTELOR.ElreVia.Frame
                 OptionsHelper.ProxyPassword = _stPassword;
                 OptionsHelper.UseProxySettings = cbUseProxySettings.Checked;
 
-                // The default proxy is replaced only when the proxy is on and a server is given.
-                // Switching it off leaves WebRequest.DefaultWebProxy as it was.
+                // The default proxy is replaced when the proxy is on and a server is given.
+                // Otherwise the system's proxy takes its place again.
                 if (OptionsHelper.UseProxySettings && !string.IsNullOrEmpty(OptionsHelper.ProxyUri))
                 {
                     WebRequest.DefaultWebProxy = new WebProxy(OptionsHelper.ProxyUri);
@@ -95,6 +95,8 @@ namespace PELTELOR.ElreVia.Frame
                     // the new instance that receives the credentials.
                     WebRequest.DefaultWebProxy.Credentials = new NetworkCredential(OptionsHelper.ProxyUsername, OptionsHelper.ProxyPassword);
                 }
+                else
+                    WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
             }
             // Always true. stMessage and failedControl are never assigned, so callers get back
             // what they passed in.

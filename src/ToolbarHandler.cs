@@ -30,6 +30,7 @@ namespace PELTELOR.ElreVia.Frame
 		readonly MouseEventHandler _mouseMoveHandler;
 		readonly EventHandler _mouseLeaveHandler;
 		long _nLastUpdateTicks;
+		readonly ComplexBitmapCache _bitmapCache = new ComplexBitmapCache();
 		int _nLengthyOperationLevel;
 		ICommand _selectedCommand;
 		ICustomizedCommand _selectedCustomizedCommand;
@@ -347,7 +348,9 @@ namespace PELTELOR.ElreVia.Frame
 					// no not for list command - this make no sense at all in my pov (use the same icons as in menu)
 					if (bIsVisible && !(command is ITextCommand))
 					{
-						Bitmap icon = Common.SafeGetIconFromCmdIconOrCommand(_customization.MenuStructure.CommandIconConfiguration, tbb.CommandGuid, command)?.ToBitmap();
+						// One bitmap per icon, so an unchanged icon leaves the image as it is.
+						Icon smallIcon = Common.SafeGetIconFromCmdIconOrCommand(_customization.MenuStructure.CommandIconConfiguration, tbb.CommandGuid, command);
+						Image icon = smallIcon != null ? _bitmapCache.CachedFromHicon(smallIcon) : null;
 						if (icon != null && icon != item.Image)
 							item.Image = icon;
 					}

@@ -304,6 +304,7 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			{
 				MainForm frame = host.Start();
 				string stIcon = Path.Combine(host.Root, "red.ico");
+				string stIcons = Path.Combine(host.Root, "red.opt.cicon");
 				WriteIcon(stIcon, Color.Red);
 				Customize(frame, dialog =>
 				{
@@ -313,12 +314,30 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					FileDialogs.Open(() => Click(dialog, "_cmdIconSmallIconAssignButton"), stIcon);
 					Assert.True(Find<Button>(dialog, "_cmdIconSmallIconRemoveButton").Enabled);
 					Assert.NotNull(Find<Label>(dialog, "_cmdIconSmallIconLabel").Image);
-					// Reset drops the icon, and one assigned after it is kept.
+					// Save, Reset and Load of this page keep to the icons and leave the menu as it is.
+					MenuStructure menu = frame.Customization.MenuStructure;
+					FileDialogs.Open(() => Click(dialog, "_cmdIconSaveButton"), stIcons);
 					Click(dialog, "_cmdIconResetButton");
+					Assert.False(Find<Button>(dialog, "_cmdIconSmallIconRemoveButton").Enabled);
+					FileDialogs.Open(() => Click(dialog, "_cmdIconLoadButton"), stIcons);
+					Assert.True(Find<Button>(dialog, "_cmdIconSmallIconRemoveButton").Enabled);
+					Assert.Same(menu, frame.Customization.MenuStructure);
+					// The menu's Reset drops the icon too, and one assigned after it is kept.
+					ShowPage(dialog, "_menuTabPage");
+					Click(dialog, "_menuResetButton");
+					ShowPage(dialog, "_cmdIconsTabPage");
 					Assert.False(Find<Button>(dialog, "_cmdIconSmallIconRemoveButton").Enabled);
 					FileDialogs.Open(() => Click(dialog, "_cmdIconSmallIconAssignButton"), stIcon);
 					dialog.AcceptButton.PerformClick();
 				});
+
+				// The toolbar shows it with one image, which later refreshes keep.
+				ToolStripItem button = frame.Controls.Find("_FirstToolBar", true).OfType<ToolStrip>().Single().Items.Cast<ToolStripItem>().Single(item => (item.Tag as ToolbarButton)?.CommandGuid == OPTIONS);
+				NotificationTests.PumpUntil(frame, () => button.Image is Bitmap bitmap && bitmap.GetPixel(8, 8).ToArgb() == Color.Red.ToArgb());
+				Image image = button.Image;
+				System.Threading.Thread.Sleep(300);
+				frame.RaiseApplicationIdle();
+				Assert.Same(image, button.Image);
 
 				// The items of a popup are brought up to date when it opens.
 				ToolStripMenuItem options = FindMenuItem(frame, Strings.OptionsCommandName);

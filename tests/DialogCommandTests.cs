@@ -209,7 +209,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 		}
 
 		// The proxy page stores the proxy and makes it the default web proxy; the credentials prompt (credui)
-		// is cancelled here and changes nothing; with an empty address the button disables itself and no proxy is set.
+		// is cancelled here and changes nothing; with an empty address the button disables itself, and switched off
+		// the proxy is no longer used.
 		[Fact]
 		public void ProxyPageStoresTheProxyAndSetsTheDefaultWebProxy()
 		{
@@ -233,11 +234,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					Assert.Equal("http://proxy.example:8080", OptionsHelper.ProxyUri);
 					Assert.Equal(new Uri("http://proxy.example:8080/"), ((WebProxy)WebRequest.DefaultWebProxy).Address);
 
-					WebRequest.DefaultWebProxy = previous;
 					OptionsHelper.ProxyPassword = "secret";
 					DialogDriver.WhileShown<OptionsDialog>(() => host.Engine.CommandManager.ExecuteCommand(OPTIONS_COMMAND, new[] { PROXY_EDITOR.ToString("B") }), dialog =>
 					{
 						Assert.True(DialogDriver.Find<CheckBox>(dialog, "cbUseProxySettings").Checked);
+						DialogDriver.Find<CheckBox>(dialog, "cbUseProxySettings").Checked = false;
 						DialogDriver.Find<TextBox>(dialog, "tbProxyServer").Text = "";
 						Button credentials = DialogDriver.Find<Button>(dialog, "btnEnterProxyCredentials");
 						credentials.Enabled = true;
@@ -247,7 +248,8 @@ namespace PELTELOR.ElreVia.Frame.Tests
 					});
 					Assert.Equal("", OptionsHelper.ProxyUri);
 					Assert.Equal("secret", OptionsHelper.ProxyPassword);
-					Assert.Same(previous, WebRequest.DefaultWebProxy);
+					// Switched off, requests no longer go through the proxy.
+					Assert.Null(ProxyInformation.GetDefaultWebProxy());
 				}
 				finally
 				{

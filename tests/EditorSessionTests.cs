@@ -206,6 +206,11 @@ namespace PELTELOR.ElreVia.Frame.Tests
 				Click(bar, Crumb(bar, "App"), false);
 				Assert.Equal(APP, frame.EditorViewInFront.Editor.ObjectGuid);
 				PumpUntilCrumbs(host.Frame, bar, "", "App");
+
+				// A new front editor clears the crumbs also when the bar moves at the same time.
+				Open(frame, project, MAIN);
+				bar.Update(new Rectangle(bar.Left + 1, bar.Top, bar.Width, bar.Height));
+				Assert.Null(Crumbs(bar));
 			}
 		}
 
