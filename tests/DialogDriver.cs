@@ -93,7 +93,9 @@ namespace PELTELOR.ElreVia.Frame.Tests
 			IntPtr window = form.Handle;
 			XChangeProperty(display, root, property, (IntPtr)33 /* XA_WINDOW */, 32, 0 /* PropModeReplace */, ref window, 1);
 			XFlush(display);
-			Application.DoEvents();
+			// The X server's notice of the change may come after a first look at the queue.
+			DateTime deadline = DateTime.Now.AddSeconds(5);
+			do Application.DoEvents(); while (Form.ActiveForm != form && DateTime.Now < deadline);
 			return new ActiveWindow(display, root, property);
 		}
 
